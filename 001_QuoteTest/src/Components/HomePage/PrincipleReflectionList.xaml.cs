@@ -1,0 +1,85 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using QuoteTest.Scripts.Models.Principles;
+using QuoteTest.Scripts.Utilities;
+using QuoteTest.Scripts.Utilities.Extensions;
+
+namespace QuoteTest.Components.HomePage
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class PrincipleReflectionList : ContentView
+	{
+		/// <summary>
+		/// Shows the user's principles in a horizontal list, ordered by reflection time, and
+		/// reloads it whenever a principle or list changes.
+		/// </summary>
+		public PrincipleReflectionList()
+		{
+			InitializeComponent();
+
+			Initialize();
+			Subscribe();
+		}
+
+		/// <summary>
+		/// Handlers stay attached to the singleton model until this finalizer runs, so updates can
+		/// still reach the view after it leaves the screen.
+		/// </summary>
+		~PrincipleReflectionList()
+		{
+			Unsubscribe();
+		}
+
+		private void Subscribe()
+		{
+			PrinciplesModel.Instance.OnDeletedList += OnListDeleted;
+			PrinciplesModel.Instance.OnReflectSkip += OnPrincipleUpdated;
+			PrinciplesModel.Instance.OnPrincipleDeleted += OnPrincipleUpdated;
+			PrinciplesModel.Instance.PrincipleAdded += OnPrincipleUpdated;
+			PrinciplesModel.Instance.PrincipleReflected += OnPrincipleReflected;
+		}
+
+		private void Unsubscribe()
+		{
+			PrinciplesModel.Instance.OnDeletedList -= OnListDeleted;
+			PrinciplesModel.Instance.OnReflectSkip -= OnPrincipleUpdated;
+			PrinciplesModel.Instance.OnPrincipleDeleted -= OnPrincipleUpdated;
+			PrinciplesModel.Instance.PrincipleAdded -= OnPrincipleUpdated;
+			PrinciplesModel.Instance.PrincipleReflected -= OnPrincipleReflected;
+		}
+
+		private void OnPrincipleReflected()
+		{
+			UpdateList();
+		}
+		
+		private void OnPrincipleUpdated(PrincipleWrapper principleWrapper)
+		{
+			UpdateList();
+		}
+
+		private void OnListDeleted(PrincipleListWrapper principleListWrapper)
+		{
+			UpdateList();
+		}
+
+		private void Initialize()
+		{
+			UpdateList();
+		}
+
+
+		/// <summary>
+		/// Every event ends here, so each change rebuilds the whole source from the model rather
+		/// than patching single items.
+		/// </summary>
+		private void UpdateList()
+		{
+			var allPrinciples = ReflectUtil.GetAllPrinciplesSortedByReflectionTime();
+			PrinciplesList.ItemsSource = allPrinciples;
+			// Renderers may otherwise keep showing the data they had before the new source was
+			// assigned.
+			PrinciplesList.RefreshRenderers();
+		}
+	}
+}

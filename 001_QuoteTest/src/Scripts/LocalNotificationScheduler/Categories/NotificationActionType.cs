@@ -1,0 +1,10 @@
+namespace QuoteTest.Scripts.LocalNotificationScheduler.Categories
+{
+    /// <summary>
+    /// The actions that a notification can offer.
+    /// </summary>
+    public enum NotificationActionType
+    {
+       HabitComplete
+    }
+}

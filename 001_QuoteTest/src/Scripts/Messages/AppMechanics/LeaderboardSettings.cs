@@ -1,0 +1,7 @@
+namespace QuoteTest.Scripts.Messages.AppMechanics
+{
+    public class LeaderboardSettings
+    {
+        public bool enabled;
+    }
+}

@@ -1,0 +1,7 @@
+namespace QuoteTest.Scripts.Messages.Habits
+{
+    public class UpdateHabitResponse
+    {
+        public HabitMsg updatedHabit;
+    }
+}

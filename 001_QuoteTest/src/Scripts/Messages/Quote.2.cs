@@ -1,0 +1,11 @@
+namespace QuoteTest.Scripts.Messages
+{
+    /// <summary>
+    /// Plain holder of an author and a quote text, built with object initializers.
+    /// </summary>
+    public class Quote
+    {
+        public string author;
+        public string text;
+    }
+}

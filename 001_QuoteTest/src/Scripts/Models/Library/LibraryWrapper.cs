@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using QuoteTest.Scripts.Messages;
+using QuoteTest.Scripts.Messages.Playlists;
+using QuoteTest.Scripts.Models.Playlists;
+
+namespace QuoteTest.Scripts.Models.Library
+{
+    /// <summary>
+    /// Holds the library's lists; the list instances are fixed after construction, but their
+    /// contents are changed in place by LibraryModel.
+    /// </summary>
+    public class LibraryWrapper
+    {
+        public List<PlaylistWrapper> SubscribedPlaylists { get; private set; }
+        public List<PlaylistWrapper> UserPlaylists { get; private set; }
+        public List<PlaylistWrapper> SavedPlaylists { get; private set; }
+        public PlaylistWrapper OwnedQuotes { get; private set; }
+
+        /// <summary>
+        /// Stores the given lists as they are, with no copy and no null check.
+        /// </summary>
+        public LibraryWrapper(List<PlaylistWrapper> savedPlaylists,
+            List<PlaylistWrapper> subscribedPlaylists,
+            List<PlaylistWrapper> userPlaylists,
+            PlaylistWrapper ownedQuotes)
+        {
+            SubscribedPlaylists = subscribedPlaylists;
+            UserPlaylists = userPlaylists;
+            SavedPlaylists = savedPlaylists;
+            OwnedQuotes = ownedQuotes;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using QuoteTest.Scripts.Identifiers;
+using QuoteTest.Scripts.Identifiers.Models;
+using QuoteTest.Scripts.Messages;
+using QuoteTest.Scripts.Messages.Principles;
+
+namespace QuoteTest.Scripts.Models.Principles
+{
+    /// <summary>
+    /// A reflection that also carries the quote attached to its message.
+    /// </summary>
+    public class AttachedQuoteReflection : PrincipleReflectionWrapper
+    {
+        public Quote Quote { get; private set; }
+
+        public AttachedQuoteReflection(PrincipleReflectionMsg reflectionMsg) : base(reflectionMsg)
+        {
+            Quote = reflectionMsg.attachedQuote;
+        }
+    }
+}

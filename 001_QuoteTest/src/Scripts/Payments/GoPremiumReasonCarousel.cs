@@ -1,0 +1,17 @@
+using QuoteTest.Scripts.Packages.ReSharperXFGenerator;
+
+namespace QuoteTest.Scripts.Payments
+{
+    public enum GoPremiumReasonCarousel
+    {
+        //0
+        UnlockAll,
+        SaveAllNotes,
+        LikeAll,
+        FullPlaylistControl,
+        Books,
+        CustomizeActivePlaylist,
+        WisdomChain,
+        AuthorRadio
+    }
+}
