@@ -1,9 +1,7 @@
 using Xamarin.Forms;
 using QuoteTest.Components.Navigation;
 using Xamarin.Forms.Xaml;
-using QuoteTest.Components.AppData;
 using Newtonsoft.Json;
-using QuoteTest.Components.SubComponents;
 
 namespace QuoteTest
 {

@@ -54,7 +54,7 @@ namespace QuoteTest.Components
 
         public async void OnGoToPremiumClicked(object sender, EventArgs eventArgs)
         {
-            AnimationUtils.ButtonClickAnimation(sender as View);
+            Utilities.AnimationUtils.ButtonClickAnimation(sender as View);
 
             // GoPremiumHeader is passed as the reason, identifying this banner as the source.
             await PopupManager.PushModalAsync(new GoPremiumPopup(PaymentModel.Instance.PaymentItems, GoPremiumReasons.GoPremiumHeader));

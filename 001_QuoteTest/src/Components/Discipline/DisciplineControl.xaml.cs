@@ -308,7 +308,7 @@ namespace QuoteTest.Components.Discipline
             {
                 // The goal series is added first so it is drawn beneath the history line.
                 series.Add(CreateGoalSerie(chartData.goalTarget, (Color)Application.Current.Resources["DisciplineGoalColor"],
-                    chartData.ShowOnlyFirstAndLast, GoalLineSize, true, useDashEffect: true,
+                    chartData.ShowOnlyFirstAndLast, GoalLineSize, useDashEffect: true,
                     showOnlyCheckPoints: true, lineMode: chartData.targetLineMode));
             }
 
@@ -405,7 +405,7 @@ namespace QuoteTest.Components.Discipline
                 Color = chartColor.ToSKColor(),
                 Entries = entries,
                 OnlyFirstAndLast = onlyFirstAndLast,
-                LineMode = lineMode ?? QuoteTest.Components.Utilities.Charts.Microcharts.Constants.LineMode.Linear,
+                LineMode = lineMode ?? QuoteTest.Components.Utilities.Charts.Microcharts.Constants.LineMode.Straight,
                 LineSize = lineSize,
                 UseDashEffect = useDashEffect,
                 ShowOnlyCheckpoints = showOnlyCheckPoints,

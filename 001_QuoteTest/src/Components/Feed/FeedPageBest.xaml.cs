@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Feed
 {
-    [XamlFilePath("Components/Feed/FeedPageBest.xaml")]
     public partial class FeedPageBest : ContentView
     {
         ObservableCollection<FeedPostWrapper> dataProvider;

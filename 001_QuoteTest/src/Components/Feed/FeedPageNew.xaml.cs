@@ -10,7 +10,6 @@ using Xamarin.Forms.Xaml;
 namespace QuoteTest.Components.Feed
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Components/Feed/FeedPageNew.xaml")]
     public partial class FeedPageNew : ContentView
     {
         /// <summary>

@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Feed
 {
-    [XamlFilePath("Components/Feed/FeedPagePersonal.xaml")]
     public partial class FeedPagePersonal : ContentView
     {
         public FeedPagePersonal()

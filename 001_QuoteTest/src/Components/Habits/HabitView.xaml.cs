@@ -19,6 +19,7 @@ using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Extensions;
 using Xamarin.CommunityToolkit.Effects;
+using TouchEffect = Xamarin.CommunityToolkit.Effects.TouchEffect;
 using Xamarin.Forms;
 
 namespace QuoteTest.Components.Habits
@@ -500,7 +501,7 @@ namespace QuoteTest.Components.Habits
             {
                 if (CanOpenHabitPreviewPopup)
                 {
-                    await HabitPreviewPopup.Show(habitDayInfo.Habit, PreviewPopup.NoteStatus.Default, null);
+                    await HabitPreviewPopup.Show(habitDayInfo.Habit, Popups.Principles.PreviewPopup.NoteStatus.Default, null);
                 }
             }
         }

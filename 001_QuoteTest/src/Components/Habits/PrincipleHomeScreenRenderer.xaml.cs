@@ -1,12 +1,9 @@
 using System;
 using QuoteTest.Components.Habits.Data;
-using QuoteTest.Components.Habits.Views;
 using QuoteTest.Components.Popups.Habits.Creating;
-using QuoteTest.Components.Popups.Habits.Data;
 using QuoteTest.Components.Popups.Payments.NewPayment;
 using QuoteTest.Components.Popups.Principles;
 using QuoteTest.Components.Utilities;
-using QuoteTest.Components.Utilities.DataModels;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models.Principles;

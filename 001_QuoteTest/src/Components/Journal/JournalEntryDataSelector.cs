@@ -1,12 +1,8 @@
-using QuoteTest.Scripts.Mechanics;
 using QuoteTest.Scripts.Messages.Habits;
-using QuoteTest.Scripts.Messages.Habits.Mechanic;
 using QuoteTest.Scripts.Models.Journal;
 using QuoteTest.Scripts.Models.Journey;
 using QuoteTest.Scripts.Models.Moods;
 using QuoteTest.Scripts.Models.Principles;
-using QuoteTest.Scripts.Models.Settings;
-using QuoteTest.Scripts.Util;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using QuoteTest.Components.Habits;
 using QuoteTest.Scripts.Messages.AppMechanics;
+using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models.Progression;
 using Xamarin.Forms;

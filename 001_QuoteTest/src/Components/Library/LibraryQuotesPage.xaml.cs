@@ -56,7 +56,7 @@ namespace QuoteTest.Components.Library
         private async void BtnAddPlaylist_Clicked(object sender, EventArgs e)
         {
             // The editor opens only when the feature check returns true.
-            if (await ProgressionUtil.CanUseFeature(AppMechanics.FeatureId.CreateQuotePlaylist, GoPremiumReason.CreateQuotePlaylist))
+            if (await ProgressionUtil.CanUseFeature(Scripts.Messages.AppMechanics.FeatureId.CreateQuotePlaylist, GoPremiumReason.CreateQuotePlaylist))
             {
                 await PopupManager.PushModalAsync(new EditPlaylistPopup(null, null, null), true);
             }

@@ -6,14 +6,9 @@ using QuoteTest.Components.Tutorial;
 
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Managers;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Components.Popups;
 using QuoteTest.Components.Popups.Archetype;
-using QuoteTest.Scripts.Extentions;
-using QuoteTest.Scripts.Connections;
-using QuoteTest.Scripts.Connections.APIs;
-using QuoteTest.Scripts.Connections.APIs.Archetypes;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Components.Utilities;
 using FFImageLoading.Forms;

@@ -6,7 +6,6 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using PanCardView.EventArgs;
 using QuoteTest.Components.Popups;
-using QuoteTest.Components.Quos;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Scripts;
 using QuoteTest.Scripts.Messages;
@@ -14,7 +13,7 @@ using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.TutorialStep;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
+using static QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Extensions;
@@ -50,7 +49,7 @@ namespace QuoteTest.Components.Navigation
         async void AddQuote(object sender, EventArgs e)
         {
             UserInteractionAnalyticTracking.TrackInteraction(UserInteractionAnalyticTracking.Type.Tap, UserInteractionAnalyticTracking.InteractiveElement.AddQuoteText);
-            (sender as View).ButtonClickAnimation();
+            AnimationUtils.ButtonClickAnimation(sender as View);
 
             // When the quote limit is reached, users without full features are sent to the upgrade
             // flow. Users who already have every feature get a toast instead, because upgrading
@@ -73,7 +72,7 @@ namespace QuoteTest.Components.Navigation
         async void GetPhotoClicked(object sender, EventArgs e)
         {
             UserInteractionAnalyticTracking.TrackInteraction(UserInteractionAnalyticTracking.Type.Tap, UserInteractionAnalyticTracking.InteractiveElement.AddQuoteCamera);
-            (sender as View).ButtonClickAnimation();
+            AnimationUtils.ButtonClickAnimation(sender as View);
 
             if (!LibraryModel.Instance.CanCreateQuote)
             {
@@ -165,7 +164,7 @@ namespace QuoteTest.Components.Navigation
         async void OnPickPhotoClicked(object sender, EventArgs e)
         {
             UserInteractionAnalyticTracking.TrackInteraction(UserInteractionAnalyticTracking.Type.Tap, UserInteractionAnalyticTracking.InteractiveElement.AddQuoteGallery);
-            (sender as View).ButtonClickAnimation();
+            AnimationUtils.ButtonClickAnimation(sender as View);
 
             if (!LibraryModel.Instance.CanCreateQuote)
             {
@@ -200,7 +199,7 @@ namespace QuoteTest.Components.Navigation
             }
             catch (Exception ex)
             {
-                ex.TrackError("Failed to pick photo!");
+                AnalyticsTracker.TrackError(ex, "Failed to pick photo!");
                 await PopupManager.PopModalAsync();
                 await PopupManager.PushModalAsync(Toast.Alert("It seems that we do not have permission to access your Gallery. Please enable it in Settings.", null));
 

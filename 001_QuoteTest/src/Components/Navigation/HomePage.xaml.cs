@@ -5,7 +5,6 @@ using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.LiveEvents;
 using QuoteTest.Scripts.Models.Playlists;
-using QuoteTest.Scripts.Models.Purchases;
 using QuoteTest.Scripts.Models.TutorialStep;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;

@@ -95,7 +95,7 @@ namespace QuoteTest.Components.Navigation {
         #region Search Page functions
 
         private void ShowInitialSearchPage() {
-            PreviewContainer.Init();
+            PreviewContainer.OnInitalized();
             this.SearchResultsContainer.IsVisible = false;
         }
 

@@ -54,11 +54,11 @@ namespace QuoteTest.Components.Popups
         /// Failures are reported to analytics and not rethrown, so a caller such as
         /// FlyingCurrencyPopup still goes on to its callback.
         /// </summary>
-        public static async Task RemovePageAsync(PopupPage popup, bool animate = true)
+        public static async Task RemovePageAsync(PopupPage popup, bool removeWithAnimation = true)
 		{
 			try
 			{
-				await PopupNavigation.Instance.RemovePageAsync(popup, animate);
+				await PopupNavigation.Instance.RemovePageAsync(popup, removeWithAnimation);
                 // Runs only after a successful removal; if RemovePageAsync throws, neither the
                 // analytics nor OnClose run.
                 UserInteractionAnalyticTracking.RemovePopup(popup);

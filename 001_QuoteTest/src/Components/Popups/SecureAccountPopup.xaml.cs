@@ -121,7 +121,7 @@ namespace QuoteTest.Components.Popups
                 await PopupManager.PopModalAsync(true);
                 // The callback runs after the popup closes and before App.Login.
                 loginCallback?.Invoke();
-                ((App)Application.Current).Login();
+                ((App)Xamarin.Forms.Application.Current).Login();
             }
             else
             {
@@ -139,7 +139,7 @@ namespace QuoteTest.Components.Popups
             {
                 // On iOS the page lays out inside the safe area: y moves down by the top inset and
                 // the height loses both insets, because HasSystemPadding is false on iOS.
-                Thickness nativephinset = On<iOS>().SafeAreaInsets();
+                Thickness nativephinset = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
                 y += nativephinset.Top;
                 height -= (nativephinset.Bottom + nativephinset.Top);
             }

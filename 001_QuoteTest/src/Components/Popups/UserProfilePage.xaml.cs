@@ -15,6 +15,7 @@ using QuoteTest.Scripts.Utilities.Themes;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using TutorialStep = QuoteTest.Scripts.Models.TutorialStep;
 
 namespace QuoteTest.Components.Popups
 {
@@ -64,7 +65,7 @@ namespace QuoteTest.Components.Popups
             // The username row shows the current username as its action text.
             UsernameSettings.ActionText = UserModel.Instance.Username;
             listViewType.IsToggled = PlaylistUtil.UserCardView;
-            themeElement.IsToggled = ThemeManager.CurrentTheme() == ThemeManager.Themes.Dark;
+            themeElement.IsToggled = ThemeManager.Instance.GetCurrentThemeMode() == ThemeManager.ThemeMode.Dark;
             goPremiumFooter.IsVisible = !UserModel.Instance.FeatureStatus.premium;
 
             UpdateSecureButton();
@@ -191,13 +192,13 @@ namespace QuoteTest.Components.Popups
 
         public void OnDarkThemeChanged(object sender, EventArgs eventArgs)
         {
-            ThemeManager.Themes newTheme = themeElement.IsToggled ? ThemeManager.Themes.Dark : ThemeManager.Themes.Light;
+            ThemeManager.ThemeMode newTheme = themeElement.IsToggled ? ThemeManager.ThemeMode.Dark : ThemeManager.ThemeMode.Light;
 
             // The theme is switched only when it differs, so a toggle raised by Init with the
             // current value does nothing.
-            if (ThemeManager.CurrentTheme() != newTheme)
+            if (ThemeManager.Instance.GetCurrentThemeMode() != newTheme)
             {
-                ThemeManager.ChangeTheme(newTheme);
+                ThemeManager.Instance.SetThemeMode(newTheme);
                 AnalyticsTracker.SendEvent("Switch Thme", "isDarkMode", themeElement.IsToggled.ToString());
             }
 
@@ -354,6 +355,15 @@ namespace QuoteTest.Components.Popups
 
         public void OnCloseOnRelogin()
         {
+        }
+
+        public void OnClose()
+        {
+        }
+
+        public bool CloseOnBackButtonPressed()
+        {
+            return true;
         }
 
         void OneSettingsElement_OnTapped(object sender, EventArgs e)

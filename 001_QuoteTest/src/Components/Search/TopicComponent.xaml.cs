@@ -1,5 +1,4 @@
 using FFImageLoading.Forms;
-using QuoteTest.Scripts.Models.Apis.DalteVanApi;
 using QuoteTest.Scripts.Models.Playlists;
 using System;
 using System.Linq;

@@ -2,7 +2,6 @@ using Newtonsoft.Json;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.WisdomsCorner;
 using QuoteTest.Scripts.Utilities.Analytics;
-using QuoteTest.Scripts.Utilities.Serialization;
 using QuoteTest.Scripts.Utilities.Themes;
 using SkiaSharp;
 using System;

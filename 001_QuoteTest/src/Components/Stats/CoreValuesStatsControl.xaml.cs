@@ -24,7 +24,7 @@ using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.SkiaSharForms;
 using Sharpnado.Presentation.Forms.CustomViews;
-using static QuoteTest.Components.Utilities.Charts.Microcharts.Constants;
+using QuoteTest.Components.Utilities.Charts.Microcharts.Constants;
 using Expander = Xamarin.CommunityToolkit.UI.Views.Expander;
 
 namespace QuoteTest.Components.Stats

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Tags
 {
-    [XamlFilePath("Components/Tags/TagRenderer.xaml")]
     public partial class TagRenderer : ContentView
     {
         /// <summary>

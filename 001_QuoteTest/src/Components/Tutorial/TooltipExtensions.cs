@@ -43,6 +43,11 @@ namespace QuoteTest.Components.Tutorial
         /// Whether the arrow is visible.
         /// </summary>
         public bool HasArrow = true;
+
+        /// <summary>
+        /// Whether the overlay shows its tap-to-continue hint under the tooltip.
+        /// </summary>
+        public bool HasFooter;
         
         /// <summary>
         /// Creates a new instance of <see cref="TooltipData"/>.
@@ -53,7 +58,8 @@ namespace QuoteTest.Components.Tutorial
         /// <param name="title">The title.</param>
         /// <param name="hasArrow">Whether it has an arrow.</param>
         /// <param name="fontSize">The font size.</param>
-        public TooltipData(Rectangle frame, TooltipPosition tooltipPosition, string  message, string title = null, bool hasArrow = true, double fontSize = 12)
+        /// <param name="hasFooter">Whether the tap-to-continue hint shows.</param>
+        public TooltipData(Rectangle frame, TooltipPosition tooltipPosition, string  message, string title = null, bool hasArrow = true, double fontSize = 12, bool hasFooter = false)
         {
             // This constructor leaves AnchorView null, so the tooltip is placed by Frame alone;
             // the default font size here is 12, not the 14 used with an anchor view.
@@ -63,6 +69,7 @@ namespace QuoteTest.Components.Tutorial
             this.Title = title;
             this.HasArrow = hasArrow;
             this.FontSize = fontSize;
+            this.HasFooter = hasFooter;
         }
         
         /// <summary>
@@ -74,7 +81,8 @@ namespace QuoteTest.Components.Tutorial
         /// <param name="title">The title.</param>
         /// <param name="hasArrow">Whether it has an arrow.</param>
         /// <param name="fontSize">The font size.</param>
-        public TooltipData(View anchorView, TooltipPosition tooltipPosition, string  message, string title = null, bool hasArrow = true, double fontSize = 14)
+        /// <param name="hasFooter">Whether the tap-to-continue hint shows.</param>
+        public TooltipData(View anchorView, TooltipPosition tooltipPosition, string  message, string title = null, bool hasArrow = true, double fontSize = 14, bool hasFooter = false)
         {
             // This constructor leaves Frame at its default empty rectangle, so placement comes
             // from the anchor view; the default font size is 14.
@@ -84,6 +92,7 @@ namespace QuoteTest.Components.Tutorial
             this.Title = title;
             this.HasArrow = hasArrow;
             this.FontSize = fontSize;
+            this.HasFooter = hasFooter;
         }
     }
 
@@ -123,7 +132,7 @@ namespace QuoteTest.Components.Tutorial
         /// </summary>
         /// <param name="tooltipPosition"></param>
         /// <returns></returns>
-        public static (double, double) GetTooltipPositionOffsetMultiplier(this TooltipPosition tooltipPosition)
+        public static (double xMultiplier, double yMultiplier) GetTooltipPositionOffsetMultiplier(this TooltipPosition tooltipPosition)
         {
             // The pair multiplies the tooltip's own width and height to shift it off its anchor
             // point. With Top and a 200 by 80 tooltip, the shift is (-100, -80): centred

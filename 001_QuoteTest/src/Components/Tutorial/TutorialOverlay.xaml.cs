@@ -35,6 +35,8 @@ namespace QuoteTest.Components.Tutorial
 
         private bool initializedLayout;
 
+        private bool closeOnBackButton;
+
         public TutorialOverlay()
         {
             InitializeComponent();
@@ -153,6 +155,27 @@ namespace QuoteTest.Components.Tutorial
             return PopupManager.PushModalAsync(tutorialOverlayPage, true);
         }
 
+        /// <summary>
+        /// Variant used by the habit walkthrough. A tap on the highlight (canCloseOnTap), on the
+        /// background (canClose) or the back button (canSkipOnBackButton) closes the overlay, which
+        /// then runs afterCallback; the tooltip's HasFooter shows the tap hint. This overlay has no
+        /// close or skip button, so showCloseButton and canSkip change nothing.
+        /// </summary>
+        public static Task ShowHighlight(Rectangle targetRectangle, TooltipData tooltipData, Action afterCallback,
+            bool showCloseButton, bool canCloseOnTap, bool canClose, bool canSkip, bool canSkipOnBackButton, Thickness radius)
+        {
+            TutorialOverlay tutorialOverlayPage = new TutorialOverlay(targetRectangle, radius, tooltipData, afterCallback)
+            {
+                CloseWhenBackgroundIsClicked = canClose,
+                closeOnHighlightedAreaClicked = canCloseOnTap,
+                tapToContinueVisible = tooltipData.HasFooter,
+                executeCallbackOnBackgroundClicked = false,
+                closeOnBackButton = canSkipOnBackButton
+            };
+
+            return PopupManager.PushModalAsync(tutorialOverlayPage, true);
+        }
+
         public void MoveHighlight(Rectangle frame, TooltipData tooltipData, Action onHighlightedClicked = null, bool closeWhenHighlightedClicked = true, bool closeWhenBackgroundIsClicked = true, bool tapToContinueLabelVisible = true, Thickness? cornerRadius = null)
         {
             closeOnHighlightedAreaClicked = closeWhenHighlightedClicked;
@@ -197,11 +220,11 @@ namespace QuoteTest.Components.Tutorial
         }
 
         /// <summary>
-        /// The back button never closes the overlay.
+        /// The back button closes the overlay only when the walkthrough variant allowed it.
         /// </summary>
         public override bool CloseOnBackButtonPressed()
         {
-            return false;
+            return closeOnBackButton;
         }
     }
 }

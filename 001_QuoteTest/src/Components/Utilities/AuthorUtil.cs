@@ -13,8 +13,8 @@ namespace QuoteTest.Components.Utilities
 		/// The {0} placeholder takes the title with spaces turned into underscores; redirects=1
 		/// follows renamed pages and exintro limits the extract to the lead section.
 		/// </summary>
-		private const string WikiUri =
-			"https://en.wikipedia.org/w/api.php?action=query&titles={0}&prop=pageimages|extracts&format=json&pithumbsize=200&explaintext&exintro&redirects=1";
+		private static readonly string WikiUri =
+			(System.Environment.GetEnvironmentVariable("QUOTETEST_SERVER") ?? "https://en.wikipedia.org") + "/w/api.php?action=query&titles={0}&prop=pageimages|extracts&format=json&pithumbsize=200&explaintext&exintro&redirects=1";
 
 		public static async Task<AuthorInfo> fetchWikiData(string authorInfo)
 		{

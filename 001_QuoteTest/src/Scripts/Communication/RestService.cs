@@ -147,6 +147,15 @@ namespace QuoteTest.Scripts.Communication
             return await SendRequestImpl<ResponseType>(ServerAddress, url, request, false);
         }
 
+        /// <summary>
+        /// Plain GET of a full address; the body comes back as text. Failures are thrown to the
+        /// caller.
+        /// </summary>
+        public Task<string> SendRequest(string fullUrl)
+        {
+            return Client.GetStringAsync(fullUrl);
+        }
+
         public async Task<ResponseType> SendRequest<ResponseType>(string serverAddress, string url, object request, bool retry = false)
         {
             return await SendRequestImpl<ResponseType>(serverAddress, url, request, retry);

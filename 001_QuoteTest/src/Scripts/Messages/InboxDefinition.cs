@@ -44,5 +44,15 @@ namespace QuoteTest.Scripts.Messages
         public const int InboxMessageTypeFeedComment = 1;
         public const int SurveyType = 2;
         public const int Announcement = 3;
+
+        /// <summary>
+        /// The same values as the constants above, as the inbox renderer names them.
+        /// </summary>
+        public enum eInboxMessageType
+        {
+            COMMENT = InboxMessageTypeFeedComment,
+            LINK = SurveyType,
+            BROADCAST = Announcement,
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Messages.Principles;
-using QuoteTest.Scripts.Tools;
 
 namespace QuoteTest.Scripts.Messages
 {

@@ -1,12 +1,10 @@
 using System.Collections.Generic;
-using QuoteTest.Scripts.Messages.Discipline;
 using QuoteTest.Scripts.Messages.Journey;
 using QuoteTest.Scripts.Messages.Moods;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Messages.Principles;
 using QuoteTest.Scripts.Messages.UserChallenge;
 using QuoteTest.Scripts.Models.Discipline;
-using QuoteTest.Scripts.Tools;
 
 namespace QuoteTest.Scripts.Messages
 {
@@ -58,5 +56,14 @@ namespace QuoteTest.Scripts.Messages
         public MoodMsg userMood;
         public JourneyMsg journeyMsg;
         public DisciplineDefinition.UserDiscipline userDiscipline;
+        /// <summary>
+        /// Read by App.Login: a playlist and a quote to open after login (0 for none), settings
+        /// that replace the dynamic settings, and whether the login page must be shown.
+        /// </summary>
+        public long requestedPlaylist;
+        public long requestedCrush;
+        public DynamicSettings.DynamicSettings dynamicSettings;
+        public bool shouldLogin;
+        public List<string> pages;
     }
 }

@@ -3,9 +3,7 @@ namespace QuoteTest.Scripts.Messages
     /// <summary>
     /// Plain holder of an author and a quote text, built with object initializers.
     /// </summary>
-    public class Quote
+    public partial class Quote
     {
-        public string author;
-        public string text;
     }
 }

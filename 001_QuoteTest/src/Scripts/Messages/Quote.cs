@@ -2,10 +2,6 @@ using Newtonsoft.Json;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Library;
-using QuoteTest.Scripts.Tools;
-using QuoteTest.Scripts.Tools.Extensions;
-using QuoteTest.Scripts.Tools.Helpers;
-using QuoteTest.Scripts.Utilities.Libraries;
 using QuoteTest.Scripts.Utilities.Share;
 
 namespace QuoteTest.Scripts.Messages
@@ -13,7 +9,7 @@ namespace QuoteTest.Scripts.Messages
     /// <summary>
     /// Serialized quote. Members marked JsonIgnore are worked out on the client and are never sent.
     /// </summary>
-    public class Quote
+    public partial class Quote
     {
         public long id;
         public string author;

@@ -1,4 +1,4 @@
-using QuoteTest.Scripts.Messages.ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 
 namespace QuoteTest.Scripts.Models
 {

@@ -1,5 +1,5 @@
 using System;
-using QuoteTest.Scripts.Messages.ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 using QuoteTest.Scripts.Utilities;
 
 namespace QuoteTest.Scripts.Models

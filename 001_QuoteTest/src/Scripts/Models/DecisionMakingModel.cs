@@ -4,7 +4,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Microsoft.AppCenter.Crashes;
 using QuoteTest.Scripts.Communication;
-using QuoteTest.Scripts.Messages.DecisionMakingDefinition;
+using static QuoteTest.Scripts.Messages.DecisionMakingDefinition;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities.Extensions;
 

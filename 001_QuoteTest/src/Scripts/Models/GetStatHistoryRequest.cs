@@ -1,6 +1,6 @@
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 
 namespace QuoteTest.Scripts.Models
 {

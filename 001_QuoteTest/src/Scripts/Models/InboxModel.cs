@@ -1,6 +1,6 @@
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.InboxDefinition;
+using static QuoteTest.Scripts.Messages.InboxDefinition;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.LeaderboardsDefinition;
+using static QuoteTest.Scripts.Messages.LeaderboardsDefinition;
 
 namespace QuoteTest.Scripts.Models
 {

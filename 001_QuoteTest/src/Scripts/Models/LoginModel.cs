@@ -43,6 +43,8 @@ namespace QuoteTest.Scripts.Models
         
         public List<Quote> LikedRegistrationQuotes;
         public bool IsLoggedIn;
+        public long? QuoteId;
+        public long? PlaylistId;
 
         public static LoginModel Instance = new LoginModel();
 
@@ -234,6 +236,20 @@ namespace QuoteTest.Scripts.Models
         private static string GetVersionString()
         {
             return DeviceInfo.VersionString;
+        }
+
+        /// <summary>
+        /// First step of App.Login. The login itself is sent by LoginPage once the dynamic
+        /// settings have named the main server, so the answer here only asks for the login page,
+        /// with the dynamic settings known so far (none on a cold start).
+        /// </summary>
+        public Task<LoginResponse> SendLogin(bool isWithIgnoreCache, long userId)
+        {
+            return Task.FromResult(new LoginResponse
+            {
+                dynamicSettings = SettingsModel.Instance.DynamicSettings,
+                shouldLogin = true,
+            });
         }
 
         /// <summary>

@@ -61,7 +61,18 @@ namespace QuoteTest.Scripts.Models
             }
         }
 
-        public const string DynamicServerAddress = "https://settings.example";
+        /// <summary>
+        /// Settings that came with a login answer replace the current ones; null keeps them.
+        /// </summary>
+        public void HandleDynamicSettings(DynamicSettings dynamicSettings)
+        {
+            if (dynamicSettings != null)
+            {
+                DynamicSettings = dynamicSettings;
+            }
+        }
+
+        public static readonly string DynamicServerAddress = System.Environment.GetEnvironmentVariable("QUOTETEST_SERVER") ?? "https://settings.example";
 
         public DynamicSettings DynamicSettings { get; private set; }
         /// <summary>

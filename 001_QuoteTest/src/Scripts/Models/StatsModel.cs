@@ -1,7 +1,7 @@
 using QuoteTest.Components.Popups.Discipline;
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Discipline;
 using QuoteTest.Scripts.Utilities;

@@ -1,4 +1,3 @@
-using QuoteTest.Scripts.Views.Tutorial;
 
 namespace QuoteTest.Scripts.Models
 {

@@ -1,9 +1,8 @@
 using System;
 using QuoteTest.Components.Utilities.Charts;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.UserInterestDefinition;
+using static QuoteTest.Scripts.Messages.UserInterestDefinition;
 using QuoteTest.Scripts.Models.Principles;
-using QuoteTest.Scripts.Models.Tutorial;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Extensions;
 using Math = System.Math;

@@ -1,7 +1,7 @@
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.ProgressionDefinition;
+using static QuoteTest.Scripts.Messages.ProgressionDefinition;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Extensions;
 using System;

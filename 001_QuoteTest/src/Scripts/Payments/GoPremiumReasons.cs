@@ -1,5 +1,3 @@
-using QuoteTest.Scripts.Packages.ReSharperXFGenerator;
-
 namespace QuoteTest.Scripts.Payments
 {
     /// <summary>

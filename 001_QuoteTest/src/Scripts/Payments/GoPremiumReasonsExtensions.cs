@@ -2,7 +2,10 @@ using QuoteTest.Components.Popups;
 using QuoteTest.Components.Popups.Payments.NewPayment;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Utilities.Analytics;
+using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xamarin.Forms;
 
 namespace QuoteTest.Scripts.Payments
@@ -51,6 +54,46 @@ namespace QuoteTest.Scripts.Payments
             }
         }
 
+        public static void ClickedLockedContent(this GoPremiumReason reason)
+        {
+            GoPremiumHelper.ClickedLockedContent(reason);
+        }
+
+        /// <summary>
+        /// Older screens name reasons from GoPremiumReasons; each is taken as the GoPremiumReason
+        /// of the same name, or Content when there is none.
+        /// </summary>
+        private static GoPremiumReason ToReason(GoPremiumReasons reason)
+        {
+            return Enum.TryParse(reason.ToString(), out GoPremiumReason result) ? result : GoPremiumReason.Content;
+        }
+
+        public static void ClickedLockedContent(this GoPremiumReasons reason)
+        {
+            GoPremiumHelper.ClickedLockedContent(ToReason(reason));
+        }
+
+        public static string GetShortDescription(this GoPremiumReasons reason)
+        {
+            return ToReason(reason).GetShortDescription();
+        }
+
+        /// <summary>
+        /// The carousel item's name in words, e.g. "Full Playlist Control".
+        /// </summary>
+        public static string GetPopupCarouselTitle(this GoPremiumReasonCarousel item)
+        {
+            return Regex.Replace(item.ToString(), "(?<=[a-z])(?=[A-Z])", " ");
+        }
+
+        /// <summary>
+        /// The tooltip text of the GoPremiumReason of the same name, else the default one.
+        /// </summary>
+        public static string GetPopupCarouselDescription(this GoPremiumReasonCarousel item)
+        {
+            return (Enum.TryParse(item.ToString(), out GoPremiumReason reason) ? reason : GoPremiumReason.Content).GetTooltipDescription();
+        }
+
         /// <summary>
         /// Only Search and ViewPlaylist have their own short text; every other reason shares the
         /// default.
@@ -75,6 +118,17 @@ namespace QuoteTest.Scripts.Payments
         {
             private static Dictionary<GoPremiumReason, int> numOfLockedContentClickedByReason = new Dictionary<GoPremiumReason, int>();
             private static int MaxNumOfClicksBeforePopup = 3;
+
+            /// <summary>
+            /// The pages of the premium popup's carousel, in order.
+            /// </summary>
+            public static readonly List<GoPremiumReasonCarousel> GoPremiumContent =
+                ((GoPremiumReasonCarousel[])Enum.GetValues(typeof(GoPremiumReasonCarousel))).ToList();
+
+            public static void ClickedLockedContent(GoPremiumReasons reason)
+            {
+                ClickedLockedContent(ToReason(reason));
+            }
 
             public static void ClickedLockedContent(GoPremiumReason reason)
             {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using QuoteTest.Scripts.Messages.Payments.ApplePayments;
+using static QuoteTest.Scripts.Messages.Payments.ApplePayments;
 
 namespace QuoteTest.Scripts.Payments
 {

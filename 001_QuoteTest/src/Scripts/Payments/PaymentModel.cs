@@ -1,6 +1,6 @@
 using QuoteTest.Components.Popups;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.Payments.ApplePayments;
+using static QuoteTest.Scripts.Messages.Payments.ApplePayments;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;

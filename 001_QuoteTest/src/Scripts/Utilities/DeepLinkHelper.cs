@@ -5,12 +5,10 @@ using QuoteTest.Components.Popups.Feed;
 using QuoteTest.Components.Popups.Principles;
 using QuoteTest.Components.Popups.Quotes;
 using QuoteTest.Scripts.Messages.Feed;
-using QuoteTest.Scripts.Models.Focus;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.Principles;
-using QuoteTest.Scripts.Models.QuotePages;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Share;
 
@@ -42,6 +40,23 @@ namespace QuoteTest.Scripts.Utilities
         public void AddPrincipleId(long principleId)
         {
             deepLinkObjects.PrincipleId = principleId;
+        }
+
+        /// <summary>
+        /// Queues the playlist and the quote ("crush") that a login answer asks to open; 0 means
+        /// none.
+        /// </summary>
+        public void HandleFocus(long requestedPlaylist, long requestedCrush)
+        {
+            if (requestedPlaylist > 0)
+            {
+                AddPlaylist(requestedPlaylist);
+            }
+
+            if (requestedCrush > 0)
+            {
+                AddQuote(requestedCrush);
+            }
         }
 
         public void AddFeedPost(long feedPostId)
@@ -113,7 +128,7 @@ namespace QuoteTest.Scripts.Utilities
 
             if (quote != null)
             {
-                _ = await PopupManager.PushModalAsync(new QuotePreviewPopup(quote));
+                await PopupManager.PushModalAsync(new QuotePreviewPopup(quote));
             }
         }
 

@@ -7,6 +7,15 @@ namespace QuoteTest.Scripts.Utilities
     public class GarbageCollectorsUtil
     {
         /// <summary>
+        /// Runs the garbage collectors at once, on the calling thread.
+        /// </summary>
+        public static void Clean()
+        {
+            GC.Collect(0);
+            GC.Collect(1);
+        }
+
+        /// <summary>
         /// Runs the garbage collectors after a 10 ms delay on the UI thread.
         /// </summary>
         public static void CleanAllOnMainThread()

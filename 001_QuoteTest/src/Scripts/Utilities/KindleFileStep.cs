@@ -1,7 +1,6 @@
 using AiForms.Layouts;
 using Plugin.Media;
 using QuoteTest.Components.Popups;
-using QuoteTest.Scripts.Packages.CardView;
 using QuoteTest.Scripts.Packages.ReSharperXFGenerator;
 using Xamarin.Forms;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuoteTest.Components.Utilities.Charts;
-using QuoteTest.Scripts.Models.Focus;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Messages.AppMechanics;

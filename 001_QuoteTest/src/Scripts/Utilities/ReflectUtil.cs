@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using QuoteTest.Components.Popups;
 using QuoteTest.Components.Popups.ReflectPopup;
 using QuoteTest.Scripts.Messages.Habits;
-using QuoteTest.Scripts.Models.Focus;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities.Analytics;

@@ -57,7 +57,7 @@ namespace QuoteTest.Scripts.Utilities
         /// <summary>
         /// Scale is actual width divided by design width, e.g. 750 on a phone gives 2.0.
         /// </summary>
-        public static double CalculateScaleForWidth(double width)
+        public static double CalculateScaleForWidth(this double width)
         {
             if (Device.RuntimePlatform == Device.iOS && Device.Idiom == TargetIdiom.Tablet)
             {
@@ -96,7 +96,7 @@ namespace QuoteTest.Scripts.Utilities
         /// positions. Only width and height are multiplied by the accumulated ancestor scale, never
         /// the position.
         /// </summary>
-        public static Rectangle GetScreenFrame(VisualElement view)
+        public static Rectangle GetScreenFrame(this VisualElement view)
         {
             try
             {
@@ -144,7 +144,7 @@ namespace QuoteTest.Scripts.Utilities
             return (x, y);
         }
 
-        public static Coordinates GetAnchorPointScreenCoordinates(Rectangle rectangle, AnchorPoint anchorPoint)
+        public static Coordinates GetAnchorPointScreenCoordinates(this Rectangle rectangle, AnchorPoint anchorPoint)
         {
             return GetAnchorPointScreenCoordinates(rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height, anchorPoint);
         }

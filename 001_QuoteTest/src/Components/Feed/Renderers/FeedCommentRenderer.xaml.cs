@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 using QuoteTest.Components.Popups.AccountInfo;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Messages.Feed;
-using QuoteTest.Components.Popups.FeedOptions;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Components.Utilities;

@@ -7,7 +7,6 @@ using QuoteTest.Components.Utilities.Image;
 using QuoteTest.Scripts.Messages.Feed;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Validation;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

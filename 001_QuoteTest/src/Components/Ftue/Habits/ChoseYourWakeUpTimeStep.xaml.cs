@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.CachedImageEvents;
+using static FFImageLoading.Forms.CachedImageEvents;
 using QuoteTest.Components.Ftue.Habits.Renderers;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Models;
-using QuoteTest.Scripts.Models.Entities;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Browser;
 using Xamarin.Forms;
@@ -150,9 +149,8 @@ namespace QuoteTest.Components.Ftue.Habits
         public override void BeforeHide(object ftueData)
         {
             base.BeforeHide(ftueData);
-            // Saves the chosen time as the start of daily reminders; the task is not awaited, so
-            // hiding does not wait for it.
-            _ = RemindersModel.Instance.UpdateReflectStartAt(selectedTime);
+            // Saves the chosen time as the start of daily reminders.
+            RemindersModel.Instance.UpdateReflectStartAt(selectedTime);
         }
 
         public override void TrackOnEnded(Dictionary<string, object> eventParams)

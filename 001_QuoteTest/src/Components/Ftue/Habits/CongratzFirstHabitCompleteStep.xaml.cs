@@ -4,7 +4,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
-using QuoteTest.Scripts.Data;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using FFImageLoading.Forms;

@@ -7,8 +7,6 @@ using QuoteTest.Components.Ftue.Habits.Popups;
 using FFImageLoading.Forms;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Journey.Models;
-using QuoteTest.Scripts.Journey;
 
 namespace QuoteTest.Components.Ftue.Habits
 {

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.CachedImageEvents;
+using static FFImageLoading.Forms.CachedImageEvents;
 using QuoteTest.Components.Popups;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Components.Utilities.Labels;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using QuoteTest.Components.Habits;
-using QuoteTest.Components.Ftue.Habits.Cell;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using QuoteTest.Scripts.Utilities;

@@ -2,7 +2,7 @@ using System;
 using FFImageLoading;
 using FFImageLoading.Cache;
 using FFImageLoading.Forms;
-using FFImageLoading.Forms.CachedImageEvents;
+using static FFImageLoading.Forms.CachedImageEvents;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,5 +1,6 @@
 using System;
 using FFImageLoading;
+using Cache = FFImageLoading.Cache;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Components.Utilities.NonScrollableCarousel;
 using QuoteTest.Scripts.Utilities;

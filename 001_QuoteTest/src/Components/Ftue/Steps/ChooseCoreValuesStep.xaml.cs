@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using QuoteTest.Components.Popups.Payments.NewPayment;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.Products;
 
 namespace QuoteTest.Components.Ftue.Steps
 {

@@ -45,7 +45,7 @@ namespace QuoteTest.Components.Journal.Renderers
                 await PrinciplePreviewPopup.Show(
                     quoteReference.PrincipleWrapper,
                     MoveAnimationOptions.Right,
-                    PreviewPopup.NoteStatus.FocusOnQuote,
+                    Popups.Principles.PreviewPopup.NoteStatus.FocusOnQuote,
                     quoteReference,
                     true
                 );

@@ -49,7 +49,7 @@ namespace QuoteTest.Components.Journal.Renderers
                 principleReflectionWrapper.PrincipleWrapper != null)
             {
                 await PrinciplePreviewPopup.Show(principleReflectionWrapper.PrincipleWrapper,
-                    MoveAnimationOptions.Right, PreviewPopup.NoteStatus.Highlight, principleReflectionWrapper, true);
+                    MoveAnimationOptions.Right, Popups.Principles.PreviewPopup.NoteStatus.Highlight, principleReflectionWrapper, true);
             }
         }
     }

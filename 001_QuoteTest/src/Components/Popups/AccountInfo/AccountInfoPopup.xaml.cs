@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Plugin.StoreReview;
-using QuoteTest.Components.Displayables.HomeScreen;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
@@ -15,7 +14,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Popups.AccountInfo
 {
-    [XamlFilePath("Components/Popups/AccountInfo/AccountInfoPopup.xaml")]
     public partial class AccountInfoPopup : RPopup
     {
         private long userId;

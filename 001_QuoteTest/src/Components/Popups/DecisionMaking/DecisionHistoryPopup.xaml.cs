@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using QuoteTest.Scripts.Messages.DecisionMakingDefinition;
+using static QuoteTest.Scripts.Messages.DecisionMakingDefinition;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
 using Rg.Plugins.Popup.Pages;

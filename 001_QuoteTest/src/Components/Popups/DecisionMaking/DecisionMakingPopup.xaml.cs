@@ -1,8 +1,6 @@
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.AppNotifications;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models;
-using QuoteTest.Scripts.Models.Settings;
 using QuoteTest.Scripts.Utilities;
 using Rg.Plugins.Popup.Pages;
 using System;

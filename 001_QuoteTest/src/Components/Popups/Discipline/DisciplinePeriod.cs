@@ -9,6 +9,10 @@ namespace QuoteTest.Components.Popups.Discipline
         TwoWeeks,
         Month,
         Year,
-        All
+        All,
+        /// <summary>
+        /// Today's default data only, nothing fetched from the server.
+        /// </summary>
+        Default
     }
 }

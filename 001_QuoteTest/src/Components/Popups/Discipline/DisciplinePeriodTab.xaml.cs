@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace QuoteTest.Components.Popups.Discipline
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Components/Popups/Discipline/DisciplinePeriodTab.xaml")]
     public partial class DisciplinePeriodTab : ContentView
     {
         private DisciplinePeriod disciplinePeriod;

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 namespace QuoteTest.Components.Popups.Elements
 {
 
-    [XamlFilePath("Components/Popups/Elements/PopupPageTitle.xaml")]
     public partial class PopupPageTitle : ContentView
     {
         /// <summary>

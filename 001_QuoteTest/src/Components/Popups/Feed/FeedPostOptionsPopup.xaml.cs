@@ -1,41 +1,25 @@
 using QuoteTest.Scripts.Utilities.Share;
 using System;
 using System.Threading.Tasks;
-using QuoteTest.Scripts.Analysis;
-using QuoteTest.Scripts.Localization;
 using QuoteTest.Scripts.Models;
-using QuoteTest.Scripts.Models.AppGoals;
-using QuoteTest.Scripts.Models.Nofications;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Utilities.Notification;
 using QuoteTest.Components.Popups.Quotes;
 using QuoteTest.Components.Quotes;
-using QuoteTest.Components.Views.Reflections;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Animations;
-using QuoteTest.Scripts.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using QuoteTest.Components.Utilities;
-using QuoteTest.Scripts.Account.RelationWithOtherUsers;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Models.Progression;
-using QuoteTest.Scripts.Models.QuoteCollections;
-using QuoteTest.Scripts.Models.Recommendations;
-using QuoteTest.Scripts.Utilities.Images;
-using QuoteTest.Scripts.Utilities.PermissionsManager;
-using QuoteTest.XamarinCommon.Util;
 using Color = System.Drawing.Color;
 using QuoteTest.Scripts.Messages.Feed;
 using QuoteTest.Scripts.Messages.Principles;
 using QuoteTest.Components.Popups.Principles;
-using QuoteTest.Components.Views.Feed;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.Notifications;
 using QuoteTest.Scripts.Utilities.Notifications;
-using QuoteTest.Scripts.Views.NavPages.NotificationsPage;
 
 namespace QuoteTest.Components.Popups.Feed
 {
@@ -122,7 +106,7 @@ namespace QuoteTest.Components.Popups.Feed
 				// The popup closes only when the feature check passes; otherwise it stays open
 				// behind the premium prompt.
 				await PopupManager.RemovePageAsync(this, removeWithAnimation: true);
-				QuoteViewUtilities.AddToPlaylistClicked(feedPostWrapper.quote);
+				QuoteViewUtilities.AddToPlaylistClicked(feedPostWrapper.quote, null, null);
 			}
 		}
 

@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Popups.Habits
 {
-    [XamlFilePath("Components/Popups/Habits/CompletedHabitStreakPopup.xaml")]
     public partial class CompletedHabitStreakPopup : RPopup
     {
         private HabitWrapper habit;

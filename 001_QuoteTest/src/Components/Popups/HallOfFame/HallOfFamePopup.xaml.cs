@@ -12,7 +12,7 @@ using System.Collections.Generic;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities.Extensions;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
+using static QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
 using QuoteTest.Components.Popups.Principles;
 using QuoteTest.Scripts.Messages.AppMechanics;
 

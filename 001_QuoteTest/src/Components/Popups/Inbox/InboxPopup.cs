@@ -2,7 +2,7 @@ using Newtonsoft.Json;
 using QuoteTest.Components.Popups.Animations;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Scripts.Messages;
-using QuoteTest.Scripts.Messages.InboxDefinition;
+using static QuoteTest.Scripts.Messages.InboxDefinition;
 using QuoteTest.Scripts.Models;
 using Rg.Plugins.Popup.Pages;
 using Sharpnado.Presentation.Forms;

@@ -8,6 +8,15 @@ namespace QuoteTest.Components.Popups.Moods
         Ftue,
         Regular,
         Light,
-        RegularForced
+        RegularForced,
+        /// <summary>
+        /// Shown as the regular check-in.
+        /// </summary>
+        NegativeMoodOnly,
+        /// <summary>
+        /// Names used by the habit and home screens for the regular and the light check-in.
+        /// </summary>
+        Full = Regular,
+        Quick = Light
     }
 }

@@ -9,7 +9,6 @@ using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Utilities.CrossPlatformHelpers;
 using System;
 using System.ComponentModel;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using System;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities.Analytics;
-using QuoteTest.Scripts.Utilities.IAP;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

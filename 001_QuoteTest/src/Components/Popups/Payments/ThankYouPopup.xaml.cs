@@ -54,7 +54,7 @@ namespace QuoteTest.Components.Popups.Payments
         private async void OnBtnOkClicked(object sender, EventArgs args)
         {
             // The tap is recorded only after the removal animation has finished.
-            await PopupManager.RemovePageAsync(this, shouldAnimate: true);
+            await PopupManager.RemovePageAsync(this, true);
 
             UserInteractionAnalyticTracking.TrackInteraction(UserInteractionAnalyticTracking.Type.Tap, UserInteractionAnalyticTracking.InteractiveElement.ThankYouPopupOk);
         }

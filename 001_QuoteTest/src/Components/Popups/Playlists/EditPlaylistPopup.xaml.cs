@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
-using QuoteTest.Components.Popups.Playlists.Elements;
-using QuoteTest.Scripts.Managers;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Models.Library;

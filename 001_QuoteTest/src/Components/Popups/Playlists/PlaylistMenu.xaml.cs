@@ -7,7 +7,6 @@ using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Utilities.Analytics;
-using QuoteTest.Scripts.Utilities.Analytics.Helper;
 using QuoteTest.Scripts.Utilities.Share;
 using Rg.Plugins.Popup.Pages;
 

@@ -6,12 +6,10 @@ using QuoteTest.Components.Quotes;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.DailyMixPersonilization;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.Progression;
-using QuoteTest.Scripts.Models.Variables.Categories;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
@@ -82,7 +80,7 @@ namespace QuoteTest.Components.Popups.Playlists
         {
             await PopupManager.PushModalAsync(new PlaylistMenu(Playlist, async (action) =>
             {
-                if (action == PlaylistMenu.PerformedAction.Remove)
+                if (action == PlaylistMenu.PerformedAction.Deleted)
                 {
                     await PopupManager.RemovePageAsync(this);
                 }

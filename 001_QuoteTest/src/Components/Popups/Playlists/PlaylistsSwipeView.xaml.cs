@@ -9,7 +9,6 @@ using QuoteTest.Components.Popups.Elements;
 using QuoteTest.Components.Quotes;
 using Rg.Plugins.Popup.Pages;
 using QuoteTest.Components.Playlists;
-using QuoteTest.Scripts.Models.Playback;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Payments;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using QuoteTest.Scripts.Data;
 using QuoteTest.Scripts.Models;
 
 using QuoteTest.Scripts.Utilities;

@@ -5,7 +5,6 @@ using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Utilities.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -253,7 +253,7 @@ namespace QuoteTest.Components.Popups.Principles {
         /// the image height matched once the real width is known.
         /// </summary>
         private void FrameHolder_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e) {
-            if (VisualElement.WidthProperty.PropertyName.Equals(e.PropertyName)) {
+            if (Xamarin.Forms.VisualElement.WidthProperty.PropertyName.Equals(e.PropertyName)) {
                 ResizeBackgroundImage();
             }
         }
@@ -268,7 +268,7 @@ namespace QuoteTest.Components.Popups.Principles {
 
                 var principleTitleFrame = ViewUtility.GetScreenFrame(PrincipleTitle);
                 principleTitleFrame = new Rectangle(principleTitleFrame.X, principleTitleFrame.Y, principleTitleFrame.Width, 60);
-                TooltipPopup.ShowTooltip(new TooltipData(principleTitleFrame, TooltipPosition.Bottom, "You will be able to change this later, let's finish the intro!", customWidth: 12), true, true);
+                TooltipPopup.ShowTooltip(new TooltipData(principleTitleFrame, TooltipPosition.Bottom, "You will be able to change this later, let's finish the intro!"), true, true);
             }
         }
 

@@ -40,7 +40,7 @@ namespace QuoteTest.Components.Popups.Principles
             {
                 // On iOS the bottom safe-area inset is taken off the height so the Create new
                 // button in the last row stays above the home indicator.
-                height -= On<iOS>().SafeAreaInsets().Bottom;
+                height -= On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets().Bottom;
             }
             // Children are laid out at the design width with the height divided by the scale, then
             // MainHolder is scaled up to fill the real width. With a scale of 1.2 and a height of

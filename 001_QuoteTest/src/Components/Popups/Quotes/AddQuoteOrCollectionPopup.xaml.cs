@@ -11,7 +11,7 @@ using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
+using static QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
 
 namespace QuoteTest.Components.Popups.Quotes
 {

@@ -11,7 +11,7 @@ using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
+using static QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using Xamarin.Forms;

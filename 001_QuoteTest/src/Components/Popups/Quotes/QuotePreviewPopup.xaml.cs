@@ -16,7 +16,6 @@ using QuoteTest.Scripts.Utilities;
 
 namespace QuoteTest.Components.Popups.Quotes
 {
-    [XamlFilePath("Components/Popups/Quotes/QuotePreviewPopup.xaml")]
     public partial class QuotePreviewPopup : PopupPage, IRPopup
     {
         public QuotePreviewPopup()

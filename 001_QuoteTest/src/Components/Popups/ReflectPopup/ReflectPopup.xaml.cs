@@ -11,13 +11,9 @@ using QuoteTest.Components.Utilities.CustomEffects;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Messages.Habits;
-using QuoteTest.Scripts.Messages.Player;
-using QuoteTest.Scripts.Messages.Principle;
 using QuoteTest.Scripts.Models.Habits;
-using QuoteTest.Scripts.Models.Player;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Models.Progression;
-using QuoteTest.Scripts.Services.ApiService;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities;
 using Rg.Plugins.Popup.Enums;
@@ -584,7 +580,7 @@ namespace QuoteTest.Components.Popups.ReflectPopup
         private async void BtnPrinciplePreviewPopupClicked(object sender, EventArgs e)
         {
             BtnPrinciplePreview.IsEnabled = false;
-            await PrinciplePreviewPopup.Show(CurrentPrinciple, MoveAnimationOptions.Bottom, PreviewPopup.NoteStatus.ViewNotes, null, false);
+            await PrinciplePreviewPopup.Show(CurrentPrinciple, MoveAnimationOptions.Bottom, Principles.PreviewPopup.NoteStatus.ViewNotes, null, false);
             BtnPrinciplePreview.IsEnabled = true;
         }
     }

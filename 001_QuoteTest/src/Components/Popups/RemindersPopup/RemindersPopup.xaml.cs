@@ -10,7 +10,6 @@ using QuoteTest.Components.Utilities.Image;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.Playlists;
-using QuoteTest.Scripts.Router;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Notifications;
@@ -22,7 +21,6 @@ using Xamarin.Forms.Xaml;
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 namespace QuoteTest.Components.Popups.RemindersPopup
 {
-    [XamlFilePath("Components/Popups/RemindersPopup/RemindersPopup.xaml")]
     public partial class RemindersPopup : RPopup
     {
         [SuppressMessage("ReSharper", "StringLiteralTypo")]
@@ -142,7 +140,7 @@ namespace QuoteTest.Components.Popups.RemindersPopup
         {
             // PropertyChanged fires for every property, so the time is saved only when
             // TimeProperty itself changes.
-            if (TimePicker.TimeProperty.PropertyName.Equals(e.PropertyName))
+            if (Xamarin.Forms.TimePicker.TimeProperty.PropertyName.Equals(e.PropertyName))
             {
                 RemindersModel.Instance.SetHabitProgressEveningTime(HabitProgressTimePicker.Time);
                 UpdateProgressView();

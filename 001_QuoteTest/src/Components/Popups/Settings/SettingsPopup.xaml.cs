@@ -41,7 +41,7 @@ namespace QuoteTest.Components.Popups.Settings
             await PopupManager.PopModalAsync(true);
             Scripts.Utilities.Analytics.ServerEventTracker.RemoveUniqueTrackingId();
             Scripts.Models.UserModel.Instance.Logout();
-            ((App)Application.Current).Login();
+            ((App)Xamarin.Forms.Application.Current).Login();
         }
 
         private async void OnBtnBack(object sender, EventArgs e)
@@ -284,7 +284,7 @@ namespace QuoteTest.Components.Popups.Settings
 
         private void Relogin_Clicked(object sender, EventArgs e)
         {
-            Application.Current.Relogin();
+            Xamarin.Forms.Application.Current.Relogin();
         }
         /// <summary>
         /// The settings popup always agrees to close on navigation, on relogin and on the back

@@ -293,10 +293,10 @@ namespace QuoteTest.Components.Popups.SettingsPopup
 
         private void UpdateSeparators()
         {
-            // Begining and MidleAndEnd are the enum's member names as declared. BeginAndEnd shows
+            // Begin and MidleAndEnd are the enum's member names as declared. BeginAndEnd shows
             // top and bottom lines, MidleAndEnd shows middle and bottom, and End shows only
             // bottom.
-            topSeparator.IsVisible = (separatorType == SeparatorType.Begining) || (separatorType == SeparatorType.BeginAndEnd);
+            topSeparator.IsVisible = (separatorType == SeparatorType.Begin) || (separatorType == SeparatorType.BeginAndEnd);
             middleSeparator.IsVisible = (separatorType == SeparatorType.Middle) || (separatorType == SeparatorType.MidleAndEnd);
             bottomSeparator.IsVisible = (separatorType == SeparatorType.End) || (separatorType == SeparatorType.MidleAndEnd) || (separatorType == SeparatorType.BeginAndEnd);
         }

@@ -1,10 +1,9 @@
 using Rg.Plugins.Popup.Pages;
 using System.Threading.Tasks;
 using QuoteTest.Components.Utilities.Charts;
-using QuoteTest.Scripts.Messages.UserInterestDefinition;
+using static QuoteTest.Scripts.Messages.UserInterestDefinition;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Principles;
-using QuoteTest.Scripts.Services.Principles;
 using QuoteTest.Scripts.Utilities;
 
 namespace QuoteTest.Components.Popups.UserInterest
@@ -13,13 +12,13 @@ namespace QuoteTest.Components.Popups.UserInterest
     using System.Linq;
     using System.Threading.Tasks;
     using Rg.Plugins.Popup.Pages;
-    using global::QuoteTest.Scripts.Messages.UserInterestDefinition;
+    using static global::QuoteTest.Scripts.Messages.UserInterestDefinition;
     using global::QuoteTest.Scripts.Models;
     using global::QuoteTest.Scripts.Models.Principles;
-    using global::QuoteTest.Scripts.Services.Principles;
     using global::QuoteTest.Scripts.Utilities;
     using global::QuoteTest.Components.Utilities;
     using global::QuoteTest.Components.Utilities.Charts;
+    using Xamarin.Forms;
 
     public partial class ChangedUserInterestPopup : Components.Utilities.RPopup
     {

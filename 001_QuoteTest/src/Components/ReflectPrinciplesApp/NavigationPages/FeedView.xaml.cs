@@ -4,7 +4,6 @@ using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models.Progression;
-using QuoteTest.Scripts.Models.Shares;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
 using Sharpnado.Presentation.Forms.CustomViews;
@@ -117,7 +116,7 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.NavigationPages
         {
             if (await ProgressionUtil.CanUseFeature(FeatureId.Leaderboards, GoPremiumReason.Leaderboards))
             {
-                await Popups.Leaderboards.LeaderboardsPopup.Show();
+                await Components.Popups.Leaderboards.LeaderboardsPopup.Show();
             }
         }
 

@@ -8,7 +8,6 @@ namespace QuoteTest.Components.Stats.Charts
     using QuoteTest.Scripts.Models.Habits;
     using QuoteTest.Scripts.Models.Principles;
     using QuoteTest.Scripts.Payments;
-    using QuoteTest.Scripts.Persistence;
     using QuoteTest.Scripts.Utilities;
     using System;
     using System.Collections.Generic;

@@ -16,7 +16,7 @@ namespace QuoteTest.Components.Stats.Moods {
     using Xamarin.Forms.Xaml;
 
     using SkiaSharp.Views.Forms;
-    using static QuoteTest.Components.Utilities.Charts.Microcharts.Constants;
+    using QuoteTest.Components.Utilities.Charts.Microcharts.Constants;
     using System;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -65,7 +65,7 @@ namespace QuoteTest.Components.Stats.Renderers
                 length: 1400,
                 rate: 30,
                 easing: Easing.SinOut,
-                callback: (d1, d2) => { });
+                finished: (d1, d2) => { });
         }
     }
 }

@@ -59,7 +59,7 @@ namespace QuoteTest.Components.Utilities.Components
 
 			var data = notification.GetData();
 
-			if (data.DataType == NotificationBadgeDataType.None)
+			if (data.DataType == NotificationDataType.None)
 			{
 				IsVisible = false;
 				return;

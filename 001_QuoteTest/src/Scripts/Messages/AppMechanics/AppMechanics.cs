@@ -115,7 +115,7 @@ namespace QuoteTest.Scripts.Messages.AppMechanics
             getAppMechanicsRequest.buildVersion = AppInfo.VersionString;
             getAppMechanicsRequest.buildNumber = AppInfo.BuildString;
 
-            GetAppMechanicsResponse getAppMechanicsResponse = await RestService.Instance.SendRequest<GetAppMechanicsResponse>("https://settings.sampleapp.example", GetAppmechanicsRequest.Url, getAppMechanicsRequest, false);
+            GetAppMechanicsResponse getAppMechanicsResponse = await RestService.Instance.SendRequest<GetAppMechanicsResponse>(System.Environment.GetEnvironmentVariable("QUOTETEST_SERVER") ?? "https://settings.sampleapp.example", GetAppmechanicsRequest.Url, getAppMechanicsRequest, false);
             if (getAppMechanicsResponse != null && getAppMechanicsResponse.settings != null)
             {
                 Instance = getAppMechanicsResponse.settings;

@@ -3,8 +3,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using QuoteTest.Scripts.Messages.DynamicSettings;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Utilities.Files;
-using QuoteTest.Scripts.Utilities.Http;
 using Xamarin.Essentials;
 
 namespace QuoteTest.Scripts.Messages.AppMechanics

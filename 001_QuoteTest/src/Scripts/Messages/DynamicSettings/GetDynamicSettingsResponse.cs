@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using QuoteTest.Scripts.Quotes;
 using QuoteTest.Scripts.Messages.Topics;
 
 namespace QuoteTest.Scripts.Messages.DynamicSettings

@@ -1,4 +1,3 @@
-using QuoteTest.Scripts.Controllers;
 using QuoteTest.Scripts.Models;
 
 namespace QuoteTest.Scripts.Messages.Feed

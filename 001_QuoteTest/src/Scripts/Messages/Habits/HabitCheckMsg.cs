@@ -1,6 +1,6 @@
 using QuoteTest.Scripts.Utilities;
 
-using ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 
 namespace QuoteTest.Scripts.Messages.Habits
 {

@@ -2,7 +2,7 @@
  using System.Collections.Generic;
  using System.Collections.ObjectModel;
  using System.Globalization;
- using ApplicationDefinition;
+ using static QuoteTest.Scripts.Messages.ApplicationDefinition;
  using QuoteTest.Scripts.Communication;
  using QuoteTest.Scripts.LocalNotificationScheduler;
  using QuoteTest.Scripts.LocalNotificationScheduler.Categories;
@@ -531,7 +531,7 @@
              }
              catch (Exception e)
              {
-                 e.TrackError();
+                 AnalyticsTracker.TrackError(e);
                  // On failure, falls back to rebuilding from the message form, which drops
                  // check-ins and notes.
                  return new HabitWrapper(this.ToMsg());

@@ -1,4 +1,4 @@
-using ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 
 namespace QuoteTest.Scripts.Messages.Habits
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using QuoteTest.Scripts.Messages.Principles;
-using ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 
 namespace QuoteTest.Scripts.Messages.Moods
 {

@@ -1,4 +1,4 @@
-using ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 using Newtonsoft.Json;
 
 namespace QuoteTest.Scripts.Messages.Payments

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 using Newtonsoft.Json;
 
 namespace QuoteTest.Scripts.Messages.Playlists

@@ -1,4 +1,3 @@
-using QuoteTest.Scripts.Messages.Interfaces;
 using Xamarin.Forms;
 
 namespace QuoteTest.Scripts.Messages.Principles

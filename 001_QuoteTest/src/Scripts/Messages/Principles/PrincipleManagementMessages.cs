@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using QuoteTest.Scripts.Messages.Interfaces;
 using QuoteTest.Scripts.Messages.Playlists;
 using QuoteTest.Scripts.Messages.UserChallenge;
-using QuoteTest.Scripts.Tools.Helpers;
 using Xamarin.Forms;
 
 namespace QuoteTest.Scripts.Messages.Principles

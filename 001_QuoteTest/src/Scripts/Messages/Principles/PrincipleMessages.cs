@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using QuoteTest.Scripts.Messages.Habits;
-using QuoteTest.Scripts.Tools;
-using QuoteTest.Scripts.Tools.Helpers;
 
 namespace QuoteTest.Scripts.Messages.Principles
 {

@@ -1,6 +1,4 @@
-using QuoteTest.Scripts.Messages.Discipline;
 using QuoteTest.Scripts.Models.Discipline;
-using QuoteTest.Scripts.Models.Navigation;
 using Xamarin.Forms;
 
 namespace QuoteTest.Scripts.Messages.Principles

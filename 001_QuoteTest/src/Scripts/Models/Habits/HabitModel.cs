@@ -1,25 +1,19 @@
-using QuoteTest.Components.Sync;
 using QuoteTest.Scripts.Communication;
-using QuoteTest.Scripts.Communication.Extensions;
 using QuoteTest.Scripts.Enums;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.ApplicationDefinition;
+using static QuoteTest.Scripts.Messages.ApplicationDefinition;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Messages.Principles;
 using QuoteTest.Scripts.Models.Discipline;
 using QuoteTest.Scripts.Models.Moods;
 using QuoteTest.Scripts.Models.Principles;
-using QuoteTest.Scripts.Models.Quotes;
-using QuoteTest.Scripts.Models.Stats;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
-using QuoteTest.Scripts.Utilities.Handlers;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using QuoteTest.Scripts.Utilities.Extensions;
-using QuoteTest.Scripts.Messages.Habits.Mood;
 
 namespace QuoteTest.Scripts.Models.Habits
 {

@@ -5,7 +5,7 @@ using QuoteTest.Scripts.Enums;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Discipline;
-using QuoteTest.Scripts.Models.Discipline.DisciplineDefinition;
+using static QuoteTest.Scripts.Models.Discipline.DisciplineDefinition;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;

@@ -18,7 +18,7 @@ namespace QuoteTest.Scripts.Models.Journey
                     return new StartHabitMilestone(journeyMilestoneMsg);
                 case JourneyMilestoneType.ReachHabitStreak:
                     return new ReachHabitStreakMilestone(journeyMilestoneMsg);
-                case JourneyMilestoneType.MultipleHabitReachedLevel:
+                case JourneyMilestoneType.MultipleHabitsReachedLevel:
                     return new MultipleHabitsReachedLevelMilestone(journeyMilestoneMsg);
                 case JourneyMilestoneType.ReachMoodHabitStreak:
                     return new ReachMoodHabitStreakMilestone(journeyMilestoneMsg);
@@ -26,7 +26,7 @@ namespace QuoteTest.Scripts.Models.Journey
                     return new PrinciplesMultipleCoreValuesMilestone(journeyMilestoneMsg);
                 case JourneyMilestoneType.ReflectForXDays:
                     return new ReflectForXDaysMilestone(journeyMilestoneMsg);
-                case JourneyMilestoneType.MultiplePrinciplesHabitReachLevel:
+                case JourneyMilestoneType.MultiplePrincipleHabitsReachLevel:
                     return new MultiplePrincipleHabitsReachLevelMilestone(journeyMilestoneMsg);
                 case JourneyMilestoneType.ReachMoodPrincipleLevel:
                     return new ReachMoodPrincipleLevelMilestone(journeyMilestoneMsg);

@@ -1,9 +1,7 @@
 using System;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.Journal;
 using QuoteTest.Scripts.Messages.Journey;
 using QuoteTest.Scripts.Models.Journal;
-using QuoteTest.Scripts.TasksAndHabits;
 using QuoteTest.Scripts.Utilities;
 
 namespace QuoteTest.Scripts.Models.Journey

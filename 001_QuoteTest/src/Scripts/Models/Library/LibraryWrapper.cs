@@ -17,6 +17,12 @@ namespace QuoteTest.Scripts.Models.Library
         public PlaylistWrapper OwnedQuotes { get; private set; }
 
         /// <summary>
+        /// For the older library page's "previous" tab; the library message of this version has
+        /// no such list, so it stays empty.
+        /// </summary>
+        public List<PlaylistWrapper> PrevioslySubscribed { get; } = new List<PlaylistWrapper>();
+
+        /// <summary>
         /// Stores the given lists as they are, with no copy and no null check.
         /// </summary>
         public LibraryWrapper(List<PlaylistWrapper> savedPlaylists,

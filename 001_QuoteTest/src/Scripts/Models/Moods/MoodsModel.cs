@@ -12,7 +12,6 @@ using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Extensions;
-using QuoteTest.Popups;
 using DisciplineHistoryWrapper = QuoteTest.Scripts.Models.Discipline.DisciplineDefinition.DisciplineHistoryWrapper;
 
 namespace QuoteTest.Scripts.Models.Moods

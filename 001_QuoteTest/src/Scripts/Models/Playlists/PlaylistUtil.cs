@@ -5,7 +5,7 @@ using QuoteTest.Components.Popups.Playlists;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.Playlists;
-using QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
+using static QuoteTest.Scripts.Payments.GoPremiumReasonsExtensions;
 using QuoteTest.Scripts.Models.Progression;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Facebook;
@@ -17,6 +17,17 @@ namespace QuoteTest.Scripts.Models.Playlists
 {
     public class PlaylistUtil
     {
+        private const string UserCardViewKey = "UserCardView";
+
+        /// <summary>
+        /// Whether playlists are shown as cards, as chosen on the settings page.
+        /// </summary>
+        public static bool UserCardView
+        {
+            get => Utilities.PlayerPrefsUtil.GetBool(UserCardViewKey);
+            set => Utilities.PlayerPrefsUtil.AddBool(UserCardViewKey, value);
+        }
+
         /// <summary>
         /// The return value tells whether the request was handled (subscribed, unsubscribed or
         /// upsell shown). False means it was blocked before any change.

@@ -4,8 +4,6 @@ using System.Collections.ObjectModel;
 using Newtonsoft.Json;
 using QuoteTest.Components;
 using QuoteTest.Components.Utilities;
-using QuoteTest.Popups;
-using QuoteTest.Popups.Other;
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.Playlists;

@@ -26,6 +26,12 @@ namespace QuoteTest.Scripts.Models.Playlists
         public List<string> RecentAuthors { get; private set; }
         
         public List<PlaylistWrapper> RecentPlaylists { get; private set; }
+
+        /// <summary>
+        /// Playlist categories for the older home page; no answer of this version carries any, so
+        /// it stays empty.
+        /// </summary>
+        public List<CategoryDefinitionWrapper> Categories { get; } = new List<CategoryDefinitionWrapper>();
         
         public List<long> UnlockedPlaylistIds { get; private set; }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using QuoteTest.Popups;
 using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Messages.Topics;
 

@@ -1,5 +1,3 @@
-using QuoteTest.Scripts.Identifiers;
-using QuoteTest.Scripts.Identifiers.Models;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.Principles;
 

@@ -6,7 +6,6 @@ using QuoteTest.Scripts.Communication;
 using System.Runtime;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.Principles;
-using QuoteTest.Scripts.Models.UserStateMachine;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Extensions;

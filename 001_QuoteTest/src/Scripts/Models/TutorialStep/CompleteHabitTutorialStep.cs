@@ -13,12 +13,10 @@ using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Models.Discipline;
 using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Payments;
-using QuoteTest.Scripts.Payments.Logic;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Extensions;
 using Xamarin.Forms;
-using CarouselView = QuoteTest.Components.Habits.CarouselView;
 using PrincipleHomeScreenRenderer = QuoteTest.Components.Habits.PrincipleHomeScreenRenderer;
 
 namespace QuoteTest.Scripts.Models.TutorialStep

@@ -1,17 +1,18 @@
 using System;
 using System.Threading.Tasks;
 using QuoteTest.Components.Journey;
+using QuoteTest.Components.Popups;
 using QuoteTest.Components.Popups.Ftue;
 using QuoteTest.Components.Popups.Journey;
 using QuoteTest.Components.Popups.Payments.NewPayment;
 using QuoteTest.Components.ReflectPrinciplesApp;
+using QuoteTest.Components.ReflectPrinciplesApp.NavigationPages;
 using QuoteTest.Components.Tutorial;
-using QuoteTest.Scripts.Controllers;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Models.FtueModels;
 using QuoteTest.Scripts.Models.Journey;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Extensions;
+using Sharpnado.Presentation.Forms.CustomViews;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
 

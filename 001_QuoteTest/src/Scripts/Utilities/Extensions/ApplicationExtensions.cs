@@ -1,7 +1,6 @@
 using QuoteTest.Components.ReflectPrinciplesApp;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.UserAccount;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
 

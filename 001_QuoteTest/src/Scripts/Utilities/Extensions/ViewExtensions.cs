@@ -1,7 +1,6 @@
 using System;
 using QuoteTest.Components.Utilities;
 using QuoteTest.Components.Utilities.Converters;
-using QuoteTest.Components.Utilities.Gestures;
 using Sharpnado.HorizontalListView.RenderedViews;
 using Sharpnado.Presentation.Forms.CustomViews;
 using Sharpnado.Presentation.Forms.CustomViews.Tabs;

@@ -1,4 +1,3 @@
-using QuoteTest.Scripts.Networking;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Payments;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using QuoteTest.Components.Login.Renderers;
 using QuoteTest.Components.Utilities;
-using QuoteTest.Scripts.Controls;
 using QuoteTest.Scripts.Utilities.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

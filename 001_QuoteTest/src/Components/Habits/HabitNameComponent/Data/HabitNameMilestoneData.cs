@@ -1,4 +1,4 @@
-using QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
+using static QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
 
 namespace QuoteTest.Components.Habits.HabitNameComponent.Data
 {

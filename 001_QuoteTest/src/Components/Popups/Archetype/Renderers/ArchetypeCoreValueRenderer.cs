@@ -1,8 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using QuoteTest.Models.Archetype.UserArchetypes;
-using QuoteTest.Models.Cards.Cards;
 
 namespace QuoteTest.Components.Popups.Archetype.Renderers
 {

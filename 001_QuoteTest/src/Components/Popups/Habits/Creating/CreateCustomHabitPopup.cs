@@ -200,7 +200,7 @@ namespace QuoteTest.Components.Popups.Habits.Creating
 
 			// On iOS HasSystemPadding is false, so the safe-area insets are subtracted here by
 			// hand before scaling.
-			if (Device.RuntimePlatform == Device.iOS && Page.SafeAreaInsets(On<iOS>()) is Thickness thickness)
+			if (Device.RuntimePlatform == Device.iOS && Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>()) is Thickness thickness)
 			{
 				y += thickness.Top;
 				height -= (thickness.Bottom + thickness.Top);

@@ -12,7 +12,6 @@ using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Page = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
-using UIUtility = QuoteTest.Scripts.Utilities.UIUtility;
 using ViewUtility = QuoteTest.Scripts.Utilities.ViewUtility;
 
 namespace QuoteTest.Components.Popups.Habits.Creating {

@@ -1,8 +1,7 @@
 using System;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
-using QuoteTest.Scripts.Enum;
-using QuoteTest.Scripts.Messages.InboxDefinition;
+using static QuoteTest.Scripts.Messages.InboxDefinition;
 
 using Xamarin.Forms;
 using QuoteTest.Components.Utilities;

@@ -8,6 +8,8 @@ using Xamarin.Forms;
 
 namespace QuoteTest.Components.Popups.Leaderboards.Pages
 {
+    using AccountInfo = QuoteTest.Scripts.Messages.AccountInfo;
+
     public partial class CommunityScoreLeaderboards : ContentView
     {
         /// <summary>

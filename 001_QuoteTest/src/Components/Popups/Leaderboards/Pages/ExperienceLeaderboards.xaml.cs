@@ -8,6 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Popups.Leaderboards.Pages
 {
+    using AccountInfo = QuoteTest.Scripts.Messages.AccountInfo;
+
     public partial class ExperienceLeaderboards
     {
         public TaskLoaderNotifier<List<AccountInfo>> LoaderTask { get; private set;}

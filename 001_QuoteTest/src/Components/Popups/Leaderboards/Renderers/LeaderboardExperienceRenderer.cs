@@ -1,6 +1,4 @@
 using QuoteTest.Components.Popups.AccountInfo;
-using QuoteTest.Components.Popups.PlayerPrinciples;
-using QuoteTest.Scripts.Definitions;
 using QuoteTest.Scripts.Messages;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Models;

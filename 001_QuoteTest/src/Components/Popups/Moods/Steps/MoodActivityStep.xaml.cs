@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuoteTest.Components.Popups.Moods.Steps.Renderers;
-using QuoteTest.Scripts.Enums;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Messages.Moods;
 using QuoteTest.Scripts.Utilities.Extensions;

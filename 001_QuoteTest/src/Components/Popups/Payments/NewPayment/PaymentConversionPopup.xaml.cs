@@ -9,14 +9,12 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Essentials;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Payments.Estimation;
 using QuoteTest.Components.Popups.Payments.NewPayment.Renderers;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities;
 using System.Collections.Generic;
 using Rg.Plugins.Popup.Enums;
 using Newtonsoft.Json;
-using QuoteTest.Scripts.Utilities.NotificationCustom;
 using Xamarin.Forms.Xaml;
 
 namespace QuoteTest.Components.Popups.Payments.NewPayment

@@ -1,7 +1,5 @@
-using QuoteTest.Scripts.Errors;
 using System;
 using System.Threading.Tasks;
-using QuoteTest.Scripts.Handlers;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using QuoteTest.Scripts.Messages.AppMechanics;
-using QuoteTest.Scripts.Messages.ClickSystem;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities.Extensions;
 using QuoteTest.Components.Popups.Principles.PreviewPopup.Renderers;

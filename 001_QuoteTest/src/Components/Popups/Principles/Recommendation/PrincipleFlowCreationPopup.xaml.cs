@@ -24,7 +24,7 @@ namespace QuoteTest.Components.Popups.Principles.Recommendation
         {
             base.OnStart();
 
-            ftueStepsHolder.BindingContext = new Ftue.FtueData();
+            ftueStepsHolder.BindingContext = new global::QuoteTest.Components.Ftue.FtueData();
             ftueStepsHolder.Initialize();
         }
 
@@ -64,7 +64,7 @@ namespace QuoteTest.Components.Popups.Principles.Recommendation
         private async void FlowComponent_OnFinished(object sender, EventArgs e)
         {
             var request = new CreatePrincipleRequest();
-            var context = ftueStepsHolder.BindingContext as Ftue.FtueData;
+            var context = ftueStepsHolder.BindingContext as global::QuoteTest.Components.Ftue.FtueData;
             // Without flow data there is nothing to save, so finishing does nothing.
             if (context == null)
                 return;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using QuoteTest.Components.CardsBackgrounds;
-using QuoteTest.Platform;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Image;

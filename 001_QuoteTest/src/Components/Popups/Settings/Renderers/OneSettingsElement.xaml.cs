@@ -224,7 +224,7 @@ namespace QuoteTest.Components.Popups.Settings.Renderers
         /// </summary>
         void UpdateActionTypeHolders()
         {
-            ClickHolder.IsVisible = actionType == ActionType.Open || actionType == ActionType.Preview;
+            ClickHolder.IsVisible = actionType == ActionType.Click || actionType == ActionType.Preview;
 
             if (actionType == ActionType.Toggle)
             {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using QuoteTest.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,5 +1,3 @@
-using QuoteTest.Components.Popups.Settings.Enums;
-using QuoteTest.Components.Tasks;
 using QuoteTest.Components.Utilities;
 using Xamarin.Essentials;
 using Xamarin.Forms;

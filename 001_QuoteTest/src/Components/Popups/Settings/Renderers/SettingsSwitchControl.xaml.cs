@@ -1,5 +1,3 @@
-using QuoteTest.Components.Popups.Settings.Enums;
-using QuoteTest.Components.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

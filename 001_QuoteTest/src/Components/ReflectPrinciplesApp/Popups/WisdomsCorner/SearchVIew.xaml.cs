@@ -1,5 +1,4 @@
 using QuoteTest.Components.Progression;
-using QuoteTest.Components.Utilities.Views;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Progression;

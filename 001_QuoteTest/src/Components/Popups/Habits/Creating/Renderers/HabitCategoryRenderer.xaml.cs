@@ -1,6 +1,6 @@
 using System;
 using QuoteTest.Components.Utilities;
-using QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
+using static QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
 using QuoteTest.Scripts.Messages.Habits;
 using QuoteTest.Scripts.Utilities.Analytics;
 using Xamarin.Forms;

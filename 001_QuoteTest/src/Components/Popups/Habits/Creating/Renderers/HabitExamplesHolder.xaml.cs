@@ -2,12 +2,11 @@ using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
+using static QuoteTest.Scripts.Messages.AppMechanics.HabitSettings;
 using QuoteTest.Scripts.Messages.Habits;
 
 namespace QuoteTest.Components.Popups.Habits.Creating.Renderers
 {
-    [XamlFilePath("Components/Popups/Habits/Creating/Renderers/HabitExamplesHolder.xaml")]
     public partial class HabitExamplesHolder : ContentView
     {
         /// <summary>

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 namespace QuoteTest.Components.Popups.Habits.Creating.Renderers
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Components/Popups/Habits/Creating/Renderers/HabitReminderRenderer.xaml")]
     public partial class HabitReminderRenderer : ContentView
     {
         public HabitReminderRenderer()

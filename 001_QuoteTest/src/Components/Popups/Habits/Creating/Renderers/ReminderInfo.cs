@@ -1,5 +1,4 @@
 using QuoteTest.Scripts.Messages.Habits;
-using QuoteTest.Scripts.Models.Localization;
 
 namespace QuoteTest.Components.Popups.Habits.Creating.Renderers
 {

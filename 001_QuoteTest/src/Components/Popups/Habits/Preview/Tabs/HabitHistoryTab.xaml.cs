@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using QuoteTest.Components.Habits.Calendar;
 using QuoteTest.Components.Popups.Habits.Preview.Tabs.Renderers;
-using QuoteTest.Scripts.Helpers;
 using QuoteTest.Scripts.Messages.Habits;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

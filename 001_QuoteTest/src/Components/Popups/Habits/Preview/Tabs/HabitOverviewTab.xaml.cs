@@ -64,7 +64,7 @@ namespace QuoteTest.Components.Popups.Habits.Preview.Tabs {
                     // The refresh is queued on the main thread with a 400 ms delay and forces a
                     // data reload.
                     TaskUtil.InvokeOnMainThread(() => {
-                            moodsAvgChartView.Refresh(forceUpdateData: true);
+                            moodsAvgChartView.Refresh();
                         }, 400);
                 }
             } else {

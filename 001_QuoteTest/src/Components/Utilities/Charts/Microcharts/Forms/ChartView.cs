@@ -1,4 +1,3 @@
-using QuoteTest.Components.Utilities.Charts.Microcharts.Entries;
 
 using SkiaSharp;
 
