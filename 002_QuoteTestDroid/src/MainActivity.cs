@@ -39,7 +39,7 @@ using Sharpnado.HorizontalListView.Droid;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-using AndroidNotificationManager = QuoteTest.Droid.Scripts.AndroidNotificationManagerService;
+using AndroidNotificationManager = QuoteTest.Droid.Scripts.LocalNotifications.AndroidNotificationManager;
 using FormsApplication = Xamarin.Forms.Application;
 using LocalNotificationCenter = QuoteTest.Scripts.Utilities.LocalNotifications.NotificationCenter;
 

@@ -13,6 +13,42 @@ namespace QuoteTest.Droid {
         static Resource() {
             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
         }
+        
+        public partial class Drawable {
+            
+            // aapt resource value: 0x7F070001
+            public const int daily_streak_tree = 2131165185;
+            
+            // aapt resource value: 0x7F070002
+            public const int icon = 2131165186;
+            
+            // aapt resource value: 0x7F070003
+            public const int notification_habit_1 = 2131165187;
+            
+            // aapt resource value: 0x7F070004
+            public const int notification_habit_2 = 2131165188;
+            
+            // aapt resource value: 0x7F070005
+            public const int notification_habit_progress = 2131165189;
+            
+            // aapt resource value: 0x7F070006
+            public const int notification_mood_habit = 2131165190;
+            
+            private Drawable() {
+            }
+        }
+        
+        public partial class Layout {
+            
+            // aapt resource value: 0x7F0B0001
+            public const int Tabbar = 2131427329;
+            
+            // aapt resource value: 0x7F0B0002
+            public const int Toolbar = 2131427330;
+            
+            private Layout() {
+            }
+        }
     }
 }
 #pragma warning restore 1591

@@ -46,6 +46,14 @@ namespace Rg.Plugins.Popup.Pages
         {
         }
 
+        /// <summary>
+        /// Not handled by default, so the back button closes the popup.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            return false;
+        }
+
         internal async Task Appear(bool animate)
         {
             if (animate && Animation != null && Content != null)

@@ -5,6 +5,8 @@ using Android.Support.V4.App;
 using QuoteTest.Scripts.Utilities.Notifications;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuoteTest.Droid.Scripts.AndroidNotificationManager))]
+
 namespace QuoteTest.Droid.Scripts
 {
   public class AndroidNotificationManager : INotificationManager
@@ -15,7 +17,7 @@ namespace QuoteTest.Droid.Scripts
 
     public void CancelAllNotifications()
     {
-      NotificationManager notificationManager = (NotificationManager) Android.App.Application.Context.GetSystemService(Context.NotificationService);
+      Android.App.NotificationManager notificationManager = (Android.App.NotificationManager) Android.App.Application.Context.GetSystemService(Context.NotificationService);
 
       notificationManager.CancelAll();
     }

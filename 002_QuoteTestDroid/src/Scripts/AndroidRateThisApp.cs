@@ -6,6 +6,8 @@ using Android.Net;
 using Android.OS;
 using QuoteTest.Scripts.Utilities.RateThisApp;
 
+[assembly: Xamarin.Forms.Dependency(typeof(QuoteTest.Droid.Scripts.AndroidRateThisApp))]
+
 //---------------------------------------------------------------------------------------------
 namespace QuoteTest.Droid.Scripts
 {

@@ -22,7 +22,7 @@ namespace QuoteTest.Scripts.Utilities
         /// <summary>
         /// An Unspecified date is taken as local time.
         /// </summary>
-        public static long ToUnixTimestamp(DateTime dateTime)
+        public static long ToUnixTimestamp(this DateTime dateTime)
         {
             return new DateTimeOffset(dateTime).ToUnixTimeMilliseconds();
         }

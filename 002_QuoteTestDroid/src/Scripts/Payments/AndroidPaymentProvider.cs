@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using QuoteTest.Components.Popups;
 using QuoteTest.Scripts.Communication;
-using QuoteTest.Scripts.Messages.Payments.AndroidPayments;
+using static QuoteTest.Scripts.Messages.Payments.AndroidPayments;
 using QuoteTest.Scripts.Payments;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;

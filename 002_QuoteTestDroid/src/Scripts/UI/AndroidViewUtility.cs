@@ -1,10 +1,8 @@
 using Android.OS;
 using Android.Views;
 using AndroidX.RecyclerView.Widget;
-using QuoteTest.Scripts.AppSpecific;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Extensions;
-using ProgressRingSample.Forms.Plugin.Android;
 using Sharpnado.HorizontalListView.Droid.Renderers.HorizontalList;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;

@@ -6,7 +6,6 @@ using Android.Views;
 using Color = Xamarin.Forms.Color;
 using View = Android.Views.View;
 using QuoteTest.Components.Utilities.CustomEffects;
-using QuoteTest.Scripts.AppSpecific;
 using QuoteTest.Scripts.Platform;
 using QuoteTest.Scripts.Utilities.Analytics;
 using Xamarin.Forms;
@@ -57,7 +56,7 @@ namespace QuoteTest.Droid.Scripts.UI.CustomEffects
 
         private void ScheduleStart()
         {
-            handler.PostDelayed(SendLongStart, PlatformConfiguration.Settings.LongPressDuration);
+            handler.PostDelayed(SendLongStart, QuoteTest.Scripts.Platform.PlatformConfiguration.Settings.LongPressDuration);
         }
 
         /// <summary>
@@ -141,7 +140,7 @@ namespace QuoteTest.Droid.Scripts.UI.CustomEffects
         {
             // Times are in milliseconds of uptime; a press held exactly LongPressDuration counts
             // as long.
-            return motionEvent.EventTime - motionEvent.DownTime >= PlatformConfiguration.Settings.LongPressDuration;
+            return motionEvent.EventTime - motionEvent.DownTime >= QuoteTest.Scripts.Platform.PlatformConfiguration.Settings.LongPressDuration;
         }
     }
 }

@@ -1,0 +1,121 @@
+// Stand-in of the Android host: View, ViewGroup, MotionEvent and menu items; calls are accepted.
+using System;
+using Android.Content;
+
+namespace Android.Views
+{
+    public class View : Java.Lang.Object
+    {
+        public View()
+            : this(Android.App.Application.Context)
+        {
+        }
+
+        public View(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+
+        public StatusBarVisibility SystemUiVisibility { get; set; }
+
+        public OverScrollMode OverScrollMode { get; set; }
+
+        public event EventHandler<TouchEventArgs> Touch;
+
+        /// <summary>Position on screen in pixels (this stand-in lays views out at their own Left/Top).</summary>
+        public void GetLocationOnScreen(int[] location)
+        {
+            location[0] = Left;
+            location[1] = Top;
+        }
+
+        /// <summary>This host draws no pixels.</summary>
+        public void Draw(Graphics.Canvas canvas)
+        {
+        }
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+
+            public MotionEvent Event { get; }
+        }
+    }
+
+    public class ViewGroup : View
+    {
+        public ViewGroup()
+        {
+        }
+
+        public ViewGroup(Context context)
+            : base(context)
+        {
+        }
+
+        /// <summary>This host lays out no native children.</summary>
+        public int ChildCount => 0;
+
+        public View GetChildAt(int index) => null;
+    }
+
+    public class MotionEvent : Java.Lang.Object
+    {
+        public MotionEvent(MotionEventActions action, long downTime, long eventTime)
+        {
+            Action = action;
+            DownTime = downTime;
+            EventTime = eventTime;
+        }
+
+        public MotionEventActions Action { get; }
+        public MotionEventActions ActionMasked => Action & (MotionEventActions)0xff;
+        public long DownTime { get; }
+        public long EventTime { get; }
+    }
+
+    [Flags]
+    public enum MotionEventActions
+    {
+        Down = 0,
+        Up = 1,
+        Move = 2,
+        Cancel = 3,
+    }
+
+    public enum OverScrollMode
+    {
+        Always = 0,
+        IfContentScrolls = 1,
+        Never = 2,
+    }
+
+    public static class ViewConfiguration
+    {
+        public static int LongPressTimeout => 500;
+    }
+
+    public interface IMenuItem
+    {
+        int ItemId { get; }
+
+        bool IsChecked { get; }
+    }
+}

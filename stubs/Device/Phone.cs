@@ -1,0 +1,551 @@
+// The phone's part for QuoteTest.Droid: runs MainActivity's lifecycle, pumps the main thread, lays out and
+// reads the screen (page, popups, dialogs) as text, and acts as the user's finger and keyboard.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using Acr.UserDialogs;
+using Android.Content;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using QuoteTest.Droid;
+using Rg.Plugins.Popup.Services;
+using Xamarin.CommunityToolkit.Effects;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+using Xamarin.Forms.Platform.Android;
+using AndroidApp = Android.App;
+
+namespace QuoteTestDevice
+{
+    public class Phone
+    {
+        static readonly FieldInfo NameScopeValues = typeof(NameScope).GetField("_values", BindingFlags.NonPublic | BindingFlags.Instance);
+        readonly ConditionalWeakTable<Element, Dictionary<object, View>> itemViews = new ConditionalWeakTable<Element, Dictionary<object, View>>();
+        bool stopped;
+        string promptText;
+
+        public MainActivity Activity { get; private set; }
+
+        static Size ScreenSize => Xamarin.Forms.Device.Info.ScaledScreenSize;
+
+        public void Start()
+        {
+            MainLoop.Attach();
+            MainLoop.Frame = LayOut;
+            Activity = new MainActivity();
+            Activity.PerformCreate(null);
+            Activity.PerformStart();
+            Activity.PerformResume();
+            Settle(5, 1);
+        }
+
+        /// <summary>
+        /// Pumps the main thread until nothing has run for idleSeconds, at most maxSeconds (polling code never rests).
+        /// </summary>
+        public void Settle(double maxSeconds = 2, double idleSeconds = 0.5)
+        {
+            LayOut();
+            MainLoop.Pump(maxSeconds, idleSeconds);
+        }
+
+        public string Wait(double seconds)
+        {
+            MainLoop.Pump(seconds);
+            return "waited " + seconds + " s";
+        }
+
+        public void Quit()
+        {
+            ToBackground();
+            Activity.PerformDestroy();
+        }
+
+        /// <summary>
+        /// The page on screen, then each popup and open dialog above it, as an indented tree.
+        /// </summary>
+        public string Screen()
+        {
+            ToForeground();
+            LayOut();
+            var sb = new StringBuilder();
+            foreach (var layer in Layers())
+            {
+                sb.AppendLine((layer == Application.Current.MainPage ? "== page " : "== popup ") + layer.GetType().Name);
+                foreach (var (element, depth) in Shown(layer))
+                    sb.AppendLine(new string(' ', 2 * depth + 2) + Describe(element));
+            }
+            foreach (var dialog in UserDialogs.Open)
+                sb.AppendLine($"== dialog {dialog.Title}: {dialog.Message} [{string.Join(" | ", dialog.Buttons)}]" + (dialog.Placeholder != null ? $" ({dialog.Placeholder})" : ""));
+            return sb.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// Touches the element with this x:Name or visible text: dialog button, Button, Switch, tap gesture, TouchEffect, tab or list item.
+        /// </summary>
+        public string Tap(string target)
+        {
+            ToForeground();
+            return Poll(() =>
+            {
+                if (UserDialogs.Open.Count > 0)
+                {
+                    var dialog = UserDialogs.Open[UserDialogs.Open.Count - 1];
+                    var button = dialog.Buttons.FirstOrDefault(b => string.Equals(b, target, StringComparison.OrdinalIgnoreCase));
+                    if (button == null)
+                        return $"a dialog is open, its buttons: {string.Join(" | ", dialog.Buttons)}";
+                    dialog.Answer(button, promptText);
+                    promptText = null;
+                    return "answered " + button;
+                }
+                var hit = Find(target, e => true);
+                return hit == null ? null : Touch(hit);
+            }, "not on screen: " + target);
+        }
+
+        /// <summary>
+        /// Types into the Entry/Editor with this x:Name or placeholder (or into an open prompt), then presses done.
+        /// </summary>
+        public string Type(string argument)
+        {
+            ToForeground();
+            var words = argument.Split(' ');
+            return Poll(() =>
+            {
+                if (UserDialogs.Open.Count > 0)
+                {
+                    var placeholder = UserDialogs.Open[UserDialogs.Open.Count - 1].Placeholder ?? "";
+                    promptText = placeholder.Length > 0 && argument.StartsWith(placeholder + " ", StringComparison.OrdinalIgnoreCase)
+                        ? argument.Substring(placeholder.Length + 1)
+                        : string.Join(" ", words.Skip(1));
+                    return "typed into the dialog: " + promptText;
+                }
+                for (var i = words.Length; i >= 1; i--)
+                {
+                    if (!(Find(string.Join(" ", words.Take(i)), e => e is InputView) is InputView input))
+                        continue;
+                    var text = string.Join(" ", words.Skip(i));
+                    var controller = (IElementController)input;
+                    controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+                    input.Text = text;
+                    (input as Entry)?.SendCompleted();
+                    (input as Editor)?.SendCompleted();
+                    (input as ISearchBarController)?.OnSearchButtonPressed();
+                    controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+                    return $"typed into {input.GetType().Name}: {text}";
+                }
+                return null;
+            }, "no text field on screen: " + argument);
+        }
+
+        /// <summary>
+        /// Tries the user's action until its target is on screen, up to five seconds, as a user waits for it to show.
+        /// </summary>
+        string Poll(Func<string> action, string failure)
+        {
+            for (var i = 0; i < 50; i++)
+            {
+                LayOut();
+                var result = action();
+                if (result != null)
+                {
+                    Settle();
+                    return result;
+                }
+                MainLoop.Pump(0.1);
+            }
+            return failure;
+        }
+
+        public string Back()
+        {
+            ToForeground();
+            Activity.OnBackPressed();
+            Settle();
+            return "back pressed";
+        }
+
+        /// <summary>
+        /// The user leaves the app and looks at the alarms it set and the notifications it shows.
+        /// </summary>
+        public string Notifications()
+        {
+            ToBackground();
+            var sb = new StringBuilder();
+            var number = 0;
+            foreach (var entry in NotificationList())
+            {
+                sb.AppendLine($"{++number}. {entry.Item1}: {entry.Item3}" + (Payload(entry.Item2) is string payload ? " | " + payload : ""));
+            }
+            return number == 0 ? "no notifications" : sb.ToString().TrimEnd();
+        }
+
+        /// <summary>
+        /// The user taps notification n; a scheduled one first fires (its time has come) and shows.
+        /// </summary>
+        public string OpenNotification(int number)
+        {
+            var list = NotificationList();
+            if (number < 1 || number > list.Count)
+                return "no notification " + number;
+            var (_, intent, title, source) = list[number - 1];
+            if (source is AndroidApp.ScheduledAlarm alarm)
+            {
+                var request = RequestOf(intent);
+                request.Item2["NotifyTime"] = null;
+                intent.PutExtra(request.Item1, request.Item2.ToString(Formatting.None));
+                var before = AndroidApp.NotificationManager.Shown.Values.ToList();
+                alarm.Fire();
+                source = AndroidApp.NotificationManager.Shown.Values.FirstOrDefault(n => !before.Contains(n));
+                if (source == null)
+                    return "the alarm showed nothing";
+            }
+            var notification = (AndroidApp.Notification)source;
+            if (notification.AutoCancel)
+                AndroidApp.NotificationManager.Shown.Remove(AndroidApp.NotificationManager.Shown.First(n => n.Value == notification).Key);
+            Deliver(notification.ContentIntent.Intent);
+            return "opened " + title;
+        }
+
+        List<(string, Intent, string, object)> NotificationList()
+        {
+            var list = new List<(string, Intent, string, object)>();
+            foreach (var alarm in AndroidApp.AlarmManager.Scheduled.OrderBy(a => a.TriggerAtMillis))
+            {
+                var intent = alarm.Operation.Intent;
+                list.Add((alarm.TriggerTimeUtc.ToLocalTime().ToString("yyyy-MM-dd HH:mm"), intent,
+                    $"{intent.GetStringExtra("title")}: {intent.GetStringExtra("message")}", alarm));
+            }
+            foreach (var notification in AndroidApp.NotificationManager.Shown.Values)
+                list.Add(("shown", notification.ContentIntent?.Intent, $"{notification.Title}: {notification.Text}", notification));
+            return list;
+        }
+
+        /// <summary>
+        /// The extra holding the notification request as JSON, with its key.
+        /// </summary>
+        static (string, JObject) RequestOf(Intent intent)
+        {
+            foreach (var pair in intent?.Extras?.Values ?? new Dictionary<string, object>())
+            {
+                if (pair.Value is string json && json.StartsWith("{"))
+                    return (pair.Key, JObject.Parse(json));
+            }
+            return (null, null);
+        }
+
+        /// <summary>
+        /// The data the app gets back on a tap: its plain fields when it is JSON.
+        /// </summary>
+        static string Payload(Intent intent)
+        {
+            var data = RequestOf(intent).Item2?["ReturningData"]?.ToString();
+            if (data == null || !data.StartsWith("{"))
+                return data;
+            return string.Join(" ", JObject.Parse(data).Properties()
+                .Where(p => p.Value is JValue value && value.Value != null).Select(p => $"{p.Name}={p.Value}"));
+        }
+
+        /// <summary>
+        /// The user opens a link; Android hands it to MainActivity when its intent filter takes the scheme and host.
+        /// </summary>
+        public string OpenLink(string url)
+        {
+            var uri = new Uri(url);
+            if (!typeof(MainActivity).GetCustomAttributes<AndroidApp.IntentFilterAttribute>().Any(f => f.DataScheme == uri.Scheme && f.DataHost == uri.Host))
+                return "no app takes " + url + "; the browser opens it";
+            Deliver(new Intent(Intent.ActionView, global::Android.Net.Uri.Parse(url)));
+            return "opened " + url;
+        }
+
+        /// <summary>
+        /// An intent for the running activity, as Android delivers it: paused (or brought back), OnNewIntent, resumed.
+        /// </summary>
+        void Deliver(Intent intent)
+        {
+            if (!stopped)
+                Activity.PerformPause();
+            Activity.PerformNewIntent(intent);
+            if (stopped)
+                Activity.PerformStart();
+            Activity.PerformResume();
+            stopped = false;
+            Settle();
+        }
+
+        void ToBackground()
+        {
+            if (stopped)
+                return;
+            Activity.PerformPause();
+            Activity.PerformStop();
+            stopped = true;
+            Settle();
+        }
+
+        void ToForeground()
+        {
+            if (!stopped)
+                return;
+            Activity.PerformStart();
+            Activity.PerformResume();
+            stopped = false;
+            Settle();
+        }
+
+        IEnumerable<Page> Layers()
+        {
+            var main = Application.Current?.MainPage;
+            if (main == null)
+                yield break;
+            yield return main;
+            foreach (var modal in main.Navigation.ModalStack)
+                yield return modal;
+            foreach (var popup in PopupNavigation.Instance.PopupStack)
+                yield return popup;
+        }
+
+        /// <summary>
+        /// What the platform does on each frame: every element gets its native side and each page fills the screen.
+        /// </summary>
+        void LayOut()
+        {
+            foreach (var page in Layers().ToList())
+            {
+                Enable(page);
+                if (page.Bounds.Size != ScreenSize)
+                    page.Layout(new Rectangle(Point.Zero, ScreenSize));
+            }
+        }
+
+        static void Enable(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsPlatformEnabled)
+                visual.IsPlatformEnabled = true;
+            foreach (var child in element.LogicalChildren)
+                Enable(child);
+        }
+
+        /// <summary>
+        /// The elements a user sees on this layer, in drawing order, with their depth in the printed tree.
+        /// </summary>
+        IEnumerable<(Element, int)> Shown(Element element, int depth = 0, double x = 0, double y = 0, double sx = 1, double sy = 1, bool scrolled = false)
+        {
+            if (element is VisualElement visual)
+            {
+                double width = Math.Max(0, visual.Width), height = Math.Max(0, visual.Height);
+                double scaleX = visual.Scale * visual.ScaleX, scaleY = visual.Scale * visual.ScaleY;
+                if (!visual.IsVisible || visual.Opacity <= 0.01 || scaleX == 0 || scaleY == 0)
+                    yield break;
+                x += sx * (visual.X + visual.TranslationX + visual.AnchorX * width * (1 - scaleX));
+                y += sy * (visual.Y + visual.TranslationY + visual.AnchorY * height * (1 - scaleY));
+                sx *= scaleX;
+                sy *= scaleY;
+                if (!scrolled && width > 0 && height > 0
+                    && (x >= ScreenSize.Width || y >= ScreenSize.Height || x + sx * width <= 0 || y + sy * height <= 0))
+                    yield break;
+                scrolled |= visual is ScrollView;
+            }
+            if (!(element is Page) && Describe(element) != null)
+            {
+                yield return (element, depth);
+                depth++;
+            }
+            if (element is Label label && label.FormattedText != null)
+            {
+                foreach (var span in label.FormattedText.Spans.Where(s => s.GestureRecognizers.Count > 0))
+                    yield return (span, depth);
+            }
+            foreach (var child in Children(element))
+            {
+                foreach (var shown in Shown(child, depth, x, y, sx, sy, scrolled))
+                    yield return shown;
+            }
+        }
+
+        IEnumerable<Element> Children(Element element)
+        {
+            var children = element.LogicalChildren;
+            if (children.Count == 0 && Property(element, "ItemsSource") is IEnumerable items && Property(element, "ItemTemplate") is DataTemplate template)
+                return Items(element, items, template);
+            return children;
+        }
+
+        /// <summary>
+        /// A list's rows, made from its item template once per item, as a list renderer would.
+        /// </summary>
+        IEnumerable<Element> Items(Element list, IEnumerable items, DataTemplate template)
+        {
+            var views = itemViews.GetOrCreateValue(list);
+            var shown = new List<Element>();
+            foreach (var item in items)
+            {
+                if (item == null)
+                    continue;
+                if (!views.TryGetValue(item, out var view))
+                {
+                    var content = (template is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : template).CreateContent();
+                    view = content as View ?? (content as ViewCell)?.View;
+                    if (view == null)
+                        continue;
+                    view.BindingContext = item;
+                    view.Parent = list;
+                    Enable(view);
+                    views[item] = view;
+                }
+                shown.Add(view);
+            }
+            return shown;
+        }
+
+        /// <summary>
+        /// The shown element (top layer first) whose x:Name is the target, else whose text is, else whose text holds it.
+        /// </summary>
+        Element Find(string target, Func<Element, bool> kind)
+        {
+            foreach (var layer in Layers().Reverse())
+            {
+                var shown = Shown(layer).Select(s => s.Item1).Where(kind).ToList();
+                var hit = shown.FirstOrDefault(e => NameOf(e) == target)
+                    ?? shown.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), target, StringComparison.OrdinalIgnoreCase)
+                        || string.Equals(Property(e, "Placeholder") as string, target, StringComparison.OrdinalIgnoreCase))
+                    ?? shown.FirstOrDefault(e => TextOf(e)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
+                if (hit != null || !(Property(layer, "BackgroundInputTransparent") is true))
+                    return hit;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// A finger on the element: the first thing from it up through its parents that takes a touch handles it.
+        /// </summary>
+        string Touch(Element hit)
+        {
+            if (hit is Span span)
+            {
+                foreach (var tap in span.GestureRecognizers.OfType<TapGestureRecognizer>())
+                    tap.SendTapped(span.Parent?.Parent as View);
+                return "tapped span " + span.Text;
+            }
+            for (var element = hit; element != null; element = element.Parent)
+            {
+                var what = element.GetType().Name + (NameOf(element) is string name ? " #" + name : "");
+                if (element is VisualElement visual)
+                {
+                    if (visual.InputTransparent)
+                        continue;
+                    if (!visual.IsEnabled)
+                        return "disabled: " + what;
+                }
+                switch (element)
+                {
+                    case Button button:
+                        button.SendPressed();
+                        button.SendReleased();
+                        button.SendClicked();
+                        return "clicked " + what;
+                    case ImageButton imageButton:
+                        imageButton.SendPressed();
+                        imageButton.SendReleased();
+                        imageButton.SendClicked();
+                        return "clicked " + what;
+                    case Switch toggle:
+                        toggle.IsToggled = !toggle.IsToggled;
+                        return $"switched {what} {(toggle.IsToggled ? "on" : "off")}";
+                    case CheckBox check:
+                        check.IsChecked = !check.IsChecked;
+                        return $"checked {what} {check.IsChecked}";
+                }
+                if (element is View view)
+                {
+                    var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
+                    foreach (var tap in taps)
+                        tap.SendTapped(view);
+                    if (taps.Count > 0)
+                        return "tapped " + what;
+                    var command = view.Effects.OfType<TouchEffect>().Any() ? TouchEffect.GetCommand(view) : null;
+                    if (command != null)
+                    {
+                        command.Execute(null);
+                        return "touched " + what;
+                    }
+                }
+                if (element.Parent != null && itemViews.TryGetValue(element.Parent, out var rows) && rows.ContainsValue(element as View))
+                {
+                    if (element.Parent is SelectableItemsView items && items.SelectionMode != SelectionMode.None)
+                        items.SelectedItem = element.BindingContext;
+                    else if (element.Parent is ListView list)
+                        list.SelectedItem = element.BindingContext;
+                    else
+                        continue;
+                    return "selected item " + what;
+                }
+            }
+            return "nothing takes a tap at " + hit.GetType().Name;
+        }
+
+        /// <summary>
+        /// One line of the screen: type, #x:Name, "text", value; null for elements a user would not single out.
+        /// </summary>
+        string Describe(Element element)
+        {
+            var name = NameOf(element);
+            var text = TextOf(element);
+            var taps = element is View view && (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any() || view.Effects.OfType<TouchEffect>().Any());
+            if (name == null && text == null && !taps && !(element is Image || element is Button || element is ImageButton
+                || element is InputView || element is Switch || element is CheckBox || element is Span))
+                return null;
+            var sb = new StringBuilder(element.GetType().Name);
+            if (name != null)
+                sb.Append(" #").Append(name);
+            if (text != null)
+                sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+            if (element is InputView && Property(element, "Placeholder") is string placeholder && placeholder.Length > 0)
+                sb.Append(" (").Append(placeholder).Append(')');
+            if (element is Switch toggle)
+                sb.Append(toggle.IsToggled ? " on" : " off");
+            if (element is CheckBox check)
+                sb.Append(check.IsChecked ? " checked" : " unchecked");
+            if (element is Image image && image.Source != null)
+                sb.Append(" [").Append(image.Source is FileImageSource file ? file.File : image.Source is FontImageSource ? "icon" : image.Source.ToString()).Append(']');
+            if (element is VisualElement visual && !visual.IsEnabled)
+                sb.Append(" (disabled)");
+            if (taps)
+                sb.Append(" [tap]");
+            return sb.ToString();
+        }
+
+        static string TextOf(Element element)
+        {
+            if (element is Label label && label.Text == null && label.FormattedText != null)
+                return string.Concat(label.FormattedText.Spans.Select(s => s.Text));
+            return Property(element, "Text") is string text && text.Length > 0 ? text : null;
+        }
+
+        /// <summary>
+        /// The x:Name the element has in the XAML around it, else in its own XAML.
+        /// </summary>
+        static string NameOf(Element element)
+        {
+            for (var scope = element.Parent; scope != null; scope = scope.Parent)
+            {
+                if (NameIn(scope, element) is string name)
+                    return name;
+            }
+            return NameIn(element, element);
+        }
+
+        static string NameIn(Element scope, Element element) =>
+            NameScope.GetNameScope(scope) is NameScope names && NameScopeValues.GetValue(names) is Dictionary<object, string> values
+                && values.TryGetValue(element, out var name) ? name : null;
+
+        static object Property(object target, string name)
+        {
+            // The first match is the most derived one, where a subclass hides a property with new.
+            return target.GetType().GetProperties().FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0)?.GetValue(target);
+        }
+    }
+}
