@@ -1,0 +1,74 @@
+using Microsoft.AspNetCore.Builder;
+using QuoteTestDevice;
+using Xamarin.Forms;
+using Xunit;
+
+namespace QuoteTest.Tests
+{
+    /// <summary>
+    /// Every test runs in this one collection: the app's state (Application.Current, the models' singletons,
+    /// the main loop) is process-wide, as on a phone.
+    /// </summary>
+    [CollectionDefinition("app", DisableParallelization = true)]
+    public class AppCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+
+    /// <summary>
+    /// The server stand-in, in this process on a free port of 127.0.0.1; the app reads its address from QUOTETEST_SERVER.
+    /// </summary>
+    public class ServerFixture : IDisposable
+    {
+        public readonly WebApplication Server;
+
+        public ServerFixture()
+        {
+            Server = QuoteTestServer.Program.Start(0);
+            Environment.SetEnvironmentVariable("QUOTETEST_SERVER", Server.Urls.First());
+        }
+
+        public void Dispose() => Server.StopAsync().Wait();
+    }
+
+    /// <summary>
+    /// Starts the program as the device does: MainActivity on the phone stand-in, with its own data folder.
+    /// </summary>
+    public static class AppHarness
+    {
+        public static Phone Start(string dataFolder = null)
+        {
+            dataFolder ??= Directory.CreateTempSubdirectory("quotetest-").FullName;
+            Environment.SetEnvironmentVariable("QUOTETEST_DATA", dataFolder);
+            var phone = new Phone();
+            phone.Start();
+            return phone;
+        }
+
+        /// <summary>
+        /// A new user goes through the first-run carousel and lands on MainPage.
+        /// </summary>
+        public static Phone StartRegistered(string dataFolder = null)
+        {
+            var phone = Start(dataFolder);
+            phone.Tap("Continue");
+            phone.Tap("Continue");
+            phone.Tap("BtnNext");
+            WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage);
+            return phone;
+        }
+
+        /// <summary>
+        /// Pumps the main loop until the condition holds, at most ten seconds.
+        /// </summary>
+        public static bool WaitFor(Phone phone, Func<bool> condition, double seconds = 10)
+        {
+            for (var waited = 0.0; waited < seconds; waited += 0.2)
+            {
+                if (condition())
+                    return true;
+                phone.Wait(0.2);
+            }
+            return condition();
+        }
+    }
+}
