@@ -344,6 +344,7 @@ namespace QuoteTest
             }
 
             NotificationManager.CancelAllNotifications();
+            LocalNotificationService.Current.CancelAll();
 
             //check on any navigation
             OnResumeHandler?.Invoke();

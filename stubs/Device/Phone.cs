@@ -3,6 +3,8 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -25,6 +27,8 @@ namespace QuoteTestDevice
     {
         static readonly FieldInfo NameScopeValues = typeof(NameScope).GetField("_values", BindingFlags.NonPublic | BindingFlags.Instance);
         readonly ConditionalWeakTable<Element, Dictionary<object, View>> itemViews = new ConditionalWeakTable<Element, Dictionary<object, View>>();
+        readonly ConditionalWeakTable<INotifyCollectionChanged, Element> watchedItems = new ConditionalWeakTable<INotifyCollectionChanged, Element>();
+        static string installedData;
         bool stopped;
         string promptText;
 
@@ -36,6 +40,20 @@ namespace QuoteTestDevice
         {
             MainLoop.Attach();
             MainLoop.Frame = LayOut;
+            // A new process: popups, dialogs, receivers and platform services of an earlier one are gone; another data folder is
+            // another install, without the alarms and notifications of the one before.
+            Context.RegisteredReceivers.Clear();
+            ((IList)typeof(PopupNavigation).GetField("_stack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupNavigation.Instance)).Clear();
+            UserDialogs.Open.Clear();
+            ((IDictionary)typeof(DependencyService).GetField("DependencyImplementations", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            typeof(QuoteTest.Droid.Scripts.LocalNotifications.AndroidNotificationManager).GetProperty("Instance").SetValue(null, null);
+            var data = Environment.GetEnvironmentVariable("QUOTETEST_DATA");
+            if (data != installedData)
+            {
+                AndroidApp.AlarmManager.Scheduled.Clear();
+                AndroidApp.NotificationManager.Shown.Clear();
+                installedData = data;
+            }
             Activity = new MainActivity();
             Activity.PerformCreate(null);
             Activity.PerformStart();
@@ -74,7 +92,8 @@ namespace QuoteTestDevice
             var sb = new StringBuilder();
             foreach (var layer in Layers())
             {
-                sb.AppendLine((layer == Application.Current.MainPage ? "== page " : "== popup ") + layer.GetType().Name);
+                sb.AppendLine((layer == Application.Current.MainPage ? "== page " : "== popup ") + layer.GetType().Name
+                    + (layer.BackgroundColor.IsDefault ? "" : " background " + layer.BackgroundColor.ToHex()));
                 foreach (var (element, depth) in Shown(layer))
                     sb.AppendLine(new string(' ', 2 * depth + 2) + Describe(element));
             }
@@ -101,9 +120,69 @@ namespace QuoteTestDevice
                     promptText = null;
                     return "answered " + button;
                 }
-                var hit = Find(target, e => true);
-                return hit == null ? null : Touch(hit);
+                var hit = Find(target, e => true) ?? FindNear(target);
+                if (hit == null)
+                    return TouchCanvasOver(target);
+                foreach (var popup in PopupsAbove(hit))
+                    popup.SendBackgroundClick();
+                return Touch(hit);
             }, "not on screen: " + target);
+        }
+
+        /// <summary>
+        /// "X in Y": the X nearest to the shown element Y (e.g. the +1 of one habit row among several).
+        /// </summary>
+        Element FindNear(string target)
+        {
+            var at = target.IndexOf(" in ", StringComparison.Ordinal);
+            var scope = at < 0 ? null : Find(target.Substring(at + 4), e => true);
+            for (var element = scope; element != null; element = element.Parent)
+            {
+                var hit = Shown(element, 0, 0, 0, 1, 1, true).Select(s => s.Item1).FirstOrDefault(e =>
+                    NameOf(e) == target.Substring(0, at) || string.Equals(TextOf(e)?.Trim(), target.Substring(0, at), StringComparison.OrdinalIgnoreCase));
+                if (hit != null)
+                    return hit;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The popups drawn above the element's layer (a touch reaches it through their backgrounds), top first.
+        /// </summary>
+        List<Rg.Plugins.Popup.Pages.PopupPage> PopupsAbove(Element hit)
+        {
+            var layers = Layers().ToList();
+            var root = hit;
+            while (!layers.Contains(root) && root.Parent != null)
+                root = root.Parent;
+            return layers.Skip(layers.IndexOf(root) + 1).OfType<Rg.Plugins.Popup.Pages.PopupPage>().Reverse().ToList();
+        }
+
+        /// <summary>
+        /// A finger on an element under the top popup: a touch-enabled canvas of that popup (an overlay) takes the touch there.
+        /// </summary>
+        string TouchCanvasOver(string target)
+        {
+            var layers = Layers().ToList();
+            var under = layers.Take(layers.Count - 1).Reverse().SelectMany(l => Shown(l).Select(s => s.Item1)).OfType<VisualElement>()
+                .FirstOrDefault(e => NameOf(e) == target || string.Equals(TextOf(e)?.Trim(), target, StringComparison.OrdinalIgnoreCase));
+            if (under == null)
+                return null;
+            var frame = PixelFrame(under);
+            var point = new Point(frame.Center.X, frame.Center.Y);
+            var canvas = Shown(layers.Last()).Select(s => s.Item1).OfType<SkiaSharp.Views.Forms.SKCanvasView>()
+                .LastOrDefault(c => c.EnableTouchEvents && PixelFrame(c).Contains(point));
+            if (canvas == null)
+                return null;
+            var origin = PixelFrame(canvas).Location;
+            ((SkiaSharp.Views.Forms.ISKCanvasViewController)canvas).OnTouch(new SkiaSharp.Views.Forms.SKTouchEventArgs(new SkiaSharp.SKPoint((float)(point.X - origin.X), (float)(point.Y - origin.Y))));
+            return $"touched {canvas.GetType().Name} over {target}";
+        }
+
+        static Rectangle PixelFrame(VisualElement view)
+        {
+            var native = Platform.GetRenderer(view).View;
+            return new Rectangle(native.Left, native.Top, native.Width, native.Height);
         }
 
         /// <summary>
@@ -125,9 +204,21 @@ namespace QuoteTestDevice
                 }
                 for (var i = words.Length; i >= 1; i--)
                 {
-                    if (!(Find(string.Join(" ", words.Take(i)), e => e is InputView) is InputView input))
-                        continue;
+                    var field = Find(string.Join(" ", words.Take(i)), e => e is InputView || e is Picker || e is TimePicker);
                     var text = string.Join(" ", words.Skip(i));
+                    // A picker's list or clock: the user picks the item or time.
+                    if (field is Picker picker && picker.Items.Contains(text))
+                    {
+                        picker.SelectedIndex = picker.Items.IndexOf(text);
+                        return "picked " + text;
+                    }
+                    if (field is TimePicker clock && TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var time))
+                    {
+                        clock.Time = time;
+                        return "picked " + text;
+                    }
+                    if (!(field is InputView input))
+                        continue;
                     var controller = (IElementController)input;
                     controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
                     input.Text = text;
@@ -186,7 +277,7 @@ namespace QuoteTestDevice
         /// <summary>
         /// The user taps notification n; a scheduled one first fires (its time has come) and shows.
         /// </summary>
-        public string OpenNotification(int number)
+        public string OpenNotification(int number, string action = null)
         {
             var list = NotificationList();
             if (number < 1 || number > list.Count)
@@ -204,6 +295,16 @@ namespace QuoteTestDevice
                     return "the alarm showed nothing";
             }
             var notification = (AndroidApp.Notification)source;
+            if (action != null)
+            {
+                // A button of the notification: its intent goes out as the button's, the app is not opened.
+                var button = notification.Actions.FirstOrDefault(a => string.Equals(a.Title, action, StringComparison.OrdinalIgnoreCase));
+                if (button == null)
+                    return $"no button {action}; the notification has: {string.Join(", ", notification.Actions.Select(a => a.Title))}";
+                button.ActionIntent.Send();
+                Settle();
+                return $"pressed {button.Title} on {title}";
+            }
             if (notification.AutoCancel)
                 AndroidApp.NotificationManager.Shown.Remove(AndroidApp.NotificationManager.Shown.First(n => n.Value == notification).Key);
             Deliver(notification.ContentIntent.Intent);
@@ -324,9 +425,25 @@ namespace QuoteTestDevice
         static void Enable(Element element)
         {
             if (element is VisualElement visual && !visual.IsPlatformEnabled)
+            {
                 visual.IsPlatformEnabled = true;
+                if (visual is ScrollView scroll)
+                    scroll.ScrollToRequested += OnScrollToRequested;
+            }
             foreach (var child in element.LogicalChildren)
                 Enable(child);
+        }
+
+        /// <summary>
+        /// What a native scroll view does on ScrollToAsync: moves there (no further than its content goes) and reports the scroll finished.
+        /// </summary>
+        static void OnScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            var scroll = (IScrollViewController)sender;
+            var point = e.Mode == ScrollToMode.Element ? scroll.GetScrollPositionForElement((VisualElement)e.Element, e.Position) : new Point(e.ScrollX, e.ScrollY);
+            var view = (ScrollView)sender;
+            scroll.SetScrolledPosition(Math.Max(0, Math.Min(point.X, view.ContentSize.Width - view.Width)), Math.Max(0, Math.Min(point.Y, view.ContentSize.Height - view.Height)));
+            scroll.SendScrollFinished();
         }
 
         /// <summary>
@@ -369,7 +486,19 @@ namespace QuoteTestDevice
         IEnumerable<Element> Children(Element element)
         {
             var children = element.LogicalChildren;
-            if (children.Count == 0 && Property(element, "ItemsSource") is IEnumerable items && Property(element, "ItemTemplate") is DataTemplate template)
+            if (element is StructuredItemsView list && (list.Header is View || list.Footer is View))
+            {
+                // A collection's header and footer views, drawn around its rows.
+                var ends = new[] { list.Header as View, list.Footer as View };
+                foreach (var end in ends.Where(v => v != null && v.Parent == null))
+                {
+                    end.Parent = list;
+                    Enable(end);
+                }
+                var rows = list.ItemsSource != null && list.ItemTemplate != null ? Items(list, list.ItemsSource, list.ItemTemplate) : new Element[0];
+                return ends.Take(1).Concat(rows).Concat(ends.Skip(1)).Where(v => v != null);
+            }
+            if ((children.Count == 0 || element is ItemsView) && Property(element, "ItemsSource") is IEnumerable items && Property(element, "ItemTemplate") is DataTemplate template)
                 return Items(element, items, template);
             return children;
         }
@@ -380,12 +509,23 @@ namespace QuoteTestDevice
         IEnumerable<Element> Items(Element list, IEnumerable items, DataTemplate template)
         {
             var views = itemViews.GetOrCreateValue(list);
+            if (items is INotifyCollectionChanged observable && !watchedItems.TryGetValue(observable, out _))
+            {
+                // A replaced row is bound afresh, as a list renderer rebinds a changed item.
+                watchedItems.Add(observable, list);
+                observable.CollectionChanged += (sender, e) =>
+                {
+                    if (e.Action == NotifyCollectionChangedAction.Replace)
+                        foreach (var item in e.NewItems)
+                            views.Remove(item);
+                };
+            }
             var shown = new List<Element>();
             foreach (var item in items)
             {
-                if (item == null)
-                    continue;
-                if (!views.TryGetValue(item, out var view))
+                // A null item is a row too (bound to null); the list itself stands as its key.
+                var key = item ?? list;
+                if (!views.TryGetValue(key, out var view))
                 {
                     var content = (template is DataTemplateSelector selector ? selector.SelectTemplate(item, list) : template).CreateContent();
                     view = content as View ?? (content as ViewCell)?.View;
@@ -394,15 +534,23 @@ namespace QuoteTestDevice
                     view.BindingContext = item;
                     view.Parent = list;
                     Enable(view);
-                    views[item] = view;
+                    views[key] = view;
                 }
                 shown.Add(view);
+            }
+            if (list is ItemsView itemsView)
+            {
+                // The rows on screen are the list's logical children, as the Android renderer makes them.
+                foreach (var gone in itemsView.LogicalChildren.Except(shown).ToList())
+                    itemsView.RemoveLogicalChild(gone);
+                foreach (var row in shown.Except(itemsView.LogicalChildren).ToList())
+                    itemsView.AddLogicalChild(row);
             }
             return shown;
         }
 
         /// <summary>
-        /// The shown element (top layer first) whose x:Name is the target, else whose text is, else whose text holds it.
+        /// The shown element (top layer first) whose x:Name is the target, else whose text is, else the image showing that file, else whose text holds it.
         /// </summary>
         Element Find(string target, Func<Element, bool> kind)
         {
@@ -412,7 +560,9 @@ namespace QuoteTestDevice
                 var hit = shown.FirstOrDefault(e => NameOf(e) == target)
                     ?? shown.FirstOrDefault(e => string.Equals(TextOf(e)?.Trim(), target, StringComparison.OrdinalIgnoreCase)
                         || string.Equals(Property(e, "Placeholder") as string, target, StringComparison.OrdinalIgnoreCase))
-                    ?? shown.FirstOrDefault(e => TextOf(e)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0);
+                    ?? shown.FirstOrDefault(e => e is Image image && image.Source is FileImageSource file && file.File == target)
+                    ?? shown.FirstOrDefault(e => TextOf(e)?.IndexOf(target, StringComparison.OrdinalIgnoreCase) >= 0)
+                    ?? shown.FirstOrDefault(e => e.GetType().Name == target); // a tile with neither name nor text, by its kind as the screen prints it
                 if (hit != null || !(Property(layer, "BackgroundInputTransparent") is true))
                     return hit;
             }
@@ -484,6 +634,10 @@ namespace QuoteTestDevice
                     return "selected item " + what;
                 }
             }
+            // A finger on a composite view lands on the inner part that takes the tap.
+            var inner = Shown(hit, scrolled: true).Select(s => s.Item1).FirstOrDefault(e => e != hit && (e is Button || e is View v && v.GestureRecognizers.OfType<TapGestureRecognizer>().Any()));
+            if (inner != null)
+                return Touch(inner);
             return "nothing takes a tap at " + hit.GetType().Name;
         }
 
@@ -507,6 +661,10 @@ namespace QuoteTestDevice
                 sb.Append(" (").Append(placeholder).Append(')');
             if (element is Switch toggle)
                 sb.Append(toggle.IsToggled ? " on" : " off");
+            if (element is Picker picker && picker.SelectedIndex >= 0 && picker.SelectedIndex < picker.Items.Count)
+                sb.Append(" [").Append(picker.Items[picker.SelectedIndex]).Append(']');
+            if (element is TimePicker clock)
+                sb.Append(' ').Append(clock.Time.ToString(@"hh\:mm"));
             if (element is CheckBox check)
                 sb.Append(check.IsChecked ? " checked" : " unchecked");
             if (element is Image image && image.Source != null)

@@ -21,6 +21,7 @@ namespace PanCardView
         private IEnumerable _itemsSource;
         private DataTemplate _itemTemplate;
         private int _selectedIndex;
+        private bool _appearPending;
 
         public CardsView()
         {
@@ -111,15 +112,33 @@ namespace PanCardView
                 var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
                 CurrentView = (View)template.CreateContent();
                 CurrentView.BindingContext = item;
-                ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(item));
                 Children.Insert(0, CurrentView);
-                ItemAppeared?.Invoke(this, new ItemAppearedEventArgs(item));
+                // The card appears on the main thread once it is laid out on screen, not while the view is being built.
+                _appearPending = true;
+                if (Width > 0)
+                    Device.BeginInvokeOnMainThread(Appear);
             }
 
             foreach (var indicators in Children.OfType<IndicatorsControl>())
             {
                 indicators.Update(ItemsSource?.Cast<object>().Count() ?? 0, SelectedIndex);
             }
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+            if (_appearPending)
+                Device.BeginInvokeOnMainThread(Appear);
+        }
+
+        private void Appear()
+        {
+            if (!_appearPending || CurrentView == null)
+                return;
+            _appearPending = false;
+            ItemAppearing?.Invoke(this, new ItemAppearingEventArgs(CurrentView.BindingContext));
+            ItemAppeared?.Invoke(this, new ItemAppearedEventArgs(CurrentView.BindingContext));
         }
 
         private void Swipe(ItemSwipeDirection direction)

@@ -289,7 +289,7 @@ namespace QuoteTestServer
             // ---- wisdom corner, core values ----
             On<GetWisdomCornerRecommendationsRequest>(GetWisdomCornerRecommendationsRequest.Url, (q, r) => new GetWisdomCornerRecommendationsResponse
             {
-                categoryDefinitions = Categories, unlockedPlaylistIds = Unlocked(), unlockedContentNextRefreshTimestamp = Ms(Today.AddDays(1))
+                categoryDefinitions = Categories, unlockedPlaylistIds = Unlocked(r.me), unlockedContentNextRefreshTimestamp = Ms(Today.AddDays(1))
             });
             On<GetWisdomCornerSearchContentRequest>(GetWisdomCornerSearchContentRequest.Url, (q, r) => new GetWisdomCornerSearchContentResponse { searchPageContent = SearchPage() });
             On<GetRecommendedPlaylistForActiveRequest>(GetRecommendedPlaylistForActiveRequest.Url, (q, r) => new GetRecommendedPlaylistForActiveResponse
@@ -299,7 +299,7 @@ namespace QuoteTestServer
             });
             On<GetWisdomsCornerRequest>(GetWisdomsCornerRequest.Url, (q, r) => new GetWisdomsCornerResponse
             {
-                wisdomsCorner = new WisdomsCornerMessage { categories = Categories, searchPageContent = SearchPage(), unlockedPlaylistIds = Unlocked() }
+                wisdomsCorner = new WisdomsCornerMessage { categories = Categories, searchPageContent = SearchPage(), unlockedPlaylistIds = Unlocked(r.me) }
             });
             On<GetRecommendedCoreValueQuotesRequest>(GetRecommendedCoreValueQuotesRequest.Url, (q, r) => new GetRecommendedCoreValueQuotesResponse
             {
@@ -334,7 +334,8 @@ namespace QuoteTestServer
                 var me = r.Me;
                 var p = Need(FindPrinciple(me, q.principleId));
                 p.experience += M.principleSettings.reflectPrinciplePoints;
-                p.lastReflectedTime = Now;
+                if (q.autoReflect)
+                    p.lastReflectedTime = Now;
                 me.Actions.Add((q.autoReflect ? 1 : 2, Now));
                 if (string.IsNullOrWhiteSpace(q.description))
                     return new ReflectPrincipleResponse();

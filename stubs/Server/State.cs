@@ -169,9 +169,10 @@ namespace QuoteTestServer
         List<Playlist> Similar(Playlist p) => Catalog.Where(x => x.id != p?.id && x.type == (p?.type ?? PlaylistType.TopQuotes)).Take(3).ToList();
 
         /// <summary>
-        /// Free users get every other catalog playlist, the other half on alternate days.
+        /// Free users get every other catalog playlist, the other half on alternate days; their own playlists always.
         /// </summary>
-        List<long> Unlocked() => Catalog.Where((p, i) => i % 2 == (int)(Today.Ticks / TimeSpan.TicksPerDay % 2)).Select(p => p.id).ToList();
+        List<long> Unlocked(Acct me) => Catalog.Where((p, i) => i % 2 == (int)(Today.Ticks / TimeSpan.TicksPerDay % 2)).Select(p => p.id)
+            .Concat(me == null ? new long[0] : me.Playlists.Select(p => p.id).Concat(new[] { me.LikedId, me.OwnId, me.MixId })).ToList();
 
         static Playlist Radio(string name, IEnumerable<Quote> quotes) =>
             new Playlist { type = PlaylistType.QuoteRadio, name = name, quotes = quotes.Distinct().Take(15).ToList(), numOfQuotes = Math.Min(15, quotes.Distinct().Count()) };
@@ -372,7 +373,7 @@ namespace QuoteTestServer
             return new LoginResponse
             {
                 user = me.User, loginStatus = LoginResponse.SuccessfulLogin,
-                likedQuotesPlaylist = Liked(me), dailyMix = Mix(me), unlockedPlaylistIds = Unlocked(),
+                likedQuotesPlaylist = Liked(me), dailyMix = Mix(me), unlockedPlaylistIds = Unlocked(me),
                 library = new Library
                 {
                     ownQuotesPlaylist = Own(me), userPlaylists = me.Playlists,

@@ -1,7 +1,6 @@
 // Stand-in of Sharpnado.Presentation.Forms.CustomViews.Tabs: a tab bar whose tapped tab becomes SelectedIndex, its tab items, and the ViewSwitcher that shows the selected view.
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.Linq;
 using Sharpnado.Presentation.Forms.CustomViews;
 using Xamarin.Forms;
 
@@ -81,20 +80,19 @@ namespace Sharpnado.Presentation.Forms.CustomViews.Tabs
         }
 
         /// <summary>
-        /// SelectedIndex counts the selectable tabs only, so it matches the order of the views in a ViewSwitcher.
+        /// SelectedIndex is the tapped tab's position in Tabs; a tab that is not selectable leaves it unchanged.
         /// </summary>
         private void OnTabTapped(TabItem tab)
         {
             if (tab.IsSelectable)
-                SelectedIndex = Tabs.Where(t => t.IsSelectable).ToList().IndexOf(tab);
+                SelectedIndex = Tabs.IndexOf(tab);
         }
 
         private void UpdateSelection()
         {
-            var selectable = Tabs.Where(t => t.IsSelectable).ToList();
-            for (int i = 0; i < selectable.Count; i++)
+            for (int i = 0; i < Tabs.Count; i++)
             {
-                selectable[i].IsSelected = i == SelectedIndex;
+                Tabs[i].IsSelected = i == SelectedIndex;
             }
         }
     }

@@ -25,6 +25,11 @@ namespace Plugin.InAppBilling
                 TransactionDateUtc = DateTime.UtcNow
             });
         }
+
+        /// <summary>
+        /// For tests only: the store forgets every recorded purchase.
+        /// </summary>
+        public static void ClearPurchases() => Purchases.Clear();
     }
 
     public interface IInAppBilling

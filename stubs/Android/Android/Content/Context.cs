@@ -52,7 +52,10 @@ namespace Android.Content
             if (running != null)
                 running.PerformNewIntent(intent);
             else
+            {
                 StartedActivities.Add(intent);
+                Console.WriteLine($"[activity] {intent.Action} {intent.DataString ?? intent.GetStringExtra(Intent.ExtraText)}");
+            }
         }
 
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)

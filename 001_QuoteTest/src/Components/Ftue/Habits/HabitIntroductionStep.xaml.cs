@@ -54,7 +54,7 @@ namespace QuoteTest.Components.Ftue.Habits
 
         private async void OnAlreadyHaveAccountClicked(object sender, EventArgs e)
         {
-            await PopupManager.PushModalAsync(new SecureAccountPopup(), true);
+            await PopupManager.PushModalAsync(new SecureAccountPopup(false), true);
         }
 
         private void cachedImage_Success(object sender, CachedImageEvents.SuccessEventArgs e)

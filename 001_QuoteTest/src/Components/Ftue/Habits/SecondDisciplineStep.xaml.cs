@@ -63,7 +63,7 @@ namespace QuoteTest.Components.Ftue.Habits
 
       async void OnAlreadyHaveAccountClicked(object sender, EventArgs e)
       {
-         await PopupManager.PushModalAsync(new SecureAccountPopup(), true);
+         await PopupManager.PushModalAsync(new SecureAccountPopup(false), true);
       }
 
       void cachedImage_Success(object sender, SuccessEventArgs e)

@@ -91,7 +91,7 @@ namespace QuoteTest.Components.Popups.Playlists
                 // stays open.
                 if (await ProgressionUtil.CanUseFeature(FeatureId.CreateQuotePlaylist, GoPremiumReason.AddToActive))
                 {
-                    await PopupManager.PushModalAsync(new EditPlaylistPopup(null, null, null), true);
+                    await PopupManager.PushModalAsync(new EditPlaylistPopup(null, quote, CreatePlaylistClosed), true);
                 }
             }
         }
