@@ -1,4 +1,7 @@
 using Microsoft.AspNetCore.Builder;
+using QuoteTest.Components.Popups;
+using QuoteTest.Components.Tutorial;
+using QuoteTest.Scripts.Models;
 using QuoteTestDevice;
 using Xamarin.Forms;
 using Xunit;
@@ -39,6 +42,8 @@ namespace QuoteTest.Tests
         {
             dataFolder ??= Directory.CreateTempSubdirectory("quotetest-").FullName;
             Environment.SetEnvironmentVariable("QUOTETEST_DATA", dataFolder);
+            // As the app does on a relogin: tutorials left by an earlier start in this process stop polling.
+            TutorialModel.Instance.DisposeAllActiveTutorials();
             var phone = new Phone();
             phone.Start();
             return phone;
@@ -54,6 +59,35 @@ namespace QuoteTest.Tests
             phone.Tap("Continue");
             phone.Tap("BtnNext");
             WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage);
+            return phone;
+        }
+
+        /// <summary>
+        /// A new user on MainPage once the first-session tutorial has put up its overlay, so the popups opened next lie above it.
+        /// </summary>
+        public static Phone StartUnderTutorial(string dataFolder = null)
+        {
+            var phone = StartRegistered(dataFolder);
+            WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null, 5);
+            return phone;
+        }
+
+        /// <summary>
+        /// A new user who has been through the first-session tutorial steps named (all of them when none is), as their
+        /// last screens report them, and starts the app again on MainPage.
+        /// </summary>
+        public static Phone StartAfterTutorial(string dataFolder = null, params TutorialStepType[] finished)
+        {
+            dataFolder ??= Directory.CreateTempSubdirectory("quotetest-").FullName;
+            var phone = StartRegistered(dataFolder);
+            TutorialModel.Instance.DisposeAllActiveTutorials();
+            foreach (var step in finished.Length > 0 ? finished : Enum.GetValues<TutorialStepType>())
+                TutorialModel.Instance.CompleteTutorialStep(step);
+            phone.Wait(1);
+            phone.Quit();
+            phone = Start(dataFolder);
+            WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage);
+            phone.Wait(1);
             return phone;
         }
 

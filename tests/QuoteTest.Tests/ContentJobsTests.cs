@@ -30,8 +30,7 @@ namespace QuoteTest.Tests
         /// </summary>
         static Phone StartInWisdomCorner()
         {
-            var phone = AppHarness.StartRegistered();
-            AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null, 5);
+            var phone = AppHarness.StartUnderTutorial();
             _ = WisdomsCornerPopup.Show();
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Top quotes")));
             return phone;

@@ -16,16 +16,6 @@ namespace QuoteTest.Tests
     public class PremiumJobTests
     {
         /// <summary>
-        /// A new user on MainPage once the first-session tutorial has put up its overlay, so the popups opened next lie above it.
-        /// </summary>
-        static QuoteTestDevice.Phone StartUnderTutorial(string data = null)
-        {
-            var phone = AppHarness.StartRegistered(data);
-            AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null, 5);
-            return phone;
-        }
-
-        /// <summary>
         /// A locked feature offers premium; Subscribe, then Complete purchase at the price the store gave.
         /// </summary>
         static void Subscribe(QuoteTestDevice.Phone phone)
@@ -42,7 +32,7 @@ namespace QuoteTest.Tests
         public void UnpaidSubscribeEndsCancelledAndRestoreFindsNothing()
         {
             CrossInAppBilling.ClearPurchases();
-            var phone = StartUnderTutorial();
+            var phone = AppHarness.StartUnderTutorial();
 
             Subscribe(phone);
             phone.Wait(1);
@@ -62,7 +52,7 @@ namespace QuoteTest.Tests
         public void RecordedPurchaseIsValidatedByTheServerAndOpensTheGates()
         {
             var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
-            var phone = StartUnderTutorial(data);
+            var phone = AppHarness.StartUnderTutorial(data);
             Assert.Contains("#UpgradeButton", phone.Screen());
             CrossInAppBilling.RecordPurchase("premium.yearly");
             try

@@ -60,23 +60,6 @@ namespace QuoteTest.Tests
         }
 
         /// <summary>
-        /// A new user who has been through the first-session tutorial steps named (as their last screens report them) and starts the app again.
-        /// </summary>
-        static Phone StartAfter(string data, params TutorialStepType[] finished)
-        {
-            var phone = AppHarness.StartRegistered(data);
-            TutorialModel.Instance.DisposeAllActiveTutorials();
-            foreach (var step in finished)
-                TutorialModel.Instance.CompleteTutorialStep(step);
-            phone.Wait(1);
-            phone.Quit();
-            phone = AppHarness.Start(data);
-            Assert.True(AppHarness.WaitFor(phone, () => Application.Current.MainPage is MainPage));
-            phone.Wait(1);
-            return phone;
-        }
-
-        /// <summary>
         /// "+" > Add Mood Entry, then the four steps.
         /// </summary>
         static void CheckIn(Phone phone, string face, string feeling, string activity, string note)
@@ -104,7 +87,7 @@ namespace QuoteTest.Tests
         public void MoodCheckInIsSavedEditedAndDeletedThroughTheJournal()
         {
             var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
-            var phone = StartAfter(data, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
+            var phone = AppHarness.StartAfterTutorial(data, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
             CheckIn(phone, "mood_4", "Happy", "Work", "Busy day");
             CheckIn(phone, "mood_2", "Tired", "Sport", null);
             var good = MoodsModel.Instance.MoodEntries.Single(m => m.MoodRank == 4);
@@ -157,7 +140,7 @@ namespace QuoteTest.Tests
         public void MilestoneIsMarkedOnlyAfterTheJourneyIntroductionAndThenShown()
         {
             var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
-            var phone = StartAfter(data, TutorialStepType.CompleteHabit);
+            var phone = AppHarness.StartAfterTutorial(data, TutorialStepType.CompleteHabit);
             var start = JourneyModel.Instance.CurrentMilestone;
             Assert.Equal("Start 1 habit", start.Name);
 
@@ -189,7 +172,7 @@ namespace QuoteTest.Tests
         [Fact]
         public void LockedJournalOffersAHabitAndOpensWhenOneIsCreated()
         {
-            var phone = StartAfter(Directory.CreateTempSubdirectory("quotetest-").FullName, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
+            var phone = AppHarness.StartAfterTutorial(null, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
             // The remote config asks one habit more than the user has for the journal.
             var needed = HabitModel.Instance.NumOfHabits + 1;
             var features = AppMechanics.Instance.featureInfos;
@@ -220,7 +203,7 @@ namespace QuoteTest.Tests
         [Fact]
         public void StatsTabShowsMoodCountsAndALockedChartLeadsToPremium()
         {
-            var phone = StartAfter(Directory.CreateTempSubdirectory("quotetest-").FullName, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
+            var phone = AppHarness.StartAfterTutorial(null, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
             CheckIn(phone, "mood_4", "Happy", "Work", null);
             CheckIn(phone, "mood_2", "Tired", "Sport", null);
             Main.HomeView.PrinciplesController.GetPrincipleRenderer(0).GetFirstHabitView().OnAddIconHolder();
