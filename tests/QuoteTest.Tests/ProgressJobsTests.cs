@@ -217,8 +217,8 @@ namespace QuoteTest.Tests
             Assert.NotNull(stats);
 
             Tap(phone, "Moods Timeline");
-            var screen = phone.Screen();
-            Assert.Contains("#OverallAvgLabel \"3\"", screen);
+            var screen = "";
+            Assert.True(AppHarness.WaitFor(phone, () => (screen = phone.Screen()).Contains("#OverallAvgLabel \"3\"")), screen);
             Assert.Equal(new[] { "0", "1", "0", "1", "0" }, screen.Split('\n').Where(l => l.Contains("#MoodCounterLabel")).Select(l => l.Split('"')[1]));
 
             // Unpaid: the weekly mood chart is locked and leads to premium; once bought it is drawn.
