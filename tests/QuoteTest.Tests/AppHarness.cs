@@ -92,6 +92,27 @@ namespace QuoteTest.Tests
         }
 
         /// <summary>
+        /// The popup of that type once it is open; fails with the screen when it does not open.
+        /// </summary>
+        public static T Opened<T>(Phone phone) where T : Rg.Plugins.Popup.Pages.PopupPage
+        {
+            if (!WaitFor(phone, () => PopupManager.FindOpenedPopup<T>() != null))
+                Assert.Fail(phone.Screen());
+            return PopupManager.FindOpenedPopup<T>();
+        }
+
+        /// <summary>
+        /// The app's own task, run to its end while the phone's main loop turns.
+        /// </summary>
+        public static T Done<T>(Phone phone, Task<T> task)
+        {
+            Assert.True(WaitFor(phone, () => task.IsCompleted));
+            return task.Result;
+        }
+
+        public static void Done(Phone phone, Task task) => Assert.True(WaitFor(phone, () => task.IsCompleted));
+
+        /// <summary>
         /// Pumps the main loop until the condition holds, at most ten seconds.
         /// </summary>
         public static bool WaitFor(Phone phone, Func<bool> condition, double seconds = 10)

@@ -36,18 +36,6 @@ namespace QuoteTest.Tests
             return phone;
         }
 
-        static T Open<T>(Phone phone) where T : Rg.Plugins.Popup.Pages.PopupPage
-        {
-            Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<T>() != null), phone.Screen());
-            return PopupManager.FindOpenedPopup<T>();
-        }
-
-        static T Await<T>(Phone phone, Task<T> task)
-        {
-            Assert.True(AppHarness.WaitFor(phone, () => task.IsCompleted));
-            return task.Result;
-        }
-
         static string Top(Phone phone) => phone.Screen().Split("== popup").Last();
 
         /// <summary>
@@ -55,7 +43,7 @@ namespace QuoteTest.Tests
         /// </summary>
         static List<string> ServerQuotes(Phone phone, PlaylistWrapper playlist)
         {
-            return Await(phone, PlaylistsModel.Instance.GetPlaylistQuotes(new PlaylistWrapper(playlist.Id, playlist.Name, playlist.Type))).Quotes.Select(q => q.text).ToList();
+            return AppHarness.Done(phone, PlaylistsModel.Instance.GetPlaylistQuotes(new PlaylistWrapper(playlist.Id, playlist.Name, playlist.Type))).Quotes.Select(q => q.text).ToList();
         }
 
         [Fact]
@@ -67,13 +55,13 @@ namespace QuoteTest.Tests
 
             phone.Tap("Legends");
             phone.Tap("The Stoics");
-            Open<LifePrinciplesPopup>(phone);
+            AppHarness.Opened<LifePrinciplesPopup>(phone);
             Assert.Contains("Focus on what I can control", Top(phone));
             phone.Back();
 
             // A premium list stays closed to a free user: the upgrade toast comes instead.
             phone.Tap("A calm life");
-            Open<GoPremiumToast>(phone);
+            AppHarness.Opened<GoPremiumToast>(phone);
             Assert.Null(PopupManager.FindOpenedPopup<LifePrinciplesPopup>());
             phone.Quit();
         }
@@ -102,19 +90,19 @@ namespace QuoteTest.Tests
         {
             var phone = StartInWisdomCorner();
             phone.Tap("Top quotes");
-            var view = Open<PlaylistView>(phone);
+            var view = AppHarness.Opened<PlaylistView>(phone);
             Assert.Equal(8, view.Playlist.Quotes.Count);
             Assert.Contains("1/8", Top(phone));
 
             phone.Tap("BtnAddToActive");
-            Open<GoPremiumToast>(phone);
+            AppHarness.Opened<GoPremiumToast>(phone);
             Assert.False(LibraryModel.Instance.IsSubscribed(view.Playlist));
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is PlaylistView));
 
             phone.Tap("AuthorHolder");
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is PlaylistView author && author.Playlist.Name == "Marcus Aurelius"));
             phone.Tap("BtnSimilar");
-            Open<SimilarPlaylistsPopup>(phone);
+            AppHarness.Opened<SimilarPlaylistsPopup>(phone);
             Assert.Contains("Seneca", Top(phone));
             Assert.DoesNotContain("Marcus Aurelius", Top(phone));
             phone.Quit();
@@ -128,9 +116,9 @@ namespace QuoteTest.Tests
             try
             {
                 phone.Tap("Daily mix");
-                Open<PlaylistView>(phone);
+                AppHarness.Opened<PlaylistView>(phone);
                 phone.Tap("BtnCustomise");
-                Open<PaymentConversionPopup>(phone);
+                AppHarness.Opened<PaymentConversionPopup>(phone);
                 phone.Tap("SUBSCRIBE");
                 phone.Tap("COMPLETE PURCHASE");
                 Assert.True(AppHarness.WaitFor(phone, () => UserModel.Instance.FeatureStatus.premium
@@ -143,16 +131,16 @@ namespace QuoteTest.Tests
             phone.Tap("Ok, lets go!");
 
             phone.Tap("BtnCustomise");
-            Open<DailyMixPersonilizationPopup>(phone);
+            AppHarness.Opened<DailyMixPersonilizationPopup>(phone);
             Assert.True(AppHarness.WaitFor(phone, () => Top(phone).Contains("Available Tags")));
             phone.Tap("Seneca");
             phone.Tap("BtnUpdateNow");
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<DailyMixPersonilizationPopup>() == null));
-            Assert.Contains(Await(phone, PlaylistsModel.Instance.GetDailyMixPersonalization()).myTags, t => t.name == "Seneca");
+            Assert.Contains(AppHarness.Done(phone, PlaylistsModel.Instance.GetDailyMixPersonalization()).myTags, t => t.name == "Seneca");
             phone.Back();
 
             phone.Tap("Seneca");
-            var seneca = Open<PlaylistView>(phone).Playlist;
+            var seneca = AppHarness.Opened<PlaylistView>(phone).Playlist;
             phone.Tap("BtnAddToActive");
             Assert.True(AppHarness.WaitFor(phone, () => LibraryModel.Instance.IsSubscribed(seneca)));
             phone.Tap("RightIcon");
@@ -167,7 +155,7 @@ namespace QuoteTest.Tests
             var phone = StartInWisdomCorner();
             var shared = Context.StartedActivities.Count;
             phone.Tap("Top quotes");
-            var top = Open<PlaylistView>(phone).Playlist;
+            var top = AppHarness.Opened<PlaylistView>(phone).Playlist;
             var quote = top.Quotes[0];
 
             phone.Tap("BtnLike");
@@ -180,7 +168,7 @@ namespace QuoteTest.Tests
             phone.Tap("Share Url");
             phone.Tap("BtnShare");
             phone.Tap("Share as Image");
-            Open<ShareQuoteImagePopup>(phone);
+            AppHarness.Opened<ShareQuoteImagePopup>(phone);
             phone.Tap("BtnShare");
             Assert.True(AppHarness.WaitFor(phone, () => Context.StartedActivities.Count == shared + 3));
             var sent = Context.StartedActivities.Skip(shared).ToList();
@@ -207,7 +195,7 @@ namespace QuoteTest.Tests
 
             phone.Tap("BtnMoreOptions");
             phone.Tap("Attach to Principle");
-            Open<SelectPrinciplePopup>(phone);
+            AppHarness.Opened<SelectPrinciplePopup>(phone);
             phone.Tap("Be grateful");
             var grateful = PrinciplesModel.Instance.GetAllPrinciples().Find(p => p.Title == "Be grateful");
             Assert.True(AppHarness.WaitFor(phone, () => grateful.AttachedQuotes.Any(a => a.Quote.id == quote.id)));
@@ -219,7 +207,7 @@ namespace QuoteTest.Tests
         {
             var phone = StartInWisdomCorner();
             phone.Tap("Top quotes");
-            Open<PlaylistView>(phone);
+            AppHarness.Opened<PlaylistView>(phone);
             var quotes = PopupManager.FindOpenedPopup<PlaylistView>().Playlist.Quotes;
             phone.Tap("BtnLike");
             QuotesModel.Instance.LikeQuote(quotes[1]);
@@ -236,21 +224,21 @@ namespace QuoteTest.Tests
         {
             var phone = StartInWisdomCorner();
             phone.Tap("CustomFrame");
-            Open<AddQuoteOrCollectionPopup>(phone);
+            AppHarness.Opened<AddQuoteOrCollectionPopup>(phone);
             phone.Tap("BtnAddQuote");
             phone.Type("EntryAuthor Grandma");
             phone.Type("EntryQuote Measure twice, cut once.");
             phone.Tap("BtnAction");
-            Open<AddToPlaylistMenu>(phone);
+            AppHarness.Opened<AddToPlaylistMenu>(phone);
             var own = LibraryModel.Instance.Library.OwnedQuotes;
             Assert.Equal(new[] { "Measure twice, cut once." }, ServerQuotes(phone, own));
             phone.Tap("BtnCancel");
 
             phone.Tap("My quotes");
-            Open<PlaylistView>(phone);
+            AppHarness.Opened<PlaylistView>(phone);
             phone.Tap("BtnMoreOptions");
             phone.Tap("Edit");
-            Open<EditQuotePopup>(phone);
+            AppHarness.Opened<EditQuotePopup>(phone);
             phone.Type("EntryQuote Measure twice, cut once, sand always.");
             phone.Tap("Save");
             Assert.True(AppHarness.WaitFor(phone, () => Top(phone).Contains("sand always")));
@@ -269,13 +257,13 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is WisdomsCornerPopup && phone.Screen().Contains("Stoic mornings")));
             var collection = LibraryModel.Instance.Library.UserPlaylists.Single();
             phone.Tap("Stoic mornings");
-            Open<PlaylistView>(phone);
+            AppHarness.Opened<PlaylistView>(phone);
             phone.Tap("RightIcon");
             phone.Tap("Edit");
             phone.Type("EntryName Stoic evenings");
             phone.Tap("SAVE");
             Assert.True(AppHarness.WaitFor(phone, () => collection.Name == "Stoic evenings"));
-            Assert.Equal("Stoic evenings", Await(phone, PlaylistsModel.Instance.GetFullPlaylistWrapper(collection.Id)).Name);
+            Assert.Equal("Stoic evenings", AppHarness.Done(phone, PlaylistsModel.Instance.GetFullPlaylistWrapper(collection.Id)).Name);
 
             phone.Tap("RightIcon");
             phone.Tap("Delete");
@@ -283,7 +271,7 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is WisdomsCornerPopup));
             Assert.Empty(LibraryModel.Instance.Library.UserPlaylists);
             Assert.DoesNotContain("Stoic", phone.Screen());
-            Assert.Null(Await(phone, PlaylistsModel.Instance.GetFullPlaylistWrapper(collection.Id)));
+            Assert.Null(AppHarness.Done(phone, PlaylistsModel.Instance.GetFullPlaylistWrapper(collection.Id)));
             phone.Quit();
         }
     }

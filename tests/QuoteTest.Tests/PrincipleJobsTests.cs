@@ -45,12 +45,6 @@ namespace QuoteTest.Tests
 
         static bool Shows(Phone phone, string text) => AppHarness.WaitFor(phone, () => phone.Screen().Contains(text), 3);
 
-        static T Popup<T>(Phone phone) where T : Rg.Plugins.Popup.Pages.PopupPage
-        {
-            AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<T>() != null);
-            return PopupManager.FindOpenedPopup<T>();
-        }
-
         /// <summary>
         /// A new user (Be grateful, Never stop learning, Take care of my body) past the first-session tutorial, with the principles loaded.
         /// </summary>
@@ -66,11 +60,11 @@ namespace QuoteTest.Tests
         /// </summary>
         static void FillPrinciple(Phone phone, string title, string coreValue)
         {
-            Popup<AddPrinciplePopup>(phone);
+            AppHarness.Opened<AddPrinciplePopup>(phone);
             if (title != null)
                 Type(phone, "PrincipleTitle " + title);
             Tap(phone, "BtnNext");
-            Popup<SelectCoreValuePopup>(phone);
+            AppHarness.Opened<SelectCoreValuePopup>(phone);
             if (coreValue != null)
                 Tap(phone, coreValue);
             Tap(phone, "BtnNext");
@@ -90,7 +84,7 @@ namespace QuoteTest.Tests
             var phone = StartPastTutorial();
             Tap(phone, "AddPrincipleButton");
             Tap(phone, "Add Principle");
-            var add = Popup<AddPrinciplePopup>(phone);
+            var add = AppHarness.Opened<AddPrinciplePopup>(phone);
             var next = add.FindByName<Button>("BtnNext");
             Assert.False(next.IsEnabled);
             Type(phone, "PrincipleTitle    ");
@@ -98,7 +92,7 @@ namespace QuoteTest.Tests
             Type(phone, "PrincipleTitle Be honest with myself");
             Tap(phone, "BtnNext");
 
-            var select = Popup<SelectCoreValuePopup>(phone);
+            var select = AppHarness.Opened<SelectCoreValuePopup>(phone);
             Assert.False(select.FindByName<Button>("BtnNext").IsEnabled);
             Tap(phone, "Courage");
             Tap(phone, "BtnNext");
@@ -112,7 +106,7 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => fifth.IsCompleted));
             Tap(phone, "AddPrincipleButton");
             Tap(phone, "Add Principle");
-            Assert.NotNull(Popup<PaymentConversionPopup>(phone));
+            Assert.NotNull(AppHarness.Opened<PaymentConversionPopup>(phone));
             Assert.Null(PopupManager.FindOpenedPopup<AddPrinciplePopup>());
             phone.Quit();
         }
@@ -124,7 +118,7 @@ namespace QuoteTest.Tests
             var phone = StartPastTutorial(data);
             var grateful = Mine("Be grateful");
             Tap(phone, "Be grateful");
-            Popup<PrinciplePreviewPopup>(phone);
+            AppHarness.Opened<PrinciplePreviewPopup>(phone);
             Tap(phone, "Notes");
             Tap(phone, "BtnAddNote");
             Type(phone, "NoteEditor I wrote one thing today");
@@ -150,7 +144,7 @@ namespace QuoteTest.Tests
             phone.Back();
 
             Tap(phone, "Never stop learning");
-            Popup<PrinciplePreviewPopup>(phone);
+            AppHarness.Opened<PrinciplePreviewPopup>(phone);
             Tap(phone, "BtnMoreOptions");
             Tap(phone, "Delete");
             Tap(phone, "Yes");
@@ -181,14 +175,14 @@ namespace QuoteTest.Tests
             Assert.Equal(new[] { quote.id }, principle.AttachedQuotes.Select(a => a.Quote.id));
 
             _ = PrinciplePreviewPopup.Show(principle);
-            var preview = Popup<PrinciplePreviewPopup>(phone);
+            var preview = AppHarness.Opened<PrinciplePreviewPopup>(phone);
             Tap(phone, "QuotesTab");
             Assert.True(Shows(phone, quote.text));
             // The attached quote's menu button, as its renderer in the tab raises it.
             var tab = Find<PreviewQuotesTab>(preview);
             var renderer = new AttachedQuoteRenderer { BindingContext = principle.AttachedQuotes[0] };
             typeof(PreviewQuotesTab).GetMethod("OnQuoteBtnMoreClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tab, new object[] { renderer, EventArgs.Empty });
-            Popup<QuoteMenu>(phone);
+            AppHarness.Opened<QuoteMenu>(phone);
             Tap(phone, "RemoveAttachedTo");
             Assert.True(AppHarness.WaitFor(phone, () => principle.AttachedQuotes.Count == 0));
             var onServer = Principles.GetAttachedQUotes(principle);
@@ -206,7 +200,7 @@ namespace QuoteTest.Tests
             var phone = StartPastTutorial();
             Tap(phone, "LifeChartTabIcon");
             Tap(phone, "Reflect");
-            var reflect = Popup<ReflectPopup>(phone);
+            var reflect = AppHarness.Opened<ReflectPopup>(phone);
             var cards = reflect.FindByName<PanCardView.CardsView>("CubeView");
             var first = (PrincipleWrapper)cards.SelectedItem;
             Assert.True(first.CanReflect());
@@ -235,13 +229,13 @@ namespace QuoteTest.Tests
             Tap(phone, "LifeChartTabIcon");
             Tap(phone, "Life principles");
             Tap(phone, "MoreOptionsButton");
-            Assert.False(Popup<PrincipleListOptionsPopup>(phone).FindByName<View>("BtnDelete").IsVisible);
+            Assert.False(AppHarness.Opened<PrincipleListOptionsPopup>(phone).FindByName<View>("BtnDelete").IsVisible);
             Tap(phone, "BtnClose");
             phone.Back();
 
             Tap(phone, "AddPrincipleListRenderer");
             Tap(phone, "Add Principle List");
-            var add = Popup<AddPrincipleListPopup>(phone);
+            var add = AppHarness.Opened<AddPrincipleListPopup>(phone);
             Assert.False(add.FindByName<Button>("BtnAddList").IsEnabled);
             Type(phone, "ListNameEntry Work rules");
             Tap(phone, "BtnAddList");
@@ -249,7 +243,7 @@ namespace QuoteTest.Tests
             var list = Principles.AllMyPrincipleList.First(l => l.Title == "Work rules");
 
             Tap(phone, "Work rules");
-            Popup<LifePrinciplesPopup>(phone);
+            AppHarness.Opened<LifePrinciplesPopup>(phone);
             Tap(phone, "BtnAddPrinciples");
             FillPrinciple(phone, "Finish what I start", "Discipline");
             Assert.True(AppHarness.WaitFor(phone, () => list.Principles.Count == 1));
@@ -273,14 +267,14 @@ namespace QuoteTest.Tests
             Tap(phone, "Growth");
             Assert.True(Shows(phone, "Becoming a little better each day."));
             Tap(phone, "Quotes");
-            Assert.NotNull(Popup<PlaylistView>(phone));
+            Assert.NotNull(AppHarness.Opened<PlaylistView>(phone));
             Assert.True(Shows(phone, "#PageTitleLabel \"Growth\""));
             phone.Back();
 
             Tap(phone, "Principles");
-            Popup<LifePrinciplesPopup>(phone);
+            AppHarness.Opened<LifePrinciplesPopup>(phone);
             Tap(phone, "Prepare for hard days");
-            Popup<PrinciplePreviewPopup>(phone);
+            AppHarness.Opened<PrinciplePreviewPopup>(phone);
             Tap(phone, "BtnMoreOptions");
             Assert.DoesNotContain("Delete", phone.Screen());
             Tap(phone, "CopyOption");
@@ -297,7 +291,7 @@ namespace QuoteTest.Tests
             var phone = StartPastTutorial();
             Tap(phone, "LifeChartTabIcon");
             Tap(phone, "Decisions");
-            Popup<PaymentConversionPopup>(phone);
+            AppHarness.Opened<PaymentConversionPopup>(phone);
             Assert.Null(PopupManager.FindOpenedPopup<DecisionMakingPopup>());
             CrossInAppBilling.RecordPurchase("premium.yearly");
             try
@@ -314,7 +308,7 @@ namespace QuoteTest.Tests
                 phone.Back();
 
             Tap(phone, "Decisions");
-            var decision = Popup<DecisionMakingPopup>(phone);
+            var decision = AppHarness.Opened<DecisionMakingPopup>(phone);
             Type(phone, "DecisionEditor Take the new job offer");
             Tap(phone, "BtnNext");
             var slider = decision.FindByName<SnapProgressBar>("SentimentProgressBar");
@@ -328,9 +322,9 @@ namespace QuoteTest.Tests
 
             Tap(phone, "Decisions");
             Tap(phone, "HistoryIcon");
-            Popup<DecisionHistoryPopup>(phone);
+            AppHarness.Opened<DecisionHistoryPopup>(phone);
             Tap(phone, "Take the new job offer");
-            Assert.Equal("13", Popup<DecisionEntryPopup>(phone).FindByName<LevelProgressBar>("TotalScore").LevelText);
+            Assert.Equal("13", AppHarness.Opened<DecisionEntryPopup>(phone).FindByName<LevelProgressBar>("TotalScore").LevelText);
             Tap(phone, "BtnDelete");
             Tap(phone, "Yes");
             Assert.True(AppHarness.WaitFor(phone, () => DecisionMakingModel.Instance.Entries.Count == 0));

@@ -31,17 +31,6 @@ namespace QuoteTest.Tests
     public class SocialAndSettingsJobsTests
     {
         /// <summary>
-        /// The app's own task, run to its end while the phone's main loop turns.
-        /// </summary>
-        static T Done<T>(Phone phone, Task<T> task)
-        {
-            Assert.True(AppHarness.WaitFor(phone, () => task.IsCompleted));
-            return task.Result;
-        }
-
-        static void Done(Phone phone, Task task) => Assert.True(AppHarness.WaitFor(phone, () => task.IsCompleted));
-
-        /// <summary>
         /// The lines the device lists for the notifications the app has scheduled.
         /// </summary>
         static List<string> Notifications(Phone phone) => phone.Notifications().Split('\n').Where(l => char.IsDigit(l[0])).ToList();
@@ -50,34 +39,34 @@ namespace QuoteTest.Tests
         public void QuotePostIsVotedCommentedAndDeleted()
         {
             var phone = AppHarness.StartUnderTutorial();
-            var quote = Done(phone, QuotesModel.Instance.GetFullQuote(4));
-            Done(phone, CreateQuotePostPopup.Show(quote));
+            var quote = AppHarness.Done(phone, QuotesModel.Instance.GetFullQuote(4));
+            AppHarness.Done(phone, CreateQuotePostPopup.Show(quote));
             phone.Type("QuoteReflection  ");
             Assert.StartsWith("disabled", phone.Tap("BtnPost"));
             phone.Type("QuoteReflection It keeps me calm at work");
             phone.Tap("BtnPost");
-            var post = Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single();
+            var post = AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single();
             Assert.Equal(4, post.quote.id);
 
-            Done(phone, FeedPostPopup.ShowPost(post));
+            AppHarness.Done(phone, FeedPostPopup.ShowPost(post));
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Add a comment")));
             phone.Tap("VoteUpArrow");
             phone.Tap("Add a comment");
             phone.Type("CommentEditor Same for me");
             phone.Tap("BtnPostComment");
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("\"Same for me\"")));
-            Assert.Equal(1, Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single().NumVotes);
+            Assert.Equal(1, AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single().NumVotes);
 
             phone.Tap("BtnMoreOptions");
             phone.Tap("Delete");
             phone.Tap("Yes");
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("[comment was removed by user]")));
 
-            Done(phone, FeedPostOptionsPopup.Show(post));
+            AppHarness.Done(phone, FeedPostOptionsPopup.Show(post));
             Assert.DoesNotContain("\"Save\"", phone.Screen());
             phone.Tap("Delete");
             phone.Tap("Yes");
-            Assert.True(AppHarness.WaitFor(phone, () => Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Count == 0));
+            Assert.True(AppHarness.WaitFor(phone, () => AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Count == 0));
             phone.Quit();
         }
 
@@ -86,28 +75,28 @@ namespace QuoteTest.Tests
         {
             var dataA = Directory.CreateTempSubdirectory("quotetest-").FullName;
             var phone = AppHarness.StartUnderTutorial(dataA);
-            Done(phone, FeedModel.Instance.CreateQuotePost(7, "Start with what is right"));
-            var postId = Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single().Id;
+            AppHarness.Done(phone, FeedModel.Instance.CreateQuotePost(7, "Start with what is right"));
+            var postId = AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single().Id;
             phone.Quit();
 
             phone = AppHarness.StartUnderTutorial();
-            Done(phone, FeedPostPopup.ShowPost(postId));
+            AppHarness.Done(phone, FeedPostPopup.ShowPost(postId));
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Start with what is right")));
             phone.Tap("Add a comment");
             phone.Type("CommentEditor Well said");
             phone.Tap("BtnPostComment");
             var post = PopupManager.FindOpenedPopup<FeedPostPopup>().FeedPostWrapper;
-            Done(phone, FeedModel.Instance.RetrivePostSavedInfo(post));
-            Done(phone, FeedPostOptionsPopup.Show(post));
+            AppHarness.Done(phone, FeedModel.Instance.RetrivePostSavedInfo(post));
+            AppHarness.Done(phone, FeedPostOptionsPopup.Show(post));
             phone.Tap("Save");
             Assert.True(AppHarness.WaitFor(phone, () => FeedModel.Instance.IsSaved(post)));
-            Assert.Equal(postId, Done(phone, FeedModel.Instance.GetSavedPosts()).Single().Id);
+            Assert.Equal(postId, AppHarness.Done(phone, FeedModel.Instance.GetSavedPosts()).Single().Id);
             phone.Quit();
 
             phone = AppHarness.Start(dataA);
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null));
             Assert.Contains("NotificationHolder", phone.Screen());
-            Done(phone, InboxPopup.Show());
+            AppHarness.Done(phone, InboxPopup.Show());
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("replied to your post.")));
             phone.Tap("MessageText");
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<FeedPostPopup>() != null && phone.Screen().Contains("\"Well said\"")));
@@ -118,7 +107,7 @@ namespace QuoteTest.Tests
         public void UsernameIsChangedAndAnEmptyNameIsRefused()
         {
             var phone = AppHarness.StartUnderTutorial();
-            Done(phone, AccountInfoPopup.Show(UserModel.Instance.User));
+            AppHarness.Done(phone, AccountInfoPopup.Show(UserModel.Instance.User));
             phone.Tap("EditIcon");
             phone.Tap("OK");
             Assert.Contains("New username is invalid!", phone.Screen());
@@ -127,7 +116,7 @@ namespace QuoteTest.Tests
             phone.Tap("OK");
             Assert.True(AppHarness.WaitFor(phone, () => UserModel.Instance.User.username == "Stoic Reader"));
             Assert.Contains("UsernameLabel \"Stoic Reader\"", phone.Screen());
-            Assert.Equal("Stoic Reader", Done(phone, UserModel.Instance.GetAccountInfo(UserModel.Instance.UserId)).userMsg.username);
+            Assert.Equal("Stoic Reader", AppHarness.Done(phone, UserModel.Instance.GetAccountInfo(UserModel.Instance.UserId)).userMsg.username);
             phone.Quit();
         }
 
@@ -135,7 +124,7 @@ namespace QuoteTest.Tests
         public void SettingsSwitchTheThemeAndHomeButtonsAndOpenLinks()
         {
             var phone = AppHarness.StartUnderTutorial();
-            Done(phone, PopupManager.PushModalAsync(new SettingsPopup()));
+            AppHarness.Done(phone, PopupManager.PushModalAsync(new SettingsPopup()));
             var popup = PopupManager.FindOpenedPopup<SettingsPopup>();
             var light = popup.BackgroundColor;
             try
@@ -168,7 +157,7 @@ namespace QuoteTest.Tests
         public void ReminderSettingsShapeTheScheduleAndActivePlaylistsStayPremium()
         {
             var phone = AppHarness.StartUnderTutorial();
-            Done(phone, RemindersPopup.Show());
+            AppHarness.Done(phone, RemindersPopup.Show());
             phone.Tap("btnIncrement");
             Assert.Equal(2, RemindersModel.Instance.NumOfNotifications);
             phone.Type("HabitProgressTimePicker 20:30");
@@ -230,7 +219,7 @@ namespace QuoteTest.Tests
             CrossInAppBilling.RecordPurchase("premium.yearly");
             try
             {
-                Done(phone, PopupManager.PushModalAsync(new SettingsPopup()));
+                AppHarness.Done(phone, PopupManager.PushModalAsync(new SettingsPopup()));
                 phone.Tap("Restore Purchase");
                 Assert.True(AppHarness.WaitFor(phone, () => UserModel.Instance.FeatureStatus.premium));
             }
@@ -238,7 +227,7 @@ namespace QuoteTest.Tests
             {
                 CrossInAppBilling.ClearPurchases();
             }
-            Done(phone, RemindersPopup.Show());
+            AppHarness.Done(phone, RemindersPopup.Show());
             phone.Tap("Add Playlist");
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Marcus Aurelius")));
             phone.Tap("Marcus Aurelius");
@@ -249,7 +238,7 @@ namespace QuoteTest.Tests
             Assert.True(n > 0);
             var quoteId = long.Parse(list[n - 1].Split("quoteId=")[1].Split(' ')[0]);
             phone.OpenNotification(n);
-            var quote = Done(phone, QuotesModel.Instance.GetFullQuote(quoteId));
+            var quote = AppHarness.Done(phone, QuotesModel.Instance.GetFullQuote(quoteId));
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<QuotePreviewPopup>() != null && phone.Screen().Contains(quote.text)));
             phone.Quit();
         }
@@ -262,7 +251,7 @@ namespace QuoteTest.Tests
             phone.OpenLink(settings.PlaylistShareUrl + ShareService.ConvertIdToHash(3));
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<PlaylistView>()?.Playlist?.Id == 3));
             phone.OpenLink(settings.QuoteShareUrl + ShareService.ConvertIdToHash(4));
-            var quote = Done(phone, QuotesModel.Instance.GetFullQuote(4));
+            var quote = AppHarness.Done(phone, QuotesModel.Instance.GetFullQuote(4));
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<QuotePreviewPopup>() != null && phone.Screen().Contains(quote.text)));
 
             phone.OpenLink("https://quotes-app.example/share/challenge/ABCD");

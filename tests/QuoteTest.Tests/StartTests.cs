@@ -39,7 +39,7 @@ namespace QuoteTest.Tests
         public async Task SecureTheAccountLogOutAndRestoreIt()
         {
             var email = Guid.NewGuid().ToString("N") + "@example.com";
-            var phone = StartPastTutorial();
+            var phone = AppHarness.StartAfterTutorial();
             var userId = UserModel.Instance.UserId;
             phone.Tap("BtnSettings");
             phone.Tap("Not Secured");
@@ -129,25 +129,6 @@ namespace QuoteTest.Tests
             Assert.Equal(200, update.Status);
             Assert.Contains("\"userId\":" + UserModel.Instance.UserId + ",", update.Body);
             phone.Quit();
-        }
-
-        /// <summary>
-        /// A registered user who has finished the first-session tutorial (its overlay would take the taps), on a new start.
-        /// </summary>
-        static QuoteTestDevice.Phone StartPastTutorial()
-        {
-            var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
-            var phone = AppHarness.StartRegistered(data);
-            using (var sent = new SentRequests())
-            {
-                foreach (var step in Enum.GetValues<TutorialStepType>())
-                    TutorialModel.Instance.CompleteTutorialStep(step);
-                AppHarness.WaitFor(phone, () => sent.To("/user/tutorial/finish").Count == Enum.GetValues<TutorialStepType>().Length);
-            }
-            phone.Quit();
-            phone = AppHarness.Start(data);
-            AppHarness.WaitFor(phone, () => Application.Current.MainPage is MainPage);
-            return phone;
         }
 
         /// <summary>
