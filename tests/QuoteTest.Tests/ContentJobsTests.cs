@@ -50,8 +50,7 @@ namespace QuoteTest.Tests
         public void WisdomCornerRecommendsAndLegendsOpenFreeListsOnly()
         {
             var phone = StartInWisdomCorner();
-            Assert.Contains("Marcus Aurelius", phone.Screen());
-            Assert.Contains("Book of The Week", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Marcus Aurelius") && phone.Screen().Contains("Book of The Week")));
 
             phone.Tap("Legends");
             phone.Tap("The Stoics");

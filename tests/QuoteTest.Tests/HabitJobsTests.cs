@@ -188,8 +188,7 @@ namespace QuoteTest.Tests
             phone.Tap("BtnSubmit");
             phone.Tap("DeleteIcon in Slow chapter");
             phone.Tap("Yes");
-            Assert.Contains("Great chapter", phone.Screen());
-            Assert.DoesNotContain("Slow chapter", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Great chapter") && !phone.Screen().Contains("Slow chapter")));
             phone.Back();
 
             phone.Tap("Walk 20 minutes");

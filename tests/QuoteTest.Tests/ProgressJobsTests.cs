@@ -108,7 +108,7 @@ namespace QuoteTest.Tests
             phone.Type("EditorFocus Long run");
             Tap(phone, "Finish");
             Assert.True(AppHarness.WaitFor(phone, () => Top<MoodEntryPreviewPopup>() != null));
-            Assert.Contains("Long run", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Long run")));
             Tap(phone, "CloseButton");
 
             // "Good" > More options > Delete > Yes removes it and closes its preview.
@@ -165,7 +165,7 @@ namespace QuoteTest.Tests
             Assert.IsType<JourneyView>(journey.Content);
             Assert.Equal("Reach a 3 day streak", JourneyModel.Instance.CurrentMilestone.Name);
             Tap(phone, "Journal");
-            Assert.Contains("Milestone Completed", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Milestone Completed")));
             phone.Quit();
         }
 
@@ -239,10 +239,9 @@ namespace QuoteTest.Tests
             var errors = MainLoop.Errors.Count;
             foreach (var chart in new[] { "Top Core Values Lived", "Discipline Progress", "Core Values Timeline", "Average Mood per Core Value when practiced", "Mood Rank when Core Value is not practiced" })
                 Tap(phone, chart);
-            screen = phone.Screen();
             // The habit done today counts for its principle's value (Peace), and today's mood average (3) with it.
-            Assert.Equal(2, screen.Split('\n').Count(l => l.Contains("#CoreValueLabel \"Peace\"")));
-            Assert.Contains("#ValueLabel \"3\"", screen);
+            Assert.True(AppHarness.WaitFor(phone, () => (screen = phone.Screen()).Split('\n').Count(l => l.Contains("#CoreValueLabel \"Peace\"")) == 2
+                && screen.Contains("#ValueLabel \"3\"")), screen);
             Assert.Equal(errors, MainLoop.Errors.Count);
             phone.Quit();
         }

@@ -95,7 +95,7 @@ namespace QuoteTest.Tests
 
             phone = AppHarness.Start(dataA);
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null));
-            Assert.Contains("NotificationHolder", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("NotificationHolder")));
             AppHarness.Done(phone, InboxPopup.Show());
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("replied to your post.")));
             phone.Tap("MessageText");
