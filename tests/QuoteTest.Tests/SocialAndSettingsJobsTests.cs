@@ -115,7 +115,7 @@ namespace QuoteTest.Tests
             phone.Type("Enter your new username Stoic Reader");
             phone.Tap("OK");
             Assert.True(AppHarness.WaitFor(phone, () => UserModel.Instance.User.username == "Stoic Reader"));
-            Assert.Contains("UsernameLabel \"Stoic Reader\"", phone.Screen());
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("UsernameLabel \"Stoic Reader\"")));
             Assert.Equal("Stoic Reader", AppHarness.Done(phone, UserModel.Instance.GetAccountInfo(UserModel.Instance.UserId)).userMsg.username);
             phone.Quit();
         }
