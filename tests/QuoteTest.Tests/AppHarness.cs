@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Builder;
 using QuoteTest.Components.Popups;
+using QuoteTest.Components.Popups.Habits;
 using QuoteTest.Components.Tutorial;
 using QuoteTest.Scripts.Models;
 using QuoteTestDevice;
@@ -99,6 +100,16 @@ namespace QuoteTest.Tests
             if (!WaitFor(phone, () => PopupManager.FindOpenedPopup<T>() != null))
                 Assert.Fail(phone.Screen());
             return PopupManager.FindOpenedPopup<T>();
+        }
+
+        /// <summary>
+        /// The streak popup after a habit's first completion of the day takes a tap once it has slid in.
+        /// </summary>
+        public static void CloseStreakPopup(Phone phone)
+        {
+            Assert.True(WaitFor(phone, () => PopupManager.TopPopup is CompletedHabitStreakPopup popup && !((View)popup.FindByName("MainHolder")).InputTransparent));
+            phone.Tap("Keep it up tomorrow!");
+            Assert.True(WaitFor(phone, () => PopupManager.FindOpenedPopup<CompletedHabitStreakPopup>() == null));
         }
 
         /// <summary>

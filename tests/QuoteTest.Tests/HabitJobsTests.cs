@@ -139,7 +139,7 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => Top() is CompletedHabitStreakPopup));
             Assert.Equal((1, 1), (view.GetMyHabit.CurrentScore, view.GetMyHabit.CurrentStreak));
             Assert.Equal("1 of 1 times today", view.FindByName<Label>("ScoreLabel").Text);
-            phone.Tap("StreakLabel");
+            AppHarness.CloseStreakPopup(phone);
 
             // A habit made three days ago, checked off for yesterday.
             var walk = HabitModel.Instance.GetAllHabits().Single(h => h.Name == "Walk 20 minutes");
@@ -147,7 +147,7 @@ namespace QuoteTest.Tests
             Home().TimelineController.SelectedDate = DateTime.Today.AddDays(-1);
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("0 times done")));
             phone.Tap("AddIconHolder in Walk 20 minutes");
-            Assert.True(AppHarness.WaitFor(phone, () => Top() is PaymentConversionPopup));
+            AppHarness.Opened<PaymentConversionPopup>(phone);
             Assert.Equal((0, 0), (walk.TotalCheckins, walk.Checkins.Count));
             phone.Back();
             phone.Tap("Back to today");

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Plugin.InAppBilling;
+using QuoteTest.Components.Habits.Data;
 using QuoteTest.Components.Journal;
 using QuoteTest.Components.Journey;
 using QuoteTest.Components.Popups.Habits;
@@ -48,15 +49,6 @@ namespace QuoteTest.Tests
             var result = phone.Tap(target);
             Assert.False(new[] { "not on screen", "a dialog is open", "disabled", "nothing takes" }.Any(result.StartsWith),
                 result + "\n" + string.Join(",", PopupNavigation.Instance.PopupStack.Select(p => p.GetType().Name)));
-        }
-
-        /// <summary>
-        /// The streak popup after a habit's first completion of the day takes a tap once it has slid in.
-        /// </summary>
-        static void CloseStreakPopup(Phone phone)
-        {
-            Assert.True(AppHarness.WaitFor(phone, () => Top<CompletedHabitStreakPopup>() is CompletedHabitStreakPopup popup && !((View)popup.FindByName("MainHolder")).InputTransparent));
-            Tap(phone, "Keep it up tomorrow!");
         }
 
         /// <summary>
@@ -146,7 +138,7 @@ namespace QuoteTest.Tests
 
             // Met but held back while the journey introduction is still to come.
             Main.HomeView.PrinciplesController.GetPrincipleRenderer(0).GetFirstHabitView().OnAddIconHolder();
-            CloseStreakPopup(phone);
+            AppHarness.CloseStreakPopup(phone);
             Assert.False(start.IsCompleted);
             Assert.True(AppHarness.WaitFor(phone, () => !PopupNavigation.Instance.PopupStack.Any()));
 
@@ -206,8 +198,10 @@ namespace QuoteTest.Tests
             var phone = AppHarness.StartAfterTutorial(null, TutorialStepType.CompleteHabit, TutorialStepType.ShowJourney);
             CheckIn(phone, "mood_4", "Happy", "Work", null);
             CheckIn(phone, "mood_2", "Tired", "Sport", null);
-            Main.HomeView.PrinciplesController.GetPrincipleRenderer(0).GetFirstHabitView().OnAddIconHolder();
-            CloseStreakPopup(phone);
+            var renderer = Main.HomeView.PrinciplesController.GetPrincipleRenderer(0);
+            var value = ((PrinciplesForDayInfo)renderer.BindingContext).Principle.MasterCoreValue;
+            renderer.GetFirstHabitView().OnAddIconHolder();
+            AppHarness.CloseStreakPopup(phone);
 
             // Five tab items for four views: the "+" between them has no view of its own.
             Tap(phone, "LifeChartTabIcon");
@@ -239,8 +233,8 @@ namespace QuoteTest.Tests
             var errors = MainLoop.Errors.Count;
             foreach (var chart in new[] { "Top Core Values Lived", "Discipline Progress", "Core Values Timeline", "Average Mood per Core Value when practiced", "Mood Rank when Core Value is not practiced" })
                 Tap(phone, chart);
-            // The habit done today counts for its principle's value (Peace), and today's mood average (3) with it.
-            Assert.True(AppHarness.WaitFor(phone, () => (screen = phone.Screen()).Split('\n').Count(l => l.Contains("#CoreValueLabel \"Peace\"")) == 2
+            // The habit done today counts for its principle's value, and today's mood average (3) with it.
+            Assert.True(AppHarness.WaitFor(phone, () => (screen = phone.Screen()).Split('\n').Count(l => l.Contains($"#CoreValueLabel \"{value}\"")) == 2
                 && screen.Contains("#ValueLabel \"3\"")), screen);
             Assert.Equal(errors, MainLoop.Errors.Count);
             phone.Quit();
