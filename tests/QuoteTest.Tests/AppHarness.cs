@@ -124,6 +124,12 @@ namespace QuoteTest.Tests
         public static void Done(Phone phone, Task task) => Assert.True(WaitFor(phone, () => task.IsCompleted));
 
         /// <summary>
+        /// Every element of type T in the tree under root, root first.
+        /// </summary>
+        public static IEnumerable<T> All<T>(Element root) where T : Element =>
+            (root is T hit ? new[] { hit } : Enumerable.Empty<T>()).Concat(root.LogicalChildren.SelectMany(All<T>));
+
+        /// <summary>
         /// Pumps the main loop until the condition holds, at most ten seconds.
         /// </summary>
         public static bool WaitFor(Phone phone, Func<bool> condition, double seconds = 10)

@@ -50,7 +50,7 @@ namespace QuoteTest.Tests
         public void WisdomCornerRecommendsAndLegendsOpenFreeListsOnly()
         {
             var phone = StartInWisdomCorner();
-            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Marcus Aurelius") && phone.Screen().Contains("Book of The Week")));
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen() is var screen && screen.Contains("Marcus Aurelius") && screen.Contains("Book of The Week")));
 
             phone.Tap("Legends");
             phone.Tap("The Stoics");

@@ -188,7 +188,7 @@ namespace QuoteTest.Tests
             phone.Tap("BtnSubmit");
             phone.Tap("DeleteIcon in Slow chapter");
             phone.Tap("Yes");
-            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("Great chapter") && !phone.Screen().Contains("Slow chapter")));
+            Assert.True(AppHarness.WaitFor(phone, () => phone.Screen() is var screen && screen.Contains("Great chapter") && !screen.Contains("Slow chapter")));
             phone.Back();
 
             phone.Tap("Walk 20 minutes");
@@ -210,8 +210,7 @@ namespace QuoteTest.Tests
         static void CreateHabit(Phone phone, HabitWrapper habit)
         {
             var principle = PrinciplesModel.Instance.GetAllPrinciples().First(p => p.Title == "Never stop learning");
-            var task = HabitModel.Instance.CreateHabit(principle, habit);
-            Assert.True(AppHarness.WaitFor(phone, () => task.IsCompleted));
+            AppHarness.Done(phone, HabitModel.Instance.CreateHabit(principle, habit));
             phone.Wait(0.5);
         }
 
@@ -219,9 +218,6 @@ namespace QuoteTest.Tests
 
         static Rg.Plugins.Popup.Pages.PopupPage Top() => PopupNavigation.Instance.PopupStack.LastOrDefault();
 
-        static HabitView ViewOf(string name) => Views(Application.Current.MainPage).First(v => v.GetMyHabit?.Name == name);
-
-        static IEnumerable<HabitView> Views(Element element) =>
-            (element is HabitView view ? new[] { view } : Enumerable.Empty<HabitView>()).Concat(element.LogicalChildren.SelectMany(Views));
+        static HabitView ViewOf(string name) => AppHarness.All<HabitView>(Application.Current.MainPage).First(v => v.GetMyHabit?.Name == name);
     }
 }

@@ -102,8 +102,7 @@ namespace QuoteTest.Tests
             Assert.True(Shows(phone, "\"Be honest with myself\""));
 
             // The fifth principle fills the free slots; the next one is offered premium instead.
-            var fifth = Principles.CreatePrinciple(Principles.LifePrinciples, new CreatePrincipleRequest { title = "Keep my word", coreValue = "Honesty", principleListId = Principles.LifePrinciples.Id });
-            Assert.True(AppHarness.WaitFor(phone, () => fifth.IsCompleted));
+            AppHarness.Done(phone, Principles.CreatePrinciple(Principles.LifePrinciples, new CreatePrincipleRequest { title = "Keep my word", coreValue = "Honesty", principleListId = Principles.LifePrinciples.Id }));
             Tap(phone, "AddPrincipleButton");
             Tap(phone, "Add Principle");
             Assert.NotNull(AppHarness.Opened<PaymentConversionPopup>(phone));
@@ -164,9 +163,7 @@ namespace QuoteTest.Tests
         public void QuoteAddedAsPrincipleIsAttachedAndRemovedFromTheQuotesTab()
         {
             var phone = StartPastTutorial();
-            var fetch = QuotesModel.Instance.GetFullQuote(2);
-            Assert.True(AppHarness.WaitFor(phone, () => fetch.IsCompleted));
-            var quote = fetch.Result;
+            var quote = AppHarness.Done(phone, QuotesModel.Instance.GetFullQuote(2));
             _ = PopupManager.PushModalAsync(new QuoteMenu(quote, null, null));
             Tap(phone, "Add as Principle");
             FillPrinciple(phone, null, "Discipline");
@@ -179,20 +176,15 @@ namespace QuoteTest.Tests
             Tap(phone, "QuotesTab");
             Assert.True(Shows(phone, quote.text));
             // The attached quote's menu button, as its renderer in the tab raises it.
-            var tab = Find<PreviewQuotesTab>(preview);
+            var tab = AppHarness.All<PreviewQuotesTab>(preview).First();
             var renderer = new AttachedQuoteRenderer { BindingContext = principle.AttachedQuotes[0] };
             typeof(PreviewQuotesTab).GetMethod("OnQuoteBtnMoreClicked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(tab, new object[] { renderer, EventArgs.Empty });
             AppHarness.Opened<QuoteMenu>(phone);
             Tap(phone, "RemoveAttachedTo");
             Assert.True(AppHarness.WaitFor(phone, () => principle.AttachedQuotes.Count == 0));
-            var onServer = Principles.GetAttachedQUotes(principle);
-            Assert.True(AppHarness.WaitFor(phone, () => onServer.IsCompleted));
-            Assert.Empty(onServer.Result);
+            Assert.Empty(AppHarness.Done(phone, Principles.GetAttachedQUotes(principle)));
             phone.Quit();
         }
-
-        static T Find<T>(Element root) where T : Element =>
-            root is T hit ? hit : root.LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
 
         [Fact]
         public void ReflectWritesANoteOnTheFirstPrincipleAndSkipsTheNext()
@@ -329,9 +321,7 @@ namespace QuoteTest.Tests
             Tap(phone, "Yes");
             Assert.True(AppHarness.WaitFor(phone, () => DecisionMakingModel.Instance.Entries.Count == 0));
             DecisionMakingModel.Instance.Entries = null;
-            var history = DecisionMakingModel.Instance.FetchHistory();
-            Assert.True(AppHarness.WaitFor(phone, () => history.IsCompleted));
-            Assert.Empty(history.Result);
+            Assert.Empty(AppHarness.Done(phone, DecisionMakingModel.Instance.FetchHistory()));
             phone.Quit();
         }
     }
