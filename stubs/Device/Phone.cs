@@ -38,6 +38,7 @@ namespace QuoteTestDevice
 
         public void Start()
         {
+            MainLoop.NewProcess();
             MainLoop.Attach();
             MainLoop.Frame = LayOut;
             // A new process: popups, dialogs, receivers and platform services of an earlier one are gone; another data folder is
@@ -54,6 +55,8 @@ namespace QuoteTestDevice
                 AndroidApp.NotificationManager.Shown.Clear();
                 installedData = data;
             }
+            // The app's own files folder (MyDocuments), one per install as Android gives it: inside the data folder.
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Forms.DataFolder, "files")).FullName);
             Activity = new MainActivity();
             Activity.PerformCreate(null);
             Activity.PerformStart();
@@ -120,7 +123,7 @@ namespace QuoteTestDevice
                     promptText = null;
                     return "answered " + button;
                 }
-                var hit = Find(target, e => true) ?? FindNear(target);
+                var hit = Find(target, e => true) ?? FindNear(target, e => true);
                 if (hit == null)
                     return TouchCanvasOver(target);
                 foreach (var popup in PopupsAbove(hit))
@@ -132,13 +135,13 @@ namespace QuoteTestDevice
         /// <summary>
         /// "X in Y": the X nearest to the shown element Y (e.g. the +1 of one habit row among several).
         /// </summary>
-        Element FindNear(string target)
+        Element FindNear(string target, Func<Element, bool> kind)
         {
             var at = target.IndexOf(" in ", StringComparison.Ordinal);
             var scope = at < 0 ? null : Find(target.Substring(at + 4), e => true);
             for (var element = scope; element != null; element = element.Parent)
             {
-                var hit = Shown(element, 0, 0, 0, 1, 1, true).Select(s => s.Item1).FirstOrDefault(e =>
+                var hit = Shown(element, 0, 0, 0, 1, 1, true).Select(s => s.Item1).Where(kind).FirstOrDefault(e =>
                     NameOf(e) == target.Substring(0, at) || string.Equals(TextOf(e)?.Trim(), target.Substring(0, at), StringComparison.OrdinalIgnoreCase));
                 if (hit != null)
                     return hit;
@@ -186,7 +189,7 @@ namespace QuoteTestDevice
         }
 
         /// <summary>
-        /// Types into the Entry/Editor with this x:Name or placeholder (or into an open prompt), then presses done.
+        /// Types into the Entry/Editor with this x:Name or placeholder ("X in Y": the one nearest to Y), or into an open prompt, then presses done.
         /// </summary>
         public string Type(string argument)
         {
@@ -204,7 +207,8 @@ namespace QuoteTestDevice
                 }
                 for (var i = words.Length; i >= 1; i--)
                 {
-                    var field = Find(string.Join(" ", words.Take(i)), e => e is InputView || e is Picker || e is TimePicker);
+                    Func<Element, bool> kind = e => e is InputView || e is Picker || e is TimePicker;
+                    var field = Find(string.Join(" ", words.Take(i)), kind) ?? FindNear(string.Join(" ", words.Take(i)), kind);
                     var text = string.Join(" ", words.Skip(i));
                     // A picker's list or clock: the user picks the item or time.
                     if (field is Picker picker && picker.Items.Contains(text))

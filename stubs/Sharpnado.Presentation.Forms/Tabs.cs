@@ -1,5 +1,6 @@
-// Stand-in of Sharpnado.Presentation.Forms.CustomViews.Tabs: a tab bar whose tapped tab becomes SelectedIndex, its tab items, and the ViewSwitcher that shows the selected view.
+// Stand-in of Sharpnado.Presentation.Forms.CustomViews.Tabs: a tab bar whose tapped tab becomes SelectedIndex (counting selectable tabs only), its tab items, and the ViewSwitcher that shows the selected view.
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Collections.Specialized;
 using Sharpnado.Presentation.Forms.CustomViews;
 using Xamarin.Forms;
@@ -80,19 +81,20 @@ namespace Sharpnado.Presentation.Forms.CustomViews.Tabs
         }
 
         /// <summary>
-        /// SelectedIndex is the tapped tab's position in Tabs; a tab that is not selectable leaves it unchanged.
+        /// SelectedIndex is the tapped tab's position among the selectable tabs; a tab that is not selectable leaves it unchanged.
         /// </summary>
         private void OnTabTapped(TabItem tab)
         {
             if (tab.IsSelectable)
-                SelectedIndex = Tabs.IndexOf(tab);
+                SelectedIndex = Tabs.Where(t => t.IsSelectable).ToList().IndexOf(tab);
         }
 
         private void UpdateSelection()
         {
-            for (int i = 0; i < Tabs.Count; i++)
+            var selectable = Tabs.Where(t => t.IsSelectable).ToList();
+            foreach (var tab in Tabs)
             {
-                Tabs[i].IsSelected = i == SelectedIndex;
+                tab.IsSelected = selectable.IndexOf(tab) == SelectedIndex && tab.IsSelectable;
             }
         }
     }

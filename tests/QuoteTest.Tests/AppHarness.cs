@@ -59,7 +59,7 @@ namespace QuoteTest.Tests
             phone.Tap("Continue");
             phone.Tap("Continue");
             phone.Tap("BtnNext");
-            WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage);
+            OnMainPage(phone);
             return phone;
         }
 
@@ -87,9 +87,18 @@ namespace QuoteTest.Tests
             phone.Wait(1);
             phone.Quit();
             phone = Start(dataFolder);
-            WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage);
+            OnMainPage(phone);
             phone.Wait(1);
             return phone;
+        }
+
+        /// <summary>
+        /// The started app's own login has reached MainPage with its user; fails with the screen when it does not.
+        /// </summary>
+        static void OnMainPage(Phone phone)
+        {
+            if (!WaitFor(phone, () => Application.Current.MainPage is Components.ReflectPrinciplesApp.MainPage && UserModel.Instance.UserId > 0, 30))
+                Assert.Fail(phone.Screen());
         }
 
         /// <summary>

@@ -14,6 +14,7 @@ namespace Xamarin.Forms.Platform.Android
         static readonly AutoResetEvent posted = new AutoResetEvent(false);
         static readonly Stopwatch clock = Stopwatch.StartNew();
         static long seq;
+        static long process;
 
         public static Thread Thread { get; private set; }
 
@@ -32,6 +33,11 @@ namespace Xamarin.Forms.Platform.Android
             Thread = System.Threading.Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new LoopContext());
         }
+
+        /// <summary>
+        /// A new process of the app: continuations of tasks that the one before awaited (posted through its context) never run.
+        /// </summary>
+        public static void NewProcess() => process++;
 
         /// <summary>
         /// Runs after each batch of work, as a phone draws a frame: the device lays out its pages here.
@@ -123,7 +129,13 @@ namespace Xamarin.Forms.Platform.Android
 
         class LoopContext : SynchronizationContext
         {
-            public override void Post(SendOrPostCallback d, object state) => MainLoop.Post(() => d(state));
+            readonly long born = process;
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                if (born == process)
+                    MainLoop.Post(() => d(state));
+            }
 
             public override void Send(SendOrPostCallback d, object state)
             {

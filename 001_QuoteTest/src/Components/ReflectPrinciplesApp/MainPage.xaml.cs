@@ -5,7 +5,6 @@ using QuoteTest.Scripts.Utilities.Analytics;
 using QuoteTest.Scripts.Utilities.Notifications;
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
@@ -199,8 +198,9 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
     
         public View GetSelectedPage()
         {
-            // An index of -1 would throw here.
-            return Switcher.Children[Switcher.SelectedIndex];
+            // Assumes tab and switcher indices line up one to one; an index of -1 would throw
+            // here.
+            return Switcher.Children[TabHost.SelectedIndex];
         }
         
         private void TabHost_PropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -209,9 +209,9 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
             {
                 AnalyticsTracker.SendEvent("ChangedNavigationIndex", "newIndex", TabHost.SelectedIndex.ToString());
 
-                // Keeps the view switcher in step with the tab the user picked (the add button before
-                // it has no view), then lets the new view react to being selected.
-                Switcher.SelectedIndex = TabHost.Tabs.Take(TabHost.SelectedIndex).Count(tab => tab.IsSelectable);
+                // Keeps the view switcher in step with the tab the user picked, then lets the new
+                // view react to being selected.
+                Switcher.SelectedIndex = TabHost.SelectedIndex;
                 View selectedView = Switcher.GetSelectedView();
                 if (selectedView == null)
                     return;
