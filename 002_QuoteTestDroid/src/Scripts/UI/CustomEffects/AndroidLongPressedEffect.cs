@@ -12,6 +12,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Rectangle = Xamarin.Forms.Rectangle;
 
+[assembly: ResolutionGroupName("QuoteTest")]
+[assembly: ExportEffect(typeof(QuoteTest.Droid.Scripts.UI.CustomEffects.AndroidLongPressedEffect), "LongPressedEffect")]
+
 namespace QuoteTest.Droid.Scripts.UI.CustomEffects
 {
     /// <summary>
