@@ -40,6 +40,8 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
+            // As on a phone: the effects the assemblies export (ExportEffect, under their ResolutionGroupName); this host has no renderer attributes.
+            Registrar.RegisterAll(Array.Empty<Type>());
             DependencyService.Register<AndroidSystemResourcesProvider>();
             DependencyService.Register<AndroidDeserializer>();
             IsInitialized = true;

@@ -1,4 +1,6 @@
-// Stand-in of the Android host: Xamarin.Forms.Platform.Android renderer lookup; a native view sits where Forms laid its element out.
+// Stand-in of the Android host: Xamarin.Forms.Platform.Android renderer lookup; a native view sits where Forms laid its element out,
+// and the element's effects are attached to it.
+using System.Runtime.CompilerServices;
 using Xamarin.Forms;
 
 namespace Xamarin.Forms.Platform.Android
@@ -12,7 +14,12 @@ namespace Xamarin.Forms.Platform.Android
 
     public static class Platform
     {
-        /// <summary>The renderer of an element that is on a page; null while it is not.</summary>
+        static readonly ConditionalWeakTable<VisualElement, ElementRenderer> renderers = new ConditionalWeakTable<VisualElement, ElementRenderer>();
+
+        /// <summary>
+        /// The renderer of an element that is on a page, made once per element (which attaches its effects to the
+        /// renderer's view) and moved to where the element now is; null while it is not on a page.
+        /// </summary>
         public static IVisualElementRenderer GetRenderer(VisualElement element)
         {
             double x = 0, y = 0;
@@ -39,27 +46,43 @@ namespace Xamarin.Forms.Platform.Android
                 return null;
 
             var density = global::Android.Content.Res.Resources.System.DisplayMetrics.Density;
-            var view = new global::Android.Views.ViewGroup
+            if (!renderers.TryGetValue(element, out var renderer))
             {
-                Left = (int)(x * density),
-                Top = (int)((y + global::Android.Content.Res.Resources.StatusBarHeightDp) * density),
-                Width = (int)(element.Width * density),
-                Height = (int)(element.Height * density),
-            };
-            return new ElementRenderer(element, view);
+                renderer = new ElementRenderer(element, new global::Android.Views.ViewGroup());
+                renderers.Add(element, renderer);
+                element.EffectControlProvider = renderer;
+            }
+            var view = renderer.View;
+            view.Left = (int)(x * density);
+            view.Top = (int)((y + global::Android.Content.Res.Resources.StatusBarHeightDp) * density);
+            view.Width = (int)(element.Width * density);
+            view.Height = (int)(element.Height * density);
+            return renderer;
         }
 
-        class ElementRenderer : IVisualElementRenderer
+        /// <summary>
+        /// As Forms' VisualElementRenderer: setting it as the element's effect control provider makes Forms resolve each
+        /// effect and register it here; a platform effect gets the renderer's view as its container (layouts have no control).
+        /// </summary>
+        class ElementRenderer : IVisualElementRenderer, IEffectControlProvider
         {
-            public ElementRenderer(VisualElement element, global::Android.Views.View view)
+            readonly global::Android.Views.ViewGroup container;
+
+            public ElementRenderer(VisualElement element, global::Android.Views.ViewGroup view)
             {
                 Element = element;
-                View = view;
+                container = view;
             }
 
             public VisualElement Element { get; }
 
-            public global::Android.Views.View View { get; }
+            public global::Android.Views.View View => container;
+
+            void IEffectControlProvider.RegisterEffect(Effect effect)
+            {
+                if (effect is PlatformEffect platformEffect)
+                    platformEffect.SetContainer(container);
+            }
         }
     }
 

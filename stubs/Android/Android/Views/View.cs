@@ -1,4 +1,4 @@
-// Stand-in of the Android host: View, ViewGroup, MotionEvent and menu items; calls are accepted.
+// Stand-in of the Android host: View (its Touch raised by a dispatched touch), ViewGroup, MotionEvent and menu items; calls are accepted.
 using System;
 using Android.Content;
 
@@ -34,6 +34,14 @@ namespace Android.Views
         {
             location[0] = Left;
             location[1] = Top;
+        }
+
+        /// <summary>A finger on the view: raises Touch, as the view's touch listener gets it.</summary>
+        public bool DispatchTouchEvent(MotionEvent e)
+        {
+            var args = new TouchEventArgs(true, e);
+            Touch?.Invoke(this, args);
+            return args.Handled;
         }
 
         /// <summary>This host draws no pixels.</summary>
