@@ -26,6 +26,7 @@ namespace QuoteTestDevice
     public class Phone
     {
         static readonly FieldInfo NameScopeValues = typeof(NameScope).GetField("_values", BindingFlags.NonPublic | BindingFlags.Instance);
+        static readonly FieldInfo RoutingEffectInner = typeof(RoutingEffect).GetField("Inner", BindingFlags.NonPublic | BindingFlags.Instance);
         readonly ConditionalWeakTable<Element, Dictionary<object, View>> itemViews = new ConditionalWeakTable<Element, Dictionary<object, View>>();
         readonly ConditionalWeakTable<INotifyCollectionChanged, Element> watchedItems = new ConditionalWeakTable<INotifyCollectionChanged, Element>();
         static string installedData;
@@ -127,6 +128,32 @@ namespace QuoteTestDevice
                     popup.SendBackgroundClick();
                 return Touch(hit);
             }, "not on screen: " + target);
+        }
+
+        /// <summary>
+        /// Holds a finger on the element with this x:Name or visible text ("X in Y" as for tap) for the seconds given last:
+        /// touch down on the native view of it or its nearest parent with a platform effect, the loop runs, touch up.
+        /// </summary>
+        public string Press(string argument)
+        {
+            ToForeground();
+            var target = argument.Substring(0, argument.LastIndexOf(' '));
+            var seconds = double.Parse(argument.Substring(target.Length + 1), CultureInfo.InvariantCulture);
+            return Poll(() =>
+            {
+                for (var element = Find(target, e => true) ?? FindNear(target); element != null; element = element.Parent)
+                {
+                    if (!(element is VisualElement visual) || Platform.GetRenderer(visual) is not IVisualElementRenderer renderer
+                        || !visual.Effects.OfType<RoutingEffect>().Any(e => RoutingEffectInner.GetValue(e) is PlatformEffect { IsAttached: true }))
+                        continue;
+                    var down = Environment.TickCount64;
+                    renderer.View.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, down, down));
+                    MainLoop.Pump(seconds);
+                    renderer.View.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, down, Environment.TickCount64));
+                    return $"pressed {element.GetType().Name}{(NameOf(element) is string name ? " #" + name : "")} for {seconds} s";
+                }
+                return null;
+            }, "no pressable view at: " + target);
         }
 
         /// <summary>

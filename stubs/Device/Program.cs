@@ -49,13 +49,14 @@ namespace QuoteTestDevice
             {
                 case "screen": return phone.Screen();
                 case "tap": return phone.Tap(argument);
+                case "press": return phone.Press(argument);
                 case "type": return phone.Type(argument);
                 case "back": return phone.Back();
                 case "wait": return phone.Wait(double.Parse(argument, CultureInfo.InvariantCulture));
                 case "notifications": return phone.Notifications();
                 case "open-notification": return phone.OpenNotification(int.Parse(argument.Split(' ')[0]), argument.Contains(' ') ? argument.Substring(argument.IndexOf(' ') + 1) : null);
                 case "open-link": return phone.OpenLink(argument);
-                default: return "commands: screen, tap <name or text>, type <name or placeholder> <text>, back, wait <seconds>, notifications, open-notification <n> [button], open-link <url>, quit";
+                default: return "commands: screen, tap <name or text>, press <name or text> <seconds>, type <name or placeholder> <text>, back, wait <seconds>, notifications, open-notification <n> [button], open-link <url>, quit";
             }
         }
     }
