@@ -163,6 +163,29 @@ namespace QuoteTest.Tests
         }
 
         [Fact]
+        public void HoldingAHabitChecksItOffAndAnEarlyReleaseDoesNot()
+        {
+            var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
+            var phone = AppHarness.StartAfterTutorial(data);
+            var view = ViewOf("Read 5 pages");
+            Assert.StartsWith("pressed", phone.Press("Read 5 pages 0.2"));
+            phone.Wait(1);
+            Assert.Equal(0, view.GetMyHabit.CurrentScore);
+            Assert.Null(Top());
+
+            phone.Press("Read 5 pages 1.5");
+            Assert.True(AppHarness.WaitFor(phone, () => Top() is CompletedHabitStreakPopup));
+            Assert.Equal("1 of 1 times today", view.FindByName<Label>("ScoreLabel").Text);
+            AppHarness.CloseStreakPopup(phone);
+            phone.Quit();
+
+            phone = AppHarness.Start(data);
+            Assert.True(AppHarness.WaitFor(phone, () => Application.Current.MainPage is MainPage));
+            Assert.Equal(1, HabitModel.Instance.GetAllHabits().Single(h => h.Name == "Read 5 pages").CurrentScore);
+            phone.Quit();
+        }
+
+        [Fact]
         public void ManageHabitEditsItKeepsNotesAndDeletesIt()
         {
             var data = Directory.CreateTempSubdirectory("quotetest-").FullName;
