@@ -163,6 +163,11 @@ namespace QuoteTest.Tests
             phone.Type("HabitProgressTimePicker 20:30");
             Assert.Equal(new TimeSpan(20, 30, 0), RemindersModel.Instance.HabitProgressTimeSpan);
             Assert.Contains(Notifications(phone), l => l.Contains(" 20:30: How did your habits go today?"));
+            // The quotes' window: an end time before the start is refused.
+            phone.Type("TimePickerElement in End at 21:30");
+            phone.Type("TimePickerElement in Start at 08:15");
+            phone.Type("TimePickerElement in End at 07:00");
+            Assert.Equal((new TimeSpan(8, 15, 0), new TimeSpan(21, 30, 0)), (RemindersModel.Instance.StartAt, RemindersModel.Instance.EndAt));
 
             phone.Tap("HabitProgressSwitch");
             Assert.False(RemindersModel.Instance.EnabledHabitProgressEvening);

@@ -27,6 +27,8 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => Application.Current.MainPage is MainPage));
             var userId = UserModel.Instance.UserId;
             Assert.True(userId > 0);
+            // The app's own files stay in its install's data folder.
+            Assert.True(Directory.Exists(Path.Combine(data, "files", "appmechanics")));
             phone.Quit();
 
             phone = AppHarness.Start(data);
