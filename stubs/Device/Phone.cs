@@ -42,8 +42,9 @@ namespace QuoteTestDevice
             MainLoop.NewProcess();
             MainLoop.Attach();
             MainLoop.Frame = LayOut;
-            // A new process: popups, dialogs, receivers and platform services of an earlier one are gone; another data folder is
-            // another install, without the alarms and notifications of the one before.
+            // A new process: popups, dialogs, receivers and platform services of an earlier one are gone, nobody is logged in yet;
+            // another data folder is another install, without the alarms and notifications of the one before.
+            QuoteTest.Scripts.Models.LoginModel.Instance.IsLoggedIn = false;
             Context.RegisteredReceivers.Clear();
             ((IList)typeof(PopupNavigation).GetField("_stack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(PopupNavigation.Instance)).Clear();
             UserDialogs.Open.Clear();

@@ -126,10 +126,9 @@ namespace QuoteTest.Tests
             var service = (FirebaseMessagingService)Activator.CreateInstance(
                 typeof(MainActivity).Assembly.GetType("QuoteTest.Droid.Scripts.RemoteNotifications.MyFireMessagingService"), true);
             service.OnNewToken("token-2");
-            Assert.True(AppHarness.WaitFor(phone, () => sent.To("/user/update_token").Any(r => r.Body.Contains("token-2"))));
-            var update = sent.To("/user/update_token").Single(r => r.Body.Contains("token-2"));
-            Assert.Equal(200, update.Status);
-            Assert.Contains("\"userId\":" + UserModel.Instance.UserId + ",", update.Body);
+            Assert.True(AppHarness.WaitFor(phone, () => sent.To("/user/update_token").Any(r => r.Body.Contains("token-2") && r.Status == 200)));
+            // Every token update (a main-server call tries once more after a failure) went out for the user logged in.
+            Assert.All(sent.To("/user/update_token"), r => Assert.Contains("\"userId\":" + UserModel.Instance.UserId + ",", r.Body));
             phone.Quit();
         }
 
