@@ -233,10 +233,11 @@ namespace QuoteTestDevice
                         : string.Join(" ", words.Skip(1));
                     return "typed into the dialog: " + promptText;
                 }
+                Func<Element, bool> kind = e => e is InputView || e is Picker || e is TimePicker;
                 for (var i = words.Length; i >= 1; i--)
                 {
-                    Func<Element, bool> kind = e => e is InputView || e is Picker || e is TimePicker;
-                    var field = Find(string.Join(" ", words.Take(i)), kind) ?? FindNear(string.Join(" ", words.Take(i)), kind);
+                    var name = string.Join(" ", words.Take(i));
+                    var field = Find(name, kind) ?? FindNear(name, kind);
                     var text = string.Join(" ", words.Skip(i));
                     // A picker's list or clock: the user picks the item or time.
                     if (field is Picker picker && picker.Items.Contains(text))
