@@ -137,10 +137,14 @@ namespace QuoteTestDevice
         /// <summary>
         /// Holds a finger on the element with this x:Name or visible text ("X in Y" as for tap) for the seconds given last:
         /// touch down on the native view of it or its nearest parent with a platform effect, the loop runs, touch up.
+        /// "... at x,y": the touch lands there, in units from that view's top left, else at its centre.
         /// </summary>
         public string Press(string argument)
         {
             ToForeground();
+            var at = argument.LastIndexOf(" at ", StringComparison.Ordinal);
+            var point = at < 0 ? null : argument.Substring(at + 4).Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
+            argument = at < 0 ? argument : argument.Substring(0, at);
             var target = argument.Substring(0, argument.LastIndexOf(' '));
             var seconds = double.Parse(argument.Substring(target.Length + 1), CultureInfo.InvariantCulture);
             return Poll(() =>
@@ -150,10 +154,13 @@ namespace QuoteTestDevice
                     if (!(element is VisualElement visual) || Platform.GetRenderer(visual) is not IVisualElementRenderer renderer
                         || !visual.Effects.OfType<RoutingEffect>().Any(e => RoutingEffectInner.GetValue(e) is PlatformEffect { IsAttached: true }))
                         continue;
+                    var view = renderer.View;
+                    var density = view.Context.Resources.DisplayMetrics.Density;
+                    var (x, y) = point == null ? (view.Width / 2f, view.Height / 2f) : (point[0] * density, point[1] * density);
                     var down = Environment.TickCount64;
-                    renderer.View.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, down, down));
+                    view.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Down, down, down, x, y));
                     MainLoop.Pump(seconds);
-                    renderer.View.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, down, Environment.TickCount64));
+                    view.DispatchTouchEvent(new Android.Views.MotionEvent(Android.Views.MotionEventActions.Up, down, Environment.TickCount64, x, y));
                     return $"pressed {element.GetType().Name}{(NameOf(element) is string name ? " #" + name : "")} for {seconds} s";
                 }
                 return null;

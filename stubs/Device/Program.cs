@@ -56,7 +56,7 @@ namespace QuoteTestDevice
                 case "notifications": return phone.Notifications();
                 case "open-notification": return phone.OpenNotification(int.Parse(argument.Split(' ')[0]), argument.Contains(' ') ? argument.Substring(argument.IndexOf(' ') + 1) : null);
                 case "open-link": return phone.OpenLink(argument);
-                default: return "commands: screen, tap <name or text>, press <name or text> <seconds>, type <name or placeholder> <text>, back, wait <seconds>, notifications, open-notification <n> [button], open-link <url>, quit";
+                default: return "commands: screen, tap <name or text>, press <name or text> <seconds> [at <x>,<y>], type <name or placeholder> <text>, back, wait <seconds>, notifications, open-notification <n> [button], open-link <url>, quit";
             }
         }
     }

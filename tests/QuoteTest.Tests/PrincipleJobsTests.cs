@@ -215,6 +215,34 @@ namespace QuoteTest.Tests
         }
 
         [Fact]
+        public void TouchingAReflectCardSkipsItAfterAOneTimeWarningAndTheLeftHalfGoesBack()
+        {
+            var phone = StartPastTutorial();
+            Tap(phone, "LifeChartTabIcon");
+            Tap(phone, "Reflect");
+            var cards = AppHarness.Opened<ReflectPopup>(phone).FindByName<PanCardView.CardsView>("CubeView");
+            var first = (PrincipleWrapper)cards.SelectedItem;
+            phone.Press("PrincipleText 0.1 at 350,100");
+            Assert.Contains("== dialog If you skip reflecting", phone.Screen());
+            Tap(phone, "Not Really");
+
+            // Not skipped, the card is read to its end and reflected, and the next one shows; a touch on its right half skips
+            // that one without asking again.
+            Assert.True(AppHarness.WaitFor(phone, () => cards.SelectedIndex == 1));
+            Assert.False(first.IsSkipped());
+            Assert.False(first.CanReflect());
+            var second = (PrincipleWrapper)cards.SelectedItem;
+            phone.Press("PrincipleText 0.1 at 350,100");
+            Assert.Equal(2, cards.SelectedIndex);
+            Assert.True(second.IsSkipped());
+            Assert.DoesNotContain("== dialog", phone.Screen());
+
+            phone.Press("PrincipleText 0.1 at 20,100");
+            Assert.Same(second, cards.SelectedItem);
+            phone.Quit();
+        }
+
+        [Fact]
         public void PrincipleListIsCreatedFilledAndDeletedButLifePrinciplesStay()
         {
             var phone = StartPastTutorial();

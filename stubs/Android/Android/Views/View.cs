@@ -1,4 +1,4 @@
-// Stand-in of the Android host: View (its Touch raised by a dispatched touch), ViewGroup, MotionEvent and menu items; calls are accepted.
+// Stand-in of the Android host: View (its Touch raised by a dispatched touch), ViewGroup, MotionEvent (one finger) and menu items; calls are accepted.
 using System;
 using Android.Content;
 
@@ -86,17 +86,26 @@ namespace Android.Views
 
     public class MotionEvent : Java.Lang.Object
     {
-        public MotionEvent(MotionEventActions action, long downTime, long eventTime)
+        readonly float x, y;
+
+        /// <summary>One finger (pointer id 0) at x, y: pixels from the view's top left.</summary>
+        public MotionEvent(MotionEventActions action, long downTime, long eventTime, float x = 0, float y = 0)
         {
             Action = action;
             DownTime = downTime;
             EventTime = eventTime;
+            this.x = x;
+            this.y = y;
         }
 
         public MotionEventActions Action { get; }
         public MotionEventActions ActionMasked => Action & (MotionEventActions)0xff;
         public long DownTime { get; }
         public long EventTime { get; }
+        public int ActionIndex => 0;
+        public float GetX(int pointerIndex) => x;
+        public float GetY(int pointerIndex) => y;
+        public int GetPointerId(int pointerIndex) => pointerIndex;
     }
 
     [Flags]
