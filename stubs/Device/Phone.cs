@@ -142,9 +142,11 @@ namespace QuoteTestDevice
         public string Press(string argument)
         {
             ToForeground();
-            var at = argument.LastIndexOf(" at ", StringComparison.Ordinal);
-            var point = at < 0 ? null : argument.Substring(at + 4).Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray();
-            argument = at < 0 ? argument : argument.Substring(0, at);
+            // Only a last word "x,y" after "at" is a point, so a target that reads "... at ..." is still found whole.
+            var last = argument.Substring(argument.LastIndexOf(' ') + 1);
+            var point = last.Contains(',') && argument.EndsWith(" at " + last, StringComparison.Ordinal)
+                ? last.Split(',').Select(p => float.Parse(p, CultureInfo.InvariantCulture)).ToArray() : null;
+            argument = point == null ? argument : argument.Substring(0, argument.Length - last.Length - 4);
             var target = argument.Substring(0, argument.LastIndexOf(' '));
             var seconds = double.Parse(argument.Substring(target.Length + 1), CultureInfo.InvariantCulture);
             return Poll(() =>
