@@ -354,8 +354,9 @@ namespace QuoteTest
 
         public bool WillDoRelogin()
         {
-            // Zero means the app has not been backgrounded since launch, so a cold start never
-            // counts as a relogin here; Login is already called from the constructor.
+            // Zero means the app has not been backgrounded since launch or since the last
+            // successful Login, so a cold start never counts as a relogin here; Login is already
+            // called from the constructor.
             if (lastTimeWentToBackground == 0)
             {
                 return false;
@@ -452,6 +453,7 @@ namespace QuoteTest
                 // throws, the session is not counted and no logout will be sent for it.
                 didLogin = true;
                 startTime = TimeUtil.UtcNow();
+                lastTimeWentToBackground = 0;
 
                 SigninModel.Instance.HandleSignIn(loginUserResponse.shouldLogin, loginUserResponse.pages);
             }
