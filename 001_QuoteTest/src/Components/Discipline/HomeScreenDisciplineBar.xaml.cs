@@ -94,7 +94,7 @@ namespace QuoteTest.Components.Discipline
                 // Its width is the drawn completed width plus InProgress, so only the part past
                 // the completed bar shows.
                 var finalInProgressColumn = finalCompletedColumn + disciplineSnapshot.InProgress;
-                var finalInProgressColumnRight = scaleMax - finalInProgressColumn;
+                var finalInProgressColumnRight = Math.Max(scaleMax - finalInProgressColumn, 0);
 
                 if (animate)
                 {
