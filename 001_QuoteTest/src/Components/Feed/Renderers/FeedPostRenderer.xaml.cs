@@ -459,6 +459,11 @@ namespace QuoteTest.Components.Feed.Renderers
             BtnMoreOptions.IsEnabled = false;
 
             FeedPostWrapper feedPost = BindingContext as FeedPostWrapper;
+            if (feedPost == null)
+            {
+                BtnMoreOptions.IsEnabled = true;
+                return;
+            }
 
             // Saved info is only fetched for posts the user does not own, and only when FeedModel
             // does not already hold it.
@@ -478,9 +483,9 @@ namespace QuoteTest.Components.Feed.Renderers
         /// </summary>
         private async void OnTapped(object sender, EventArgs e)
         {
-            if (OpenPopupOnTap)
+            if (OpenPopupOnTap && BindingContext is FeedPostWrapper post)
             {
-                await FeedPostPopup.ShowPost(BindingContext as FeedPostWrapper);
+                await FeedPostPopup.ShowPost(post);
             }
         }
 
@@ -499,9 +504,9 @@ namespace QuoteTest.Components.Feed.Renderers
 
         private async void OnCommentIconTapped(object sender, EventArgs e)
         {
-            if (OpenPopupOnTap)
+            if (OpenPopupOnTap && BindingContext is FeedPostWrapper post)
             {
-                await FeedPostPopup.ShowPost(BindingContext as FeedPostWrapper);
+                await FeedPostPopup.ShowPost(post);
             }
         }
 
