@@ -29,6 +29,7 @@ namespace QuoteTest.Components.Ftue.Habits {
       // OptionGroupId must index an existing group in the tutorial settings before Prepare runs.
       OptionGroupData optionGroupData = AppMechanics.Instance.tutorialSettings.OptionGroups[OptionGroupId];
       TitleText.Text = optionGroupData.Title;
+      OptionsHolder.Children.Clear();
       foreach (OneOptionData oneOptionData in optionGroupData.Options) {
         OptionRenderer optionRenderer = new OptionRenderer();
         optionRenderer.BindingContext = oneOptionData;
