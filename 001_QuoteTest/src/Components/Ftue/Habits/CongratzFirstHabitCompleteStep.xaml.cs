@@ -45,7 +45,9 @@ namespace QuoteTest.Components.Ftue.Habits
             base.PreloadImages(stepIndex);
             // Sources are assigned only here, so the step shows no images until it is preloaded.
             cachedImage.Source = ImageSource;
+            cachedImage.IsVisible = true;
             backgroundImage.Source = BackgroundImageSource;
+            backgroundImage.IsVisible = true;
         }
 
         public override void Prepare(object context, int stepIndex)
