@@ -112,6 +112,7 @@ namespace QuoteTest.Components.Ftue.Steps {
             base.PreloadImages(stepIndex);
             // Setting the source here starts the load, so ImageSource must be set before
             // PreloadImages is called.
+            cachedImage.IsVisible = true;
             cachedImage.Source = ImageSource;
         }
 
@@ -136,6 +137,7 @@ namespace QuoteTest.Components.Ftue.Steps {
                 // on the main thread because Success may be raised off it.
                 this.cachedImage.WidthRequest = e.ImageInformation.OriginalWidth * 0.75;
                 this.cachedImage.HeightRequest = e.ImageInformation.OriginalHeight * 0.75;
+                UpdateImageTranslation();
             });
         }
 
