@@ -87,8 +87,20 @@ namespace QuoteTest.Components.HomePage
             // These keep the tile in step with progress after it is built. Without them, a
             // level-up would leave the locked picture showing until one of the properties changed
             // again.
-            UserModel.Instance.OnLevelUp += UpdateView;
-            UserModel.Instance.FeatureStatsUpdated += UpdateView;
+            // The handlers reach the tile only through a weak reference, so the long-lived model
+            // does not keep a tile alive once its page is gone.
+            var weakSelf = new WeakReference<HomeGridComponent>(this);
+            UserModel.Instance.OnLevelUp += () => UpdateIfAlive(weakSelf);
+            UserModel.Instance.FeatureStatsUpdated += () => UpdateIfAlive(weakSelf);
+        }
+
+        private static void UpdateIfAlive(WeakReference<HomeGridComponent> weakSelf)
+        {
+            HomeGridComponent tile;
+            if (weakSelf.TryGetTarget(out tile))
+            {
+                tile.UpdateView();
+            }
         }
 
         ~HomeGridComponent()
