@@ -119,7 +119,7 @@ namespace QuoteTest.Components.HomePage
             AnalyticsTracker.SendEvent("ChangedHomeScreenTimelineSelection");
 
             DateTime today = TimeUtil.GetTodayMidnight();
-            var selected = (DateTime) DaysList.SelectedItem;
+            if (!(DaysList.SelectedItem is DateTime selected)) return;
 
             // Selecting today hides the link and collapses its grid row to zero so the strip keeps
             // its full space.
