@@ -22,12 +22,23 @@ namespace QuoteTest.Components.HomePage
 		}
 
 		/// <summary>
-		/// Handlers stay attached to the singleton model until this finalizer runs, so updates can
-		/// still reach the view after it leaves the screen.
+		/// Handlers are detached from the singleton model when the view leaves its parent, and
+		/// again here in case they are still attached.
 		/// </summary>
 		~PrincipleReflectionList()
 		{
 			Unsubscribe();
+		}
+
+		protected override void OnParentSet()
+		{
+			base.OnParentSet();
+			Unsubscribe();
+			if (Parent != null)
+			{
+				Subscribe();
+				UpdateList();
+			}
 		}
 
 		private void Subscribe()
