@@ -18,7 +18,8 @@ namespace QuoteTest.Components.HomePage.Renderers
             {
                 // A missing or collected target leaves list null, which callers treat as "no
                 // parent list".
-                _parentList.TryGetTarget(out var list);
+                SelectableItemsView list = null;
+                _parentList?.TryGetTarget(out list);
 
                 return list;
             }
