@@ -40,6 +40,18 @@ namespace QuoteTest.Components.Library.Renderers
             PrinciplesModel.Instance.PrincipleAdded -= OnPrincipleAdded;
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            PrinciplesModel.Instance.PrincipleAdded -= OnPrincipleAdded;
+            if (Parent != null)
+            {
+                PrinciplesModel.Instance.PrincipleAdded += OnPrincipleAdded;
+                UpdateView();
+            }
+        }
+
         /// <summary>
         /// Rebuilds the whole card for any added principle, even one in another collection.
         /// </summary>
