@@ -62,8 +62,8 @@ namespace QuoteTest.Components.LifePrinciples {
             if(Device.Idiom == TargetIdiom.Tablet) {
                 GridLayout.Span = 2;
             }
-            // These subscriptions are to the shared model instance. They are removed only in the
-            // finalizer, so they last as long as this view stays reachable.
+            // These subscriptions are to the shared model instance. They are removed when the
+            // holding popup closes, and in the finalizer.
             PrinciplesModel.Instance.PrincipleReflected += PrincipleReflected;
             PrinciplesModel.Instance.PrincipleAdded += PrincipleAdded;
         }
@@ -201,6 +201,10 @@ namespace QuoteTest.Components.LifePrinciples {
         }
 
         ~LifePrincipleList() {
+            Unsubscribe();
+        }
+
+        public void Unsubscribe() {
             if(lifePrinciples != null) {
                 lifePrinciples.Principles.CollectionChanged -= Principles_CollectionChanged;
             }

@@ -57,6 +57,7 @@ namespace QuoteTest.Components.Popups.Principles {
             // Unsubscribed on close as well as in the finalizer, so a closed popup no longer
             // reacts to deletions.
             PrinciplesModel.Instance.OnDeletedList -= OnDeletedListAsync;
+            LifePrinciplesComponent.Unsubscribe();
         }
 
         protected override void LayoutChildren(double x, double y, double width, double height) {
