@@ -70,13 +70,14 @@ namespace QuoteTest.Components.Login
             try
             {
                 await Task.Delay(2200, token);
-				// A cancelled Task.Delay throws, which the empty catch swallows, so a cancelled
-				// wait still reaches the Invoke below.
+				// A cancelled Task.Delay throws, which the catch ends with a return, so a cancelled
+				// wait never reaches the Invoke below.
 				if (token.IsCancellationRequested)
 					return;
             }
             catch (Exception)
             {
+                return;
             }
 
 
