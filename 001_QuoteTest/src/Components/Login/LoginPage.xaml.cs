@@ -164,7 +164,21 @@ namespace QuoteTest.Components.Login
             isRegistrating = true;
             var registrationFlow = FtueFlow.Content as RegistrationFlow;
             registrationFlow.OnFinished -= OnFtueFlowFinished;
-            await LoginModel.Instance.Register(registrationFlow.FtueData);
+            try
+            {
+                await LoginModel.Instance.Register(registrationFlow.FtueData);
+            }
+            catch (Exception e)
+            {
+                AnalyticsTracker.TrackError(e);
+            }
+
+            if (!LoginModel.Instance.IsLoggedIn)
+            {
+                await DisplayAlert("Alert", "It seems that there is problem with the server. Please try again", "Ok");
+                Application.Current.Relogin();
+                return;
+            }
 
             // Registration has no logo animation, so the flag is set here to let navigation go
             // ahead.
