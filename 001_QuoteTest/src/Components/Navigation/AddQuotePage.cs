@@ -250,12 +250,17 @@ namespace QuoteTest.Components.Navigation
                     await PopupManager.PushModalAsync(new EditQuotePopup(new Quote() { text = text }, true));
                 }
                 else
+                {
+                    await PopupManager.PopModalAsync();
                     await DisplayAlert("Alert", "Failed to do OCR", "OK");
+                }
 
             }
             catch (Exception e)
             {
                 Crashes.TrackError(e);
+                await PopupManager.PopModalAsync();
+                await DisplayAlert("Alert", "Failed to do OCR", "OK");
             }
         }
 
