@@ -17,7 +17,20 @@ namespace QuoteTest.Components.Playlists
         public HorizontalPlaylistRenderer()
         {
             InitializeComponent();
-            PlaylistsModel.Instance.ModelUpdated += UpdateView;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            PlaylistsModel.Instance.ModelUpdated -= UpdateView;
+            QuotesModel.Instance.OnLikedHappend -= UpdateForLikedQuotes;
+
+            if (Parent != null)
+            {
+                PlaylistsModel.Instance.ModelUpdated += UpdateView;
+                UpdateView();
+            }
         }
 
         protected override void OnBindingContextChanged()
