@@ -23,6 +23,8 @@ namespace QuoteTest.Components.Playlists
         {
             base.OnBindingContextChanged();
             PlaylistWrapper item = BindingContext as PlaylistWrapper;
+            if (item == null)
+                return;
             this.playlistName.Text = item.Name;
             this.numOfQuotes.Text = item.Quotes.Count.ToString() + " Wisdoms";
         }
