@@ -58,6 +58,15 @@ namespace QuoteTest.Components.Playlists
             LabelRefreshTimestamp.Text = TimeUtil.GetRemainingTimeFormatedString(liveEventWrapper.EndTimestamp);
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+
+            Ticker.Tick1Second -= RefreshTimestamp;
+            if (Parent != null && liveEventWrapper != null)
+                Ticker.Tick1Second += RefreshTimestamp;
+        }
+
         /// <summary>
         /// The static ticker holds a reference to this card through the handler, so this finalizer
         /// only runs once that subscription is gone.
