@@ -96,9 +96,19 @@ namespace QuoteTest.Components.Playlists
         public SimplePlaylistControl()
         {
             InitializeComponent();
-            // Subscribes to the shared model, so the card redraws whenever playlist data changes.
-            // The singleton keeps a reference to this control until the finalizer removes it.
-            PlaylistsModel.Instance.ModelUpdated += UpdateView;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // Subscribes to the shared model while attached, so the card redraws whenever playlist data changes.
+            // The singleton holds a reference to this control only while it has a parent.
+            PlaylistsModel.Instance.ModelUpdated -= UpdateView;
+            if (Parent != null)
+            {
+                PlaylistsModel.Instance.ModelUpdated += UpdateView;
+                UpdateView();
+            }
         }
 
         public PlaylistImageControl BackgroundImageControl => Background;
