@@ -13,6 +13,7 @@ namespace QuoteTest.Components.Popups.Discipline
     public partial class DisciplinePreviewPopup : Utilities.RPopup
     {
         readonly DisciplineHistoryProvider provider;
+        int selectRequest;
 
         public DisciplinePreviewPopup(DisciplineHistoryProvider disciplineHistoryProvider)
         {
@@ -73,10 +74,11 @@ namespace QuoteTest.Components.Popups.Discipline
 
         /// <summary>
         /// Async void so tab taps can call it directly; a fast second tap can start a second load,
-        /// and whichever await finishes last writes the chart and labels.
+        /// and only the most recently started load writes the chart and labels.
         /// </summary>
         async void Select(DisciplinePeriod disciplinePeriod)
         {
+            var request = ++selectRequest;
             DeselectAllTabs();
             GetTab(disciplinePeriod)?.Select();
 
@@ -89,6 +91,8 @@ namespace QuoteTest.Components.Popups.Discipline
             LoadingAnimation.IsVisible = true;
             LoadingAnimation.StartLoadingAnimation();
             var chartData = await provider.GetData(disciplinePeriod);
+            if (request != selectRequest)
+                return;
             LoadingAnimation.EndLoadingAnimation();
             LoadingAnimation.IsVisible = false;
             DisciplineControl.ChartHolder.IsVisible = true;
