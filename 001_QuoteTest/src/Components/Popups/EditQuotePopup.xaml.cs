@@ -20,10 +20,12 @@ namespace QuoteTest.Components.Popups
 		/// </summary>
 		private bool isCreate;
 		/// <summary>
-		/// Edited in place: each keystroke writes author or text straight into this instance, so a
-		/// cancelled edit still leaves the typed values on the object.
+		/// Edited in place: each keystroke writes author or text straight into this instance; a
+		/// cancelled edit restores the values held when the popup opened.
 		/// </summary>
 		private Quote quote;
+		private string originalAuthor;
+		private string originalText;
 		Action<bool> callback;
 
 		/// <summary>
@@ -38,6 +40,8 @@ namespace QuoteTest.Components.Popups
 		public EditQuotePopup(Quote quote, bool isCreate = true, Action<bool> callback = null) : this()
 		{
 			this.quote = quote;
+			originalAuthor = quote.author;
+			originalText = quote.text;
 			this.callback = callback;
 			this.isCreate = isCreate;
 
@@ -71,6 +75,7 @@ namespace QuoteTest.Components.Popups
 		public async void OnSwiped(object sender, EventArgs e)
 		{
 			// Reports cancellation before the page is popped.
+			RestoreQuote();
 			callback?.Invoke(false);
 
 			await PopupManager.PopModalAsync(true);
@@ -130,6 +135,7 @@ namespace QuoteTest.Components.Popups
 
 		protected override bool OnBackgroundClicked()
 		{
+			RestoreQuote();
 			callback?.Invoke(false);
 
 			return base.OnBackgroundClicked();
@@ -137,9 +143,16 @@ namespace QuoteTest.Components.Popups
 
 		protected override bool OnBackButtonPressed()
 		{
+			RestoreQuote();
 			callback?.Invoke(false);
 
 			return base.OnBackButtonPressed();
+		}
+
+		private void RestoreQuote()
+		{
+			quote.author = originalAuthor;
+			quote.text = originalText;
 		}
 
 		public void OnAuthorTextChanged(object sender, EventArgs e)
