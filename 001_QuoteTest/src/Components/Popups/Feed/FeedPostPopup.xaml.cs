@@ -54,7 +54,8 @@ namespace QuoteTest.Components.Popups.Feed
         }
         
         /// <summary>
-        /// The finalizer is the only place the handler is detached. FeedModel.Instance keeps a
+        /// The handler is also detached in OnDisappearing and attached again in OnAppearing.
+        /// FeedModel.Instance keeps a
         /// reference to this popup through the handler, so the finalizer cannot run while the
         /// subscription is still in place.
         /// </summary>
@@ -63,10 +64,19 @@ namespace QuoteTest.Components.Popups.Feed
             FeedModel.Instance.OnCommentDeleted -= OnCommentDeleted;
         }
 
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            FeedModel.Instance.OnCommentDeleted -= OnCommentDeleted;
+            FeedModel.Instance.OnCommentDeleted += OnCommentDeleted;
+        }
+
         protected override void OnDisappearing()
         {
             base.OnDisappearing();
             
+            FeedModel.Instance.OnCommentDeleted -= OnCommentDeleted;
             LoadingAnimation.EndLoadingAnimation();
         }
 
@@ -302,7 +312,7 @@ namespace QuoteTest.Components.Popups.Feed
                 }
             }
 
-            AddCommentFrame.IsVisible = true;
+            AddCommentFrame.IsVisible = FeedPostWrapper != null;
 
             // The bottom margin keeps the last comments clear of the add-comment frame. It
             // accounts for TopHolder's vertical scale. When ScaleY is 1, rightSide comes down to
