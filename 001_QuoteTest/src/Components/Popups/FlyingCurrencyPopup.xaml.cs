@@ -69,8 +69,8 @@ namespace QuoteTest.Components.Popups
             Coordinates targetLocation = ViewUtility.GetScreenCoordinates(targetView);
 
             //Fly to target image
-            double translateX = targetLocation.X - experienceImageCoordinates.X + ExprienceImage.TranslationX;
-            double translateY = targetLocation.Y - experienceImageCoordinates.Y + ExprienceImage.TranslationY;
+            double translateX = targetLocation.X - experienceImageCoordinates.X;
+            double translateY = targetLocation.Y - experienceImageCoordinates.Y;
 
             uint animationLength = (uint)600;
 
