@@ -63,6 +63,7 @@ namespace QuoteTest.Components.Popups.Habits.LevelUp {
             StreakLabel.Text = "of " + (maxStreak).ToString();
             ProgressBar.AnimatedProgress = 1F;
             ProgressBar.AnimationLength = 2000;
+            ProgressBar.StartProgressToAnimation();
             LevelText.Text = (habitWrapper.Level - 1).ToString();
 
             // The ring and the counter both run for 2000 ms, so the ring fills as the streak
