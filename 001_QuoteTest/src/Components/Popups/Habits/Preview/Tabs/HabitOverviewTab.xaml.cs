@@ -52,6 +52,7 @@ namespace QuoteTest.Components.Popups.Habits.Preview.Tabs {
             if (habitWrapper.IsMoodHabit) {
                 // LazyView creates its MoodStatsPeriodControl only on the first mood habit;
                 // non-mood habits never build it.
+                MoodLazyView.IsVisible = true;
                 if (!MoodLazyView.IsLoaded) {
                     MoodLazyView.LoadView();
                 }
