@@ -40,11 +40,9 @@ namespace QuoteTest.Components.Popups.HallOfFame
         
         public static Task Show()
         {
-            // Builds the popup inside a task, so its XAML is inflated off the calling thread, and
-            // pushes it only after construction finishes.
-            return Task.Factory.StartNew(
-                () => new HallOfFamePopup()
-            ).ContinueWith((popup) => PopupManager.PushModalAsync(popup.Result, true));
+            // Builds the popup on the main thread and pushes it only after construction finishes.
+            return Device.InvokeOnMainThreadAsync(
+                () => PopupManager.PushModalAsync(new HallOfFamePopup(), true));
         }
 
         private void StartLoadingAnimation()
