@@ -119,17 +119,13 @@ namespace QuoteTest.Components.Popups.Moods
 
         public static Task Show(HabitWrapper habitWrapper, DateTime dateTime, MoodCheckInType moodCheckInType)
         {
-            // The continuation pushes the popup only after the constructor has finished.
-            return Task.Factory
-                .StartNew(() => new MoodCheckInPopup(habitWrapper, dateTime, moodCheckInType))
-                .ContinueWith(task => PopupManager.PushModalAsync(task.Result, true));
+            // The popup is pushed only after the constructor has finished.
+            return PopupManager.PushModalAsync(new MoodCheckInPopup(habitWrapper, dateTime, moodCheckInType), true);
         }
 
         public static Task ShowForEdit(MoodEntryWrapper moodEntryWrapper)
         {
-            return Task.Factory
-                .StartNew(() => new MoodCheckInPopup(null, moodEntryWrapper.CreatedTimestamp, MoodCheckInType.Regular, moodEntryWrapper))
-                .ContinueWith(task => PopupManager.PushModalAsync(task.Result, true));
+            return PopupManager.PushModalAsync(new MoodCheckInPopup(null, moodEntryWrapper.CreatedTimestamp, MoodCheckInType.Regular, moodEntryWrapper), true);
         }
         
         readonly HabitWrapper habitWrapper;
