@@ -85,6 +85,7 @@ namespace QuoteTest.Components.Popups.Payments
         {
             PopupManager.PopModalAsync(true);
             PaymentModel.Instance.OnPricesLoadedFailed -= OnPricesLoadedFailed;
+            PaymentModel.Instance.OnPricesLoaded -= OnPricesLoaded;
             BtnCancel.IsEnabled = true;
         }
 
@@ -96,6 +97,7 @@ namespace QuoteTest.Components.Popups.Payments
         {
             PopupManager.PopModalAsync(true);
             PaymentModel.Instance.OnPricesLoaded -= OnPricesLoaded;
+            PaymentModel.Instance.OnPricesLoadedFailed -= OnPricesLoadedFailed;
             SetupPaymentItems(paymentItems);
             BtnCancel.IsEnabled = true;
         }
