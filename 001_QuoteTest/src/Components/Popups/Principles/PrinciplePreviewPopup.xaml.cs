@@ -9,6 +9,7 @@ using QuoteTest.Components.ReflectPrinciplesApp.Popups.Animations;
 using QuoteTest.Scripts;
 using QuoteTest.Scripts.Messages.AppMechanics;
 using QuoteTest.Scripts.Models;
+using QuoteTest.Scripts.Models.Habits;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities;
 using QuoteTest.Scripts.Utilities.Analytics;
@@ -100,6 +101,7 @@ namespace QuoteTest.Components.Popups.Principles
             PrinciplesModel.Instance.OnNoteAdded += OnNoteAdded;
             
             UserModel.Instance.FeatureStatsUpdated += FeatureStatsUpdated;
+            HabitModel.Instance.OnHabitCreated += OnHabitCreated;
         }
         
         protected override void OnDisappearing()
@@ -110,6 +112,13 @@ namespace QuoteTest.Components.Popups.Principles
             PrinciplesModel.Instance.OnNoteAdded -= OnNoteAdded;
             
             UserModel.Instance.FeatureStatsUpdated -= FeatureStatsUpdated;
+            HabitModel.Instance.OnHabitCreated -= OnHabitCreated;
+        }
+
+        private void OnHabitCreated(Scripts.Messages.Habits.HabitWrapper habitWrapper)
+        {
+            if (HabitsLazyView.Content is PreviewHabitsTab tab)
+                tab.OnHabitCreated(habitWrapper);
         }
         
         private void FeatureStatsUpdated()

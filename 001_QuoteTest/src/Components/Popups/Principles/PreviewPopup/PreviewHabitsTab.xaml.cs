@@ -14,10 +14,6 @@ namespace QuoteTest.Components.Popups.Principles.PreviewPopup
         public PreviewHabitsTab()
         {
             InitializeComponent();
-
-            // The handler is only removed by the finalizer, so until then the shared HabitModel
-            // instance keeps this view alive.
-            HabitModel.Instance.OnHabitCreated += OnHabitCreated;
         }
 
         ~PreviewHabitsTab()
@@ -113,7 +109,7 @@ namespace QuoteTest.Components.Popups.Principles.PreviewPopup
             }
         }
 
-        private void OnHabitCreated(QuoteTest.Scripts.Messages.Habits.HabitWrapper habitWrapper)
+        public void OnHabitCreated(QuoteTest.Scripts.Messages.Habits.HabitWrapper habitWrapper)
         {
             PreviewBindingContext context = BindingContext as PreviewBindingContext;
 
