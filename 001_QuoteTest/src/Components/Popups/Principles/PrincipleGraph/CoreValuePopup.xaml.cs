@@ -55,15 +55,11 @@ namespace QuoteTest.Components.Popups.Principles.PrincipleGraph
         
         public static Task Show (string masterCoreValue)
         {
-            // The popup is built on a worker task, then the continuation pushes it; Show completes
-            // once the push has been started, not when the popup is dismissed.
-            var creationTask = Task<CoreValuePopup>.Factory.StartNew (() =>
+            // The popup is built and pushed on the main thread; Show completes once the push has
+            // finished, not when the popup is dismissed.
+            return Device.InvokeOnMainThreadAsync (() =>
             {
-                return new CoreValuePopup (masterCoreValue);
-            });
-            return creationTask.ContinueWith (popup =>
-            {
-                return PopupManager.PushModalAsync (creationTask.Result, true);
+                return PopupManager.PushModalAsync (new CoreValuePopup (masterCoreValue), true);
             });
         }
 
