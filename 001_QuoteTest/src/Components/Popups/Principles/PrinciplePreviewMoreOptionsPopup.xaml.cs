@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTest.Scripts.Utilities;
 using Acr.UserDialogs;
+using Xamarin.Forms;
 
 namespace QuoteTest.Components.Popups.Principles
 {
@@ -32,17 +33,14 @@ namespace QuoteTest.Components.Popups.Principles
         }
 
         /// <summary>
-        /// The page is built on a worker task, and pushing it runs as a continuation. The returned
+        /// The page is built and pushed on the main thread. The returned
         /// task completes once the push has been started, not when the push finishes.
         /// </summary>
         public static Task Show(PrincipleWrapper source, Action<PrincipleOptionType> callback)
         {
-            return Task.Factory.StartNew(() =>
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                return new PrinciplePreviewMoreOptionsPopup(source, callback);
-            }).ContinueWith((Task<PrinciplePreviewMoreOptionsPopup> popup) =>
-            {
-                return PopupManager.PushModalAsync(popup.Result, true);
+                PopupManager.PushModalAsync(new PrinciplePreviewMoreOptionsPopup(source, callback), true);
             });
         }
         async void BtnClose_Clicked(System.Object sender, System.EventArgs e)
