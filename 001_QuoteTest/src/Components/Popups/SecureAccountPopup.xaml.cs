@@ -16,7 +16,7 @@ namespace QuoteTest.Components.Popups
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SecureAccountPopup : PopupPage
     {
-        Regex EmailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,3})+)$");
+        Regex EmailRegex = new Regex("^([\\w\\.\\-]+)@([\\w\\-]+)((\\.(\\w){2,})+)$");
         bool isForSecure;
         Action loginCallback;
         public SecureAccountPopup(bool isForSecure = true, Action loginCallback = null)
