@@ -30,9 +30,14 @@ namespace QuoteTest.Components.Popups.Settings.Renderers
         public bool IsToggled
         {
             // The switch exists only once the row has been in Toggle mode, so reading before that
-            // gives false; the setter, unlike this getter, expects the switch to exist already.
+            // gives false; the setter creates the switch if needed, hidden unless in Toggle mode.
             get => switchControl?.IsToggled ?? false;
-            set => switchControl.IsToggled = value;
+            set
+            {
+                AddSwitchControl();
+                switchControl.IsVisible = actionType == ActionType.Toggle;
+                switchControl.IsToggled = value;
+            }
         }
 
         public double DescriptionLabelWidthRequest
