@@ -24,7 +24,7 @@ namespace QuoteTest.Components.Popups.SettingsPopup
             set
             {
                 StepperElement.Value = value;
-                // The label text is set only here, using the current culture, so 1.5 shows as
+                // The label text is set here and when the stepper changes, using the current culture, so 1.5 shows as
                 // "1.5x" or "1,5x".
                 StepperTextElement.Text = value.ToString() + "x";
             }
@@ -38,6 +38,7 @@ namespace QuoteTest.Components.Popups.SettingsPopup
 
         private void StepperElement_ValueChanged(object sender, ValueChangedEventArgs e)
         {
+            StepperTextElement.Text = e.NewValue.ToString() + "x";
             // With no parent the change is dropped. The stepper is passed on as sender.
             if (ParentControl != null)
             {
