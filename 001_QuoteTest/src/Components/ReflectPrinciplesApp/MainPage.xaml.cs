@@ -44,8 +44,8 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
             SetValue(NavigationPage.HasNavigationBarProperty, false);
             
             InitializeComponent();
-            // Ticket counters for ScheduleUpdate are static, so constructing another MainPage
-            // resets them; a queued update holding an older ticket then never matches currentKey.
+            // Ticket counters for ScheduleUpdate belong to this page, so each MainPage starts its
+            // own queue at the first ticket.
             currentKey = 1;
             myKey = 0;
             
@@ -118,14 +118,17 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
             await TaskUtil.WaitUntilTrueOnMainThread(() => CanOpenUpdatePopup(keyId), ScheduleUpdateBreakCondition,
                 100);
             // When the wait ends because this page stopped being the main page, the task never
-            // runs and currentKey is never advanced, so tickets drawn after this one stay blocked.
+            // runs, but currentKey is still advanced so tickets drawn after this one can proceed.
             if (ScheduleUpdateBreakCondition())
+            {
+                Interlocked.Increment(ref currentKey);
                 return;
+            }
 
             // The task must be created unstarted (new Task, not Task.Run), because it is started
             // here only after the wait, on the main thread that WaitUntilTrueOnMainThread returns
             // on.
-            task.Start();
+            task.RunSynchronously();
             await Task.WhenAll(task);
             // Keeps the next queued popup from opening for 3 seconds after this one was shown, so
             // two popups do not appear back to back.
@@ -222,8 +225,8 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
 
         private const string PULSE_ADD_BUTTON_TAG = "PulseAddButton";
 
-        private static int currentKey;
-        private static int myKey;
+        private int currentKey;
+        private int myKey;
         private double? addHabitButtonInitialWidthRequest;
         public bool IgnoreMilestoneEvents;
 
