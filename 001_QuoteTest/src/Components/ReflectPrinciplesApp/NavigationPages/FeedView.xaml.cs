@@ -50,6 +50,17 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.NavigationPages
             HabitModel.Instance.OnHabitCreated -= OnHabitCreated;
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            HabitModel.Instance.OnHabitCreated -= OnHabitCreated;
+            if (Parent != null)
+            {
+                HabitModel.Instance.OnHabitCreated += OnHabitCreated;
+                UpdateFeatureVisibility();
+            }
+        }
+
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
             var scale = ViewUtility.CalculateScaleForWidth(width);
