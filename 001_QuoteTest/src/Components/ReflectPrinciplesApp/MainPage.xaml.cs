@@ -68,6 +68,19 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
             DisposeTutorials();
         }
 
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // A MainPage taken off the app is never shown again (each login builds a new one), so
+            // its views let go of the models here.
+            if (Parent == null)
+            {
+                HomeView.UnsubscribeFromModels();
+                (LifePrinciples.Content as NavigationPages.LifePrinciplesView)?.Unsubscribe();
+                (Stats.Content as NavigationPages.StatsView)?.Unsubscribe();
+            }
+        }
+
         private void InitTutorials()
         {
             tutorialSteps.Add(new CompleteHabitTutorialStep());

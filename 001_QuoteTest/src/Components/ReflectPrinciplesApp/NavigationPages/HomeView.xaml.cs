@@ -36,7 +36,11 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.NavigationPages
             // to PrinciplesController, both created there.
             UpdatePrincipleList();
             InitTutorials();
+            SubscribeToModels();
+        }
 
+        private void SubscribeToModels()
+        {
             // These singletons hold references to this view through the handlers. While they are
             // subscribed, the finalizer below cannot run on its own.
             NotificationBadges.GetBadge(NotificationBadgeType.AvialableReflects).OnUpdated += OnReflectedUpdated;
@@ -61,6 +65,11 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.NavigationPages
         }
 
         ~HomeView()
+        {
+            UnsubscribeFromModels();
+        }
+
+        public void UnsubscribeFromModels()
         {
             NotificationBadges.GetBadge(NotificationBadgeType.AvialableReflects).OnUpdated -= OnReflectedUpdated;
             NotificationBadges.GetBadge(NotificationBadgeType.DailyInspirationNew).OnUpdated -= OnDailyInspirationUpdated;

@@ -75,7 +75,7 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.NavigationPages
 			InitializeViews();
 		}
 
-		private void Unsubscribe()
+		public void Unsubscribe()
 		{
 			UserInterestModel.Instance.OnUpdated -= OnUserInterestUpdated;
 
