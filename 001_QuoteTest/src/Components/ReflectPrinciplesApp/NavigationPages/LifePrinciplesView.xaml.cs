@@ -26,7 +26,7 @@ public partial class LifePrinciplesView : ContentView
         UserModel.Instance.FeatureStatsUpdated += FeatureStatsUpdated;
     }
 
-    void Unsubscribe()
+    public void Unsubscribe()
     {
         UserModel.Instance.FeatureStatsUpdated -= FeatureStatsUpdated;
     }
