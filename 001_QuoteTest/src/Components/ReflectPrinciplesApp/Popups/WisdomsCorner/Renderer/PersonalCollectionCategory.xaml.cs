@@ -26,12 +26,27 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner.Rendere
 
         void Subscribe()
         {
+            LibraryModel.Instance.ModelUpdated -= PopulateCollections;
             LibraryModel.Instance.ModelUpdated += PopulateCollections;
         }
 
         void Unsubscribe()
         {
             LibraryModel.Instance.ModelUpdated -= PopulateCollections;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            if (Parent == null)
+            {
+                Unsubscribe();
+            }
+            else
+            {
+                Subscribe();
+                PopulateCollections();
+            }
         }
 
         void PopulateCollections()
