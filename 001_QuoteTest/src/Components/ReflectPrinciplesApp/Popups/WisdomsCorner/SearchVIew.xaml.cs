@@ -19,9 +19,22 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner
         public SearchView()
         {
             InitializeComponent();
-            UserModel.Instance.FeatureStatsUpdated += FeatureStatusUpdated;
+            SubscribeWeakly(this);
             UpdateFeatureVisibility();
             Content.BindingContext = this;
+        }
+
+        private static void SubscribeWeakly(SearchView view)
+        {
+            var weakView = new System.WeakReference<SearchView>(view);
+            void Handler()
+            {
+                if (weakView.TryGetTarget(out var target))
+                    target.FeatureStatusUpdated();
+                else
+                    UserModel.Instance.FeatureStatsUpdated -= Handler;
+            }
+            UserModel.Instance.FeatureStatsUpdated += Handler;
         }
 
         void Initialize()
@@ -32,8 +45,8 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner
         }
 
         /// <summary>
-        /// The model instance holds this handler, so the view cannot be collected while it is
-        /// subscribed; this finalizer therefore only runs once that link is gone.
+        /// The model instance holds only a weak link to this view, so the view can be collected;
+        /// the model's handler removes itself once the view is gone.
         /// </summary>
         ~SearchView()
         {
