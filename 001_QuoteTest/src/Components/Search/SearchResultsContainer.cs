@@ -207,8 +207,8 @@ namespace QuoteTest.Components.Search
             FetchingGroup.IsVisible = false;
             playlistContent.IsVisible = false;
             GrpContent.IsVisible = true;
-            booksContent.IsVisible = true;
-            authorsContent.IsVisible = true;
+            booksContent.IsVisible = false;
+            authorsContent.IsVisible = false;
             LstQuotes.IsVisible = true;
             CurrentQuoteIndexLabel.IsVisible = false;
 
