@@ -94,7 +94,8 @@ namespace QuoteTest.Components.Stats
             if (lastHabitCreation > from)
                 from = lastHabitCreation;
 
-            // Undoes the visibility changes SetNoData may have made on an earlier refresh.
+            // Undoes the changes SetNoData may have made on an earlier refresh.
+            Expander.IsEnabled = true;
             NotEnoughLabel.IsVisible = false;
             ChartView.IsVisible = true;
             ExpandIcon.IsVisible = true;
@@ -105,7 +106,10 @@ namespace QuoteTest.Components.Stats
             Select(SelectedPeriod);
             PeriodLabel.Text = StatsUtil.GetStatPeriodTitle(SelectedPeriod);
 
-            var data = await CoreValueDataProvider.GetDataForPeriod(SelectedPeriod, from);
+            var period = SelectedPeriod;
+            var data = await CoreValueDataProvider.GetDataForPeriod(period, from);
+            if (period != SelectedPeriod)
+                return;
 
             List<ChartSerie> chartSeries = new List<ChartSerie>();
             foreach (var kvp in data)
@@ -116,7 +120,7 @@ namespace QuoteTest.Components.Stats
                 var cs = new ChartSerie()
                 {
                     Name = kvp.Key,
-                    Entries = GetEntries(kvp.Value, SelectedPeriod, color),
+                    Entries = GetEntries(kvp.Value, period, color),
                     Color = color.ToSKColor(),
                 };
                 chartSeries.Add(cs);
@@ -289,9 +293,9 @@ namespace QuoteTest.Components.Stats
             if (list == null)
                 return;
 
-            // The same list instance is cleared and refilled, so ItemsSource keeps one reference
-            // across refreshes.
-            legendList.Clear();
+            // A new list instance is filled on each refresh, so ItemsSource sees a changed
+            // reference.
+            legendList = new List<string>();
 
             foreach (var serie in lineChart.Series)
                 legendList.Add(serie.Name);
