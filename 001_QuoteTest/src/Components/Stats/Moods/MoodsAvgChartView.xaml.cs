@@ -69,7 +69,7 @@ namespace QuoteTest.Components.Stats.Moods {
                 // Index 0 is Monday: (i + 1) % 7 maps 0..5 to Monday..Saturday and 6 to Sunday
                 // (0), so the week is taken to start on Monday.
                 var curDay = (DayOfWeek)((i + 1) % 7);
-                var candidateDate = TimeUtil.ForwardToDayOfWeek(today, curDay);
+                var candidateDate = today.AddDays(i - ((int)today.DayOfWeek + 6) % 7);
                 var entry = curWeekEntries[i];
                 entry.Color = ColorUtil.PrimaryColor;
                 // Stop at the first weekday after today, so later days of this week are never
