@@ -24,7 +24,8 @@ namespace QuoteTest.Components.Stats.Renderers
 
         void SetHeightBar()
         {
-            Bar.HeightRequest = MainHolder.Height;
+            if (BindingContext is Charts.HabitDailyStats habitDailyStats)
+                Bar.HeightRequest = habitDailyStats.RelativeProgress * MainHolder.Height;
         }
 
         protected override void OnBindingContextChanged()
