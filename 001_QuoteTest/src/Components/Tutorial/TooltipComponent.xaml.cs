@@ -237,6 +237,7 @@ namespace QuoteTest.Components.Tutorial
             // rotation; the others rotate around its center.
             if (this.TooltipPosition == TooltipPosition.Top)
             {
+                this.ArrowFrame.Rotation = 0;
                 return;
             }
             
