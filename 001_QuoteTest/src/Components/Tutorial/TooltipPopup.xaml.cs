@@ -60,8 +60,8 @@ namespace QuoteTest.Components.Tutorial
         protected override bool OnBackgroundClicked()
         {
             // The base call runs first so the popup library can start closing; this override
-            // returns true itself, whatever the base returned.
-            base.OnBackgroundClicked();
+            // returns what the base returned.
+            var result = base.OnBackgroundClicked();
             
             // The callback runs here only when background taps close the tooltip; otherwise a tap
             // leaves it open and the callback waits for OnDisappearing.
@@ -70,7 +70,7 @@ namespace QuoteTest.Components.Tutorial
                 this.InvokeCallback();
             }
 
-            return true;
+            return result;
         }
 
         private void InvokeCallback()
