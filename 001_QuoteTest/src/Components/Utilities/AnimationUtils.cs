@@ -52,7 +52,7 @@ namespace QuoteTest.Components.Utilities
         public static Task<bool> ChangeBackgroundColorTo(this Xamarin.Forms.View self, Color newColor,
          uint length = 250, Easing easing = null)
         {
-            Task<bool> animation = new Task<bool>(() => false);
+            Task<bool> animation = Task.FromResult(false);
             // A call made while the same named animation is running starts nothing new.
             if (self.AnimationIsRunning("ChangeBackgroundColorTo") == false)
             {
@@ -79,7 +79,7 @@ namespace QuoteTest.Components.Utilities
         public static Task<bool> ChangeBorderColorTo(this Xamarin.Forms.Frame self, Color newColor,
          uint length = 250, Easing easing = null)
         {
-            Task<bool> animation = new Task<bool>(() => false);
+            Task<bool> animation = Task.FromResult(false);
             if (self.AnimationIsRunning("ChangeBorderColorTo") == false)
             {
                 Color fromColor = self.BorderColor;
