@@ -183,7 +183,7 @@ namespace QuoteTest.Components.Utilities.Charts
         /// what feeds the absolute minimum or maximum rescales the whole chart.
         /// </summary>
         private double ValueRange =>
-            AbsoluteMaximum - AbsoluteMinimum;
+            Math.Max(AbsoluteMaximum - AbsoluteMinimum, double.Epsilon);
 
         /// <summary>
         /// Fixed rotation in radians of the first axis. Drawing, polygon rings, label positions and
