@@ -142,7 +142,7 @@ namespace QuoteTest.Components.Utilities.NonScrollableCarousel
             if (isAnimating)
                 return;
 
-            if (scrollIndex == 0)
+            if (scrollIndex == 0 || scrollIndex >= InnerHolder.Children.Count)
                 return;
 
             var layout = InnerHolder;
@@ -230,7 +230,7 @@ namespace QuoteTest.Components.Utilities.NonScrollableCarousel
             var layout = InnerHolder;
             if (index < 0 || index >= layout.Children.Count)
                 return;
-            var currentItem = layout.Children[scrollIndex] as BaseCarouselStep;
+            var currentItem = scrollIndex < layout.Children.Count ? layout.Children[scrollIndex] as BaseCarouselStep : null;
             currentItem?.BeforeHide(BindingContext);
 
             double translationX = 0;
