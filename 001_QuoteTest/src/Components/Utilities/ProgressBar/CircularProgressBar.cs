@@ -22,8 +22,8 @@ namespace QuoteTest.Components.Utilities.ProgressBar
 			var min = Math.Min(info.Width, info.Height);
 			var max = Math.Max(info.Width, info.Height);
 
-			// center horizontally
-			canvas.Translate((max - min) / 2, 0);
+			// center along the longer side
+			canvas.Translate((info.Width - min) / 2, (info.Height - min) / 2);
 			canvas.Clear();
 
 			// set up drawing tools
