@@ -99,8 +99,8 @@ namespace QuoteTest.Components.Utilities.ProgressBar
 				case GestureStatus.Completed:
 
 					// Recomputed from the snapped translation; since that is already a whole
-					// number of slots, Ceiling only absorbs floating-point error.
-					var steps = (int)Math.Ceiling(NumberIcon.TranslationX / stepWidth);
+					// number of slots, rounding to the nearest whole only absorbs floating-point error.
+					var steps = (int)Math.Round(NumberIcon.TranslationX / stepWidth);
 
 					var newStepCompleted = CurrentStep + steps;
 
