@@ -63,7 +63,7 @@ namespace QuoteTest.Components.Utilities.ProgressBar
             // Ratio of canvas pixels to layout units, e.g. a canvas 300 wide for a view 100 wide
             // gives 3, so a radius of 4 draws as 12.
             float fillRatioX = CanvasSize.Width / width;
-            // Only the radius is scaled; the rectangles below use the layout width and canvas
+            // The radius is scaled; the rectangles below use the canvas pixel width and
             // pixel height.
             float scaledCornerRadius = this.CornerRadius * fillRatioX;
             int canvasHeight = e.Info.Height;
@@ -84,7 +84,7 @@ namespace QuoteTest.Components.Utilities.ProgressBar
 
             canvas.Clear();
 
-            SKRoundRect round_rect = new SKRoundRect(new SKRect(0, 0, width, canvasHeight), scaledCornerRadius, scaledCornerRadius);
+            SKRoundRect round_rect = new SKRoundRect(new SKRect(0, 0, info.Width, canvasHeight), scaledCornerRadius, scaledCornerRadius);
 
             var ProgressBarBkgPaint = new SKPaint
             {
@@ -94,13 +94,13 @@ namespace QuoteTest.Components.Utilities.ProgressBar
 
             canvas.DrawRoundRect(round_rect, ProgressBarBkgPaint);
 
-            SKRoundRect round_rect_progress = new SKRoundRect(new SKRect(0, 0, width, progressHeight), scaledCornerRadius, scaledCornerRadius);
+            SKRoundRect round_rect_progress = new SKRoundRect(new SKRect(0, 0, info.Width, progressHeight), scaledCornerRadius, scaledCornerRadius);
             using (var ProgressBarPaint = new SKPaint
             {
                 IsAntialias = true
             })
             {
-                var rect = new SKRect(0, 0, width, progressHeight);
+                var rect = new SKRect(0, 0, info.Width, progressHeight);
                 // The gradient runs horizontally across the fill, from the end color on the left
                 // to the start color on the right.
                 ProgressBarPaint.Shader = SKShader.CreateLinearGradient(
