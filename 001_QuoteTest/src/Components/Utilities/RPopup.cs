@@ -45,11 +45,14 @@ namespace QuoteTest.Components.Utilities
 						.CaptureBlurred()
 						.ContinueWith(streamTask =>
 						{
-							BackgroundImageSource = ImageSource.FromStream(() =>
+							Xamarin.Forms.Device.BeginInvokeOnMainThread(() =>
 							{
-								// A new stream is built each time the image source asks for one,
-								// so the same captured bytes can be read more than once.
-								return new MemoryStream(streamTask.Result);
+								BackgroundImageSource = ImageSource.FromStream(() =>
+								{
+									// A new stream is built each time the image source asks for one,
+									// so the same captured bytes can be read more than once.
+									return new MemoryStream(streamTask.Result);
+								});
 							});
 						});
 				}
