@@ -27,7 +27,7 @@ namespace QuoteTest.Scripts.LocalNotificationScheduler
                 // tutorial reminder before the early return.
                 ScheduleNotificationForNonCompletedFtue(notifications);
 
-                if(UserModel.Instance.UserId == -1L)
+                if(UserModel.Instance.UserId == -1L && notifications.Count == 0)
                     return;
                 
                 if (UserModel.Instance.UserId != -1L)
