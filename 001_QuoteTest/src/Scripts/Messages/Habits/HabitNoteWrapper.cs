@@ -9,11 +9,17 @@ namespace QuoteTest.Scripts.Messages.Habits
     /// </summary>
     public class HabitNoteWrapper : IJournalEntry
     {
+        [JsonProperty]
         public long Id { get; private set; }
+        [JsonProperty]
         public string Description { get; private set; }
+        [JsonProperty]
         public bool IsPublic { get; private set; }
+        [JsonProperty]
         public long CreatedTimestamp { get; private set; }
+        [JsonProperty]
         public int NumOfComments { get; private set; }
+        [JsonProperty]
         public int Votes { get; private set; }
         
         /// <summary>
