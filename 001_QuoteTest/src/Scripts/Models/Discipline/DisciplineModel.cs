@@ -29,9 +29,9 @@ namespace QuoteTest.Scripts.Models.Discipline
 
         public int LastEntryPoints
         {
-            // Index 0 is the earliest entry after sorting; 100 is returned when the history is
+            // The final index is the latest entry after sorting; 100 is returned when the history is
             // empty.
-            get => History.IsNullOrEmpty() ? 100 : History[0].Points;
+            get => History.IsNullOrEmpty() ? 100 : History[History.Count - 1].Points;
         }
 
         private Dictionary<DisciplinePeriod, DisciplineChartData> cachedPeriods =
@@ -51,9 +51,10 @@ namespace QuoteTest.Scripts.Models.Discipline
                 History.Sort(DisciplineHistoryWrapper.CompareDisciplineHistory);
                 
                 DisciplinePoints = loginResponse.userDiscipline.disciplinePoints;
-                // The previous CurrentGoal is kept when the response has no goal.
-                if (loginResponse.userDiscipline.currentGoal != null)
-                    CurrentGoal = new DisciplineGoalWrapper(loginResponse.userDiscipline.currentGoal);
+                // CurrentGoal is null when the response has no goal.
+                CurrentGoal = loginResponse.userDiscipline.currentGoal != null
+                    ? new DisciplineGoalWrapper(loginResponse.userDiscipline.currentGoal)
+                    : null;
             }
             else
             {
@@ -178,9 +179,11 @@ namespace QuoteTest.Scripts.Models.Discipline
                 }
                 
                 DisciplineChartData defaultData = GetDefaultHistoryData();
-                // Throws if goalTarget is still null, which happens when the response had no
-                // goals.
-                chartData.goalTarget.AddRange(defaultData.goalTarget);
+                // goalTarget is still null when the response had no goals, so it starts empty.
+                if (chartData.goalTarget == null)
+                    chartData.goalTarget = new List<DisciplineHistoryWrapper>();
+                if (defaultData.goalTarget != null)
+                    chartData.goalTarget.AddRange(defaultData.goalTarget);
 
                 DateTime lastValueDate = chartData.historyWrappers.IsNullOrEmpty()
                     ? DateTime.MinValue
@@ -199,7 +202,7 @@ namespace QuoteTest.Scripts.Models.Discipline
                 lastValueDate = chartData.penaltyTarget.IsNullOrEmpty()
                     ? DateTime.MinValue
                     : chartData.penaltyTarget[chartData.penaltyTarget.Count - 1].Date;
-                for (int i = 0; i < defaultData.penaltyTarget.Count; ++i)
+                for (int i = 0; defaultData.penaltyTarget != null && i < defaultData.penaltyTarget.Count; ++i)
                 {
                     DisciplineHistoryWrapper penalty = defaultData.penaltyTarget[i];
                     if (penalty.Date > lastValueDate)
