@@ -45,6 +45,8 @@ namespace QuoteTest.Scripts.Models
             SaveStatusChanged = null;
             OnCommentDeleted = null;
             OnCommentEdited = null;
+
+            savedPostsInfo.Clear();
         }
 
         public bool HasSavedInfo(FeedPostWrapper feedPostWrapper)
