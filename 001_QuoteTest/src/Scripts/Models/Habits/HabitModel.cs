@@ -236,8 +236,8 @@ namespace QuoteTest.Scripts.Models.Habits
 			};
 
 			var response = await RestService.Instance.SendRequestToMainServer<UpdateScoreHabitResponse>(UpdateHabitScoreRequest.Url, request);
-			// Without storeAsAutoCompleteOnFail a null response continues, and the late branch
-			// then reads response fields.
+			// Without storeAsAutoCompleteOnFail a null response continues for today's check-in;
+			// a late one stops, as its branch reads response fields.
 			if (response == null && storeAsAutoCompleteOnFail)
 			{
 				autoCompleteHabitScore.Add(new ScheduleHabitComplete
@@ -245,6 +245,10 @@ namespace QuoteTest.Scripts.Models.Habits
 					habitId = habitWrapper.Id,
 					DateTime = date,
 				});
+				return;
+			}
+			if (response == null && isSkippingHabit)
+			{
 				return;
 			}
 
@@ -315,7 +319,10 @@ namespace QuoteTest.Scripts.Models.Habits
 					DisciplineModel.Instance.ClearCache();
 					DisciplineModel.Instance.OnStreakIncreased(habitWrapper);
 				}
-				DisciplineModel.Instance.OnStreakIncreased(habitWrapper);
+				else
+				{
+					DisciplineModel.Instance.OnStreakIncreased(habitWrapper);
+				}
 			}
 		}
 
