@@ -85,7 +85,7 @@ namespace QuoteTest.Scripts.Models.Journal
         }
 
         /// <summary>
-        /// Removes a separator when no entry follows it before the next separator, and refreshes
+        /// Removes a separator when no entry follows it before the next separator or the end of the list, and refreshes
         /// each separator's Index to its current position.
         /// </summary>
         public void UpdateCurrentEntriesForDays(IList<IJournalEntry> journalEntries)
@@ -114,6 +114,9 @@ namespace QuoteTest.Scripts.Models.Journal
 
                 lastCount++;
             }
+
+            if (lastSeparator != null && lastCount == 0 && lastSeparatorIndex >= 0)
+                journalEntries.RemoveAt(lastSeparatorIndex);
         }
     }
 }
