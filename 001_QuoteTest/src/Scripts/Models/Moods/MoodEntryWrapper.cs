@@ -90,8 +90,7 @@ namespace QuoteTest.Scripts.Models.Moods
 
         /// <summary>
         /// Joins names as "a, b, " and then removes the last comma, leaving a trailing space, e.g.
-        /// ["Run","Read"] gives "Run, Read ". An empty list makes the start index negative and
-        /// throws.
+        /// ["Run","Read"] gives "Run, Read ". An empty list gives an empty string.
         /// </summary>
         public static string ConvertListOfActivities(List<string> activities)
         {
@@ -102,7 +101,8 @@ namespace QuoteTest.Scripts.Models.Moods
                 sb.Append(", ");
             }
 
-            sb.Replace(",", "", sb.Length - 2, 1);
+            if (sb.Length >= 2)
+                sb.Replace(",", "", sb.Length - 2, 1);
             return sb.ToString();
         }
     }
