@@ -249,7 +249,7 @@ namespace QuoteTest.Scripts.Models.Playlists
             RefreshTimestamp = playlist.refreshTimestamp;
             // This overload wraps the list in a new collection, so the ObservableCollection
             // instance changes and views bound to the old one must rebind.
-            UpdateQuotes(playlist.quotes);
+            UpdateQuotes(playlist.quotes ?? new List<Quote>());
         }
         
         /// <summary>
