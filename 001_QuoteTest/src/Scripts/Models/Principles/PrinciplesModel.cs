@@ -333,22 +333,22 @@ namespace QuoteTest.Scripts.Models.Principles
 		/// </summary>
 		private static int SortPrinciplesByPriority(PrincipleWrapper p1, PrincipleWrapper p2)
 		{
-			if (p1.IsMoodPrinciple)
+			if (p1.IsMoodPrinciple && !p2.IsMoodPrinciple)
 			{
 				return 1;
 			}
 
-			if (p2.IsMoodPrinciple)
+			if (p2.IsMoodPrinciple && !p1.IsMoodPrinciple)
 			{
 				return -1;
 			}
 
-			if (p1.Habits.Count == 0)
+			if (p1.Habits.Count == 0 && p2.Habits.Count != 0)
 			{
 				return 1;
 			}
 
-			if (p2.Habits.Count == 0)
+			if (p2.Habits.Count == 0 && p1.Habits.Count != 0)
 			{
 				return -1;
 			}
