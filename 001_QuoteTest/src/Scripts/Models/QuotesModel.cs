@@ -189,8 +189,13 @@ namespace QuoteTest.Scripts.Models
                 await RestService.Instance.SendRequestToMainServer<GetQuoteRadioResponse>(GetQuoteRadioRequest.Url,
                     request);
 
-            // Throws if the response is null, because response.playlist is read without a check.
+            // Null when the request fails or the server returns nothing.
             // SimilarPlaylists stays null when none are recommended.
+            if (response == null)
+            {
+                return null;
+            }
+
             PlaylistWrapper playlistWrapper = PlaylistWrapper.GetWrapper(response.playlist);
             playlistWrapper.SimilarPlaylists =
                 response.recommendedPlaylists?.ConvertAll<PlaylistWrapper>(PlaylistWrapper.GetWrapper);
