@@ -328,6 +328,11 @@ namespace QuoteTest.Scripts.Models.TutorialStep
         /// </summary>
         private async void OnHabitCompleted(HabitWrapper habitWrapper)
         {
+            if (_targetHabitView == null)
+            {
+                return;
+            }
+
             Application.Current.MainPage.IsEnabled = true;
                     
             PopupManager.FindOpenedPopup<TutorialOverlay>()?.Close(false);
