@@ -47,7 +47,7 @@ namespace QuoteTest.Scripts.Models.TutorialStep
                     // The one-second wait lets the home view lay out before scrolling. Without it,
                     // the button frame may be measured too early.
                     await Task.Delay(1000);
-                    mainPage.HomeView.MainScroll.ScrollToAsync(mainPage.HomeView.PrinciplesController,
+                    await mainPage.HomeView.MainScroll.ScrollToAsync(mainPage.HomeView.PrinciplesController,
                         ScrollToPosition.End, true);
 
                     AddPrincipleHomeButton view = mainPage.HomeView.PrinciplesController.PrincipleHomeButton;
