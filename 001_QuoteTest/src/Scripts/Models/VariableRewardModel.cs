@@ -108,7 +108,12 @@ namespace QuoteTest.Scripts.Models
 
             ClaimVariableRewardRequest request = new ClaimVariableRewardRequest();
             request.experience = AccumulatedExperience;
-            await RestService.Instance.SendRequestToMainServer<ClaimVaraibleRewardResponse>(ClaimVariableRewardRequest.Url, request);
+            var response = await RestService.Instance.SendRequestToMainServer<ClaimVaraibleRewardResponse>(ClaimVariableRewardRequest.Url, request);
+            if (response == null)
+            {
+                isClaiming = false;
+                return 0;
+            }
 
             // Subtracts what was sent rather than zeroing, so experience accumulated by ticks
             // while awaiting the server is kept for the next claim.
