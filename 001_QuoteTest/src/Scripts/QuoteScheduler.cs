@@ -321,7 +321,12 @@ namespace QuoteTest.Scripts
             int offsetMinutes = 1440;
 
             if (numberOfNotificationsPerDay > 1)
-                offsetMinutes = (endAt.Hours * 60 + endAt.Minutes - (startAt.Hours * 60 + startAt.Minutes)) / (numberOfNotificationsPerDay - 1);
+            {
+                int windowMinutes = endAt.Hours * 60 + endAt.Minutes - (startAt.Hours * 60 + startAt.Minutes);
+                if (windowMinutes <= 0)
+                    windowMinutes += 1440;
+                offsetMinutes = windowMinutes / (numberOfNotificationsPerDay - 1);
+            }
 
             return offsetMinutes;
         }
