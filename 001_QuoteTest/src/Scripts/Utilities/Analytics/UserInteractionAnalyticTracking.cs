@@ -213,7 +213,10 @@ namespace QuoteTest.Scripts.Utilities.Analytics
 		public static void ScreenOpened(ScreenType screen)
 		{
 			// No try block, so an exception here reaches the caller.
-			var eventParams = new Dictionary<string, object>();
+			var eventParams = new Dictionary<string, object>
+			{
+				{"screen", screen.ToString()},
+			};
 			AddOpenPopupsParam(ref eventParams);
 
 			AnalyticsTracker.SendEvent("ScreenOpened", eventParams);
