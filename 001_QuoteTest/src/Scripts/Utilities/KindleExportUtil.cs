@@ -57,6 +57,10 @@ namespace QuoteTest.Scripts.Utilities
 			for(int i = 0;i < quoteNode.Count; i++)
             {
 				var highlight = quoteNode[i].SelectSingleNode(".//span[@id='highlight']");
+				if (highlight == null)
+				{
+					continue;
+				}
 				Quote quote = new Quote();
 				// Curly quotation marks are stripped so the stored text carries no quote glyphs.
 				quote.text = highlight.InnerText.Replace("”","").Replace("“","");
