@@ -50,8 +50,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
         bool channelInitialized;
         /// <summary>
-        /// Id passed to Notify; starts at 0 for each instance and rises by one per shown
-        /// notification.
+        /// Per-instance counter that starts at 0; Notify uses the request's NotificationId.
         /// </summary>
         int messageId;
         /// <summary>
@@ -61,6 +60,9 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
         int pendingIntentId;
 
         NotificationManager manager;
+
+        static CustomActionReceiver actionReceiver;
+        static readonly IntentFilter actionFilter = new IntentFilter();
 
         /// <summary>
         /// Gets the instance of Notification Manager
@@ -79,11 +81,11 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
         void Initialize()
         {
-            // Only the first instance constructed creates the channel and is published as
+            // Every instance gets the manager and channel; only the first is published as
             // Instance.
+            CreateNotificationChannel();
             if (Instance == null)
             {
-                CreateNotificationChannel();
                 Instance = this;
             }
         }
@@ -297,7 +299,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                     // A receiver is registered at runtime for the action names so button taps
                     // reach CustomActionReceiver.
                     var cloneReceiver = new CustomActionReceiver();
-                    var intentFilter = new IntentFilter();
+                    var intentFilter = actionFilter;
                     foreach (var data in request.Category.Actions)
                     {
                         var intentTranslucent = new Intent();
@@ -307,16 +309,25 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                             request.ReturningData);
                         intentTranslucent.PutExtra(NotificationCenter.ExtraReturnNotification,
                             JsonConvert.SerializeObject(request));
-                        // Every button uses request code 0 and is told apart by its action; with
-                        // CancelCurrent, a later notification with the same action identifier
-                        // replaces the earlier button's intent.
-                        var pendingTranslucent = PendingIntent.GetBroadcast(global::Android.App.Application.Context, 0,
+                        intentTranslucent.PutExtra(NotificationCenter.ExtraNotificationId, request.NotificationId);
+                        // Buttons of one notification share its request code and are told apart
+                        // by their action.
+                        var pendingTranslucent = PendingIntent.GetBroadcast(global::Android.App.Application.Context, request.NotificationId,
                             intentTranslucent, flags);
                         builder.AddAction(2131165429, data.Name, pendingTranslucent);
-                        intentFilter.AddAction(data.Identifier);
+                        if (!intentFilter.HasAction(data.Identifier))
+                        {
+                            intentFilter.AddAction(data.Identifier);
+                        }
+                    }
+
+                    if (actionReceiver != null)
+                    {
+                        global::Android.App.Application.Context.UnregisterReceiver(actionReceiver);
                     }
 
                     global::Android.App.Application.Context.RegisterReceiver(cloneReceiver, intentFilter);
+                    actionReceiver = cloneReceiver;
                 }
 
                 var activity = new Intent(global::Android.App.Application.Context, typeof(MainActivity));
@@ -353,7 +364,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                     notification.Defaults = NotificationDefaults.All;
                 }
 
-                manager.Notify(messageId++, notification);
+                manager.Notify(request.NotificationId, notification);
                 return true;
             }
         }
@@ -368,7 +379,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
             // Captured once so the PendingIntent and the stored id use the same value; Cancel
             // needs this id to find the alarm.
-            var currentPendingIntentId = pendingIntentId;
+            var currentPendingIntentId = notificationRequest.NotificationId;
             var flags = Build.VERSION.SdkInt >= BuildVersionCodes.S
                 ? PendingIntentFlags.CancelCurrent | PendingIntentFlags.Immutable
                 : PendingIntentFlags.CancelCurrent;

@@ -64,6 +64,8 @@ namespace Android.Content
             return null;
         }
 
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => RegisteredReceivers.RemoveAll(pair => pair.Key == receiver);
+
         /// <summary>Delivers a broadcast to the receiver class the intent names, or to the registered receivers whose filter has its action.</summary>
         public virtual void SendBroadcast(Intent intent)
         {
