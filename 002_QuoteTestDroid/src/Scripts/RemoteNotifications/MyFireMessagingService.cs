@@ -13,10 +13,10 @@ namespace QuoteTest.Droid.Scripts.RemoteNotifications
     #endregion
 
     /// <summary>
-    /// Exported so the Firebase library can deliver message and token events to this service
-    /// through the two intent filters below.
+    /// Not exported; the Firebase library inside the app delivers message and token events to this
+    /// service through the two intent filters below.
     /// </summary>
-    [Service(Exported = true)]
+    [Service(Exported = false)]
     [IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
     [IntentFilter(new[] { "com.google.firebase.INSTANCE_ID_EVENT" })]
     internal class MyFireMessagingService : FirebaseMessagingService
@@ -32,6 +32,8 @@ namespace QuoteTest.Droid.Scripts.RemoteNotifications
         {
             // The channel, title and body are all read from the notification part of the pushed
             // message.
+            if (message.GetNotification() == null)
+                return;
             var builder = new NotificationCompat.Builder(ApplicationContext, message.GetNotification().ChannelId);
             builder.SetSmallIcon(2131165467);
             
