@@ -101,9 +101,8 @@ namespace QuoteTest.Droid.Scripts.UI
 
         public void ScrollTo(CollectionView collectionView, int index, int groupIndex = -1, ScrollToPosition position = ScrollToPosition.MakeVisible, bool animate = true)
         {
-            // Index is moved up by one, apparently to skip the header row; this happens even when
-            // there is no header.
-            collectionView.ScrollTo(index + 1, groupIndex, position, animate);
+            // Index is moved up by one to skip the header row, only when there is a header.
+            collectionView.ScrollTo(collectionView.Header != null ? index + 1 : index, groupIndex, position, animate);
         }
         
         
