@@ -162,12 +162,12 @@ namespace QuoteTest.Droid.Scripts.UI.Components
         RNavigationPage page = this.tabbedPage.CurrentPage as RNavigationPage;
 
         // The previous page is tracked across calls, and OnSelected runs only when the current
-        // page equals the previous one.
+        // page differs from the previous one.
         bool isDifferent = (this.prevPage != page);
 
         this.prevPage = page;
 
-        if (null != page && !isDifferent)
+        if (null != page && isDifferent)
         {
           page.OnSelected();
         }
