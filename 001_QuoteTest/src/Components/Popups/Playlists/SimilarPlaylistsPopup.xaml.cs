@@ -45,12 +45,9 @@ namespace QuoteTest.Components.Popups.Playlists
 
         public static Task Show(List<PlaylistWrapper> playlists)
         {
-            // The page is built on a thread-pool task, then pushed in a continuation. If the
-            // constructor throws, popup.Result rethrows inside the continuation.
-            return Task.Factory
-                .StartNew(() => new SimilarPlaylistsPopup(playlists))
-                .ContinueWith(
-                    (popup) => PopupManager.PushModalAsync(popup.Result, true));
+            // The page is built and pushed on the main thread; the returned task completes once the
+            // push has finished.
+            return Device.InvokeOnMainThreadAsync(() => PopupManager.PushModalAsync(new SimilarPlaylistsPopup(playlists), true));
         }
         #endregion
     }
