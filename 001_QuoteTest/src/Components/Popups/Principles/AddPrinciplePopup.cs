@@ -97,11 +97,10 @@ namespace QuoteTest.Components.Popups.Principles {
 
         private static Task Show(PrincipleListWrapper principleList, PrincipleWrapper sourcePrinciple = null,
             bool isEditMode = false, Quote sourceQuote = null, Action<PrincipleWrapper> onCreated = null, bool isTutorial = false) {
-            // Builds the page inside a task and pushes it from the continuation, so PushModalAsync
-            // runs only after the constructor has finished.
-            return Task<AddPrinciplePopup>.Factory.StartNew(() => new AddPrinciplePopup(principleList,
-                       sourcePrinciple, isEditMode, sourceQuote, onCreated, isTutorial)).ContinueWith(popup =>
-                PopupManager.PushModalAsync(popup.Result, true));
+            // Builds and pushes the page on the main thread, so PushModalAsync runs only after the
+            // constructor has finished.
+            return Device.InvokeOnMainThreadAsync(() => PopupManager.PushModalAsync(new AddPrinciplePopup(principleList,
+                       sourcePrinciple, isEditMode, sourceQuote, onCreated, isTutorial), true));
         }
 
         public async void OnSwiped(object sender, EventArgs e) {
