@@ -22,10 +22,9 @@ namespace QuoteTest.Components.Popups.Principles {
         }
 
         public static Task Show(PrincipleListWrapper principleListWrapper) {
-            // The popup is built on a background task and pushed in a continuation, so the
-            // returned task finishes once the push has been started, not when it completes.
-            return Task.Factory.StartNew(() => new LifePrinciplesPopup(principleListWrapper))
-                       .ContinueWith(popupTask => PopupManager.PushModalAsync(popupTask.Result, true));
+            // The popup is built and pushed on the main thread, so the returned task finishes once
+            // the push has completed.
+            return Device.InvokeOnMainThreadAsync(() => PopupManager.PushModalAsync(new LifePrinciplesPopup(principleListWrapper), true));
         }
 
         private async void OnDeletedListAsync(PrincipleListWrapper principleListWrapper) {
