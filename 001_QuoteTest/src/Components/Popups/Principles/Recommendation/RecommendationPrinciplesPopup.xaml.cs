@@ -36,12 +36,11 @@ namespace QuoteTest.Components.Popups.Principles.Recommendation
 
         public static Task Show(List<PrincipleWrapper> recommendedPrinciples, Action<PrincipleWrapper> onSelected)
         {
-            // The popup is constructed off the calling thread, and the push runs as a
-            // continuation. The returned task completes once the push has started, not when it
-            // finishes or when the popup closes.
-            return Task.Factory.StartNew(() => new RecommendationPrinciplesPopup(recommendedPrinciples, onSelected)).ContinueWith(popup =>
+            // The popup is built and pushed on the main thread. The returned task completes once
+            // the push has finished, not when the popup closes.
+            return Device.InvokeOnMainThreadAsync(() =>
             {
-                return PopupManager.PushModalAsync(popup.Result, true);
+                return PopupManager.PushModalAsync(new RecommendationPrinciplesPopup(recommendedPrinciples, onSelected), true);
             });
         }
 
