@@ -62,15 +62,12 @@ namespace QuoteTest.Components.Popups.ReflectPopup
         private PrincipleWrapper CurrentPrinciple => CurrentRenderer?.BindingContext as PrincipleWrapper;
 
         /// <summary>
-        /// The popup is built on a worker task and pushed in a continuation; the returned task
-        /// completes when the push completes, not when the popup closes.
+        /// The popup is built and pushed on the main thread; the returned task completes when the
+        /// push completes, not when the popup closes.
         /// </summary>
         public static Task Show(IList<PrincipleWrapper> list, HabitWrapper habitWrapper = null, DateTime? dateTime = null)
         {
-            return Task<ReflectPopup>
-                .Factory
-                .StartNew(() => new ReflectPopup(list, habitWrapper, dateTime))
-                .ContinueWith(task => PopupManager.PushModalAsync(task.Result, true));
+            return Device.InvokeOnMainThreadAsync(() => PopupManager.PushModalAsync(new ReflectPopup(list, habitWrapper, dateTime), true));
         }
 
         /// <summary>
