@@ -86,8 +86,9 @@ namespace QuoteTest.Components.Popups.SettingsPopup
             }
             set
             {
-                // Unlike the getter this has no null check, so it throws unless a switch already
-                // exists, which happens only after ActionType has been Toggle at least once.
+                // The switch is created if needed, hidden unless the row is in Toggle mode.
+                AddSwitchControl();
+                switchControl.IsVisible = actionType == ActionType.Toggle;
                 switchControl.IsToggled = value;
             }
         }
