@@ -140,7 +140,10 @@ namespace QuoteTest.Components.Stats
                 entry.AddScore(moodEntry.MoodRank);
             }
             
-            var result = await CoreValueDataProvider.GetDataForPeriod(SelectedPeriod);
+            var period = SelectedPeriod;
+            var result = await CoreValueDataProvider.GetDataForPeriod(period);
+            if (period != SelectedPeriod)
+                return;
             var data = result.Values.ToList();
 
             foreach (var value in data)
