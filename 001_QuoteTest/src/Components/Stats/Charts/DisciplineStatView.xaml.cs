@@ -14,6 +14,7 @@ namespace QuoteTest.Components.Stats.Charts
         public event EventHandler<bool> OnExpanded;
 
         private readonly Scripts.Models.Discipline.UserDisciplineHistoryProvider disciplineHistoryProvider = new Scripts.Models.Discipline.UserDisciplineHistoryProvider();
+        int refreshRequest;
 
         public DisciplineStatView()
         {
@@ -98,10 +99,11 @@ namespace QuoteTest.Components.Stats.Charts
 
         /// <summary>
         /// async void: callers cannot await it, and overlapping calls (rapid tab or toggle changes)
-        /// may finish out of order, so the last one to complete sets the chart.
+        /// may finish out of order, so only the most recently started one sets the chart.
         /// </summary>
         public async void Refresh()
         {
+            var request = ++refreshRequest;
             DeselectAllTabs();
             Select(SelectedPeriod);
             DisciplineControl.Reset();
@@ -111,6 +113,8 @@ namespace QuoteTest.Components.Stats.Charts
             LoadingAnimation.IsVisible = true;
             LoadingAnimation.StartLoadingAnimation();
             var data = await disciplineHistoryProvider.GetData(SelectedPeriod);
+            if (request != refreshRequest)
+                return;
             
             LoadingAnimation.EndLoadingAnimation();
             LoadingAnimation.IsVisible = false;
