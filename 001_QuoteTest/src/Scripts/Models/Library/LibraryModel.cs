@@ -138,7 +138,7 @@ namespace QuoteTest.Scripts.Models.Library
                 Library.SubscribedPlaylists.Insert(0, wrapper);
                 // Quotes come from the server response, which may hold quotes the passed wrapper
                 // lacks.
-                wrapper.UpdateQuotes(response.playlist.quotes);
+                wrapper.UpdateQuotes(response.playlist.quotes ?? new List<Quote>());
                 
                 QuoteScheduler.Instance.OnPlaylistSubscribed(wrapper);
                 UserActionTracker.SubscribePlaylist(wrapper);
