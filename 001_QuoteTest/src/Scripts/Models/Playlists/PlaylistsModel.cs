@@ -189,6 +189,11 @@ namespace QuoteTest.Scripts.Models.Playlists
 
             var result = await RestService.Instance.SendRequestToMainServer<GetAuthorRadioPlaylistResponse>(GetAuthorRadioPlaylistRequest.Url, request);
 
+            if (result == null)
+            {
+                return null;
+            }
+
             var authorRadioPlaylistWrapper = PlaylistWrapper.GetWrapper(result.playlist);
             // No null-conditional here, so missing recommendations throw instead of yielding null.
             authorRadioPlaylistWrapper.SimilarPlaylists = result.recommendedPlaylists.ConvertAll(PlaylistWrapper.GetWrapper);
