@@ -200,7 +200,10 @@ namespace QuoteTest.Scripts.Utilities
         /// </summary>
         public static int CalculateScheduleStepInMinutes(int numOfNotifications, TimeSpan startAt, TimeSpan endAt)
         {
-            return (int)((endAt - startAt).TotalMinutes / numOfNotifications);
+            var minutes = (endAt - startAt).TotalMinutes;
+            if (minutes <= 0)
+                minutes += 1440;
+            return (int)(minutes / numOfNotifications);
         }
     }
 }
