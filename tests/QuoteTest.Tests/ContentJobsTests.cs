@@ -238,6 +238,13 @@ namespace QuoteTest.Tests
             phone.Tap("BtnMoreOptions");
             phone.Tap("Edit");
             AppHarness.Opened<EditQuotePopup>(phone);
+            // An edit left with back changes nothing.
+            phone.Type("EntryQuote Measure never.");
+            phone.Back();
+            Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is QuoteMenu));
+            Assert.Equal("Measure twice, cut once.", own.Quotes.Single().text);
+            phone.Tap("Edit");
+            AppHarness.Opened<EditQuotePopup>(phone);
             phone.Type("EntryQuote Measure twice, cut once, sand always.");
             phone.Tap("Save");
             Assert.True(AppHarness.WaitFor(phone, () => Top(phone).Contains("sand always")));

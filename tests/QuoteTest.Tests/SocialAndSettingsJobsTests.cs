@@ -67,6 +67,14 @@ namespace QuoteTest.Tests
             phone.Tap("Delete");
             phone.Tap("Yes");
             Assert.True(AppHarness.WaitFor(phone, () => AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Count == 0));
+
+            // The deleted post, opened again (as from an older message), offers no comment box.
+            phone.Back();
+            Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<FeedPostPopup>() == null));
+            AppHarness.Done(phone, FeedPostPopup.ShowPost(post.Id));
+            Assert.True(AppHarness.WaitFor(phone, () => PopupManager.TopPopup is FeedPostPopup));
+            phone.Wait(1.5);
+            Assert.DoesNotContain("Add a comment", phone.Screen());
             phone.Quit();
         }
 
@@ -209,6 +217,8 @@ namespace QuoteTest.Tests
                 n = Notifications(phone).FindIndex(l => l.Contains($": {habit.NameWithTrigger}:")) + 1;
                 Assert.Equal($"pressed Complete on {habit.NameWithTrigger}", phone.OpenNotification(n, "Complete").Split(':')[0]);
                 Assert.True(AppHarness.WaitFor(phone, () => HabitModel.Instance.GetAllHabits().Single(h => h.Id == habit.Id).IsCompletedForToday()));
+                // Complete also takes the notification away.
+                Assert.DoesNotContain(Notifications(phone), l => l.Contains($"shown: {habit.NameWithTrigger}:"));
             }
             finally
             {

@@ -2,10 +2,13 @@ using System.Diagnostics;
 using System.Reflection;
 using Firebase.Messaging;
 using QuoteTest.Components.Login;
+using QuoteTest.Components.Popups;
+using QuoteTest.Components.Popups.Quotes;
 using QuoteTest.Components.ReflectPrinciplesApp;
 using QuoteTest.Droid;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Utilities;
+using QuoteTest.Scripts.Utilities.Share;
 using Xamarin.Forms;
 using Xunit;
 
@@ -57,6 +60,8 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => Application.Current.MainPage is LoginPage && phone.Screen().Contains("Continue")));
             Assert.Equal(-1, UserModel.Instance.UserId);
             Assert.Equal(-1, await UserModel.Instance.GetStoredUserId());
+            // A signed-out user is still reminded to start.
+            Assert.Contains("Start your journey!", phone.Notifications());
 
             phone.Tap("Continue");
             phone.Tap("Continue");
@@ -113,6 +118,9 @@ namespace QuoteTest.Tests
             phone.Activity.PerformResume();
             Assert.True(AppHarness.WaitFor(phone, () => Application.Current.MainPage is MainPage page && page != mainPage));
             Assert.Equal(200, Assert.Single(sent.To("/login")).Status);
+            // After the relogin, a link opened in the foreground is shown at once, not kept for another relogin.
+            phone.OpenLink(SettingsModel.Instance.DynamicSettings.QuoteShareUrl + ShareService.ConvertIdToHash(4));
+            Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<QuotePreviewPopup>() != null));
             phone.Quit();
         }
 
