@@ -190,7 +190,7 @@ namespace QuoteTest.Scripts.Models
 
             // For post type 2 that carries a principle, the matching local reflection is updated
             // with its own description and false once the post is gone.
-            if (feedPostWrapper.PostType == 2 && feedPostWrapper.PrincipleWrapper != null)
+            if (feedPostWrapper.PostType == FeedPostWrapper.POST_PRINCIPLE_REFLECTION && feedPostWrapper.PrincipleWrapper != null)
             {
                 PrincipleWrapper principleWrapper = PrinciplesModel.Instance.FindPrincipleById(feedPostWrapper.PrincipleWrapper.Id);
                 if (principleWrapper == null || principleWrapper.Reflections == null || principleWrapper.Reflections.Count == 0)

@@ -180,7 +180,7 @@ namespace QuoteTest.Scripts.Models
             if (loginResponse.user == null)
             {
                 // Status 2 additionally logs the local user out before returning.
-                if (loginResponse.loginStatus == 2)
+                if (loginResponse.loginStatus == LoginResponse.NeedToRegister)
                 {
                     UserModel.Instance.Logout();
                     return loginResponse.loginStatus;

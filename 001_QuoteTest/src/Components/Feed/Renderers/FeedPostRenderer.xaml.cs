@@ -65,27 +65,27 @@ namespace QuoteTest.Components.Feed.Renderers
             UpdateTitleBody(feedPostWrapper);
             UpdatePostFame(feedPostWrapper);
 
-            // A PostType outside 1 to 5 creates no body view and hides none, so whatever body was
+            // A PostType outside the POST_ constants creates no body view and hides none, so whatever body was
             // last shown stays visible.
             switch (feedPostWrapper.PostType)
             {
-                case 1:
+                case FeedPostWrapper.POST_QUOTE:
                     UpdateQuote(feedPostWrapper);
                     break;
 
-                case 3:
+                case FeedPostWrapper.POST_PRINCIPLE_LIST:
                     UpdateListBody(feedPostWrapper);
                     break;
 
-                case 2:
+                case FeedPostWrapper.POST_PRINCIPLE_REFLECTION:
                     UpdateReflectioBody(feedPostWrapper);
                     break;
                 
-                case 4:
+                case FeedPostWrapper.POST_DISCUSSION:
                     UpdateDiscussionBody(feedPostWrapper);
                     break;
                 
-                case 5:
+                case FeedPostWrapper.POST_HABIT_NOTE:
                     UpdateHabitNoteBody(feedPostWrapper);
                     break;
             }
@@ -147,7 +147,7 @@ namespace QuoteTest.Components.Feed.Renderers
         {
             // Discussion posts (type 4) get a tinted header strip; all other types blend into the
             // card background.
-            if (feedPostWrapper.PostType == 4)
+            if (feedPostWrapper.PostType == FeedPostWrapper.POST_DISCUSSION)
             {
                 HeaderBox.SetDynamicResource(BackgroundColorProperty, "ReflectTertiaryColor");
                 return;
@@ -230,29 +230,29 @@ namespace QuoteTest.Components.Feed.Renderers
         {
             switch (feedPostWrapper.PostType)
             {
-                case 1:
+                case FeedPostWrapper.POST_QUOTE:
                     PostTypeLabel.Text = "Quote";
                     PostTypeFrame.SetDynamicResource(BackgroundColorProperty, "ReflectSecondaryColor");
                     break;
 
-                case 2:
+                case FeedPostWrapper.POST_PRINCIPLE_REFLECTION:
                     // Type 2 shows the principle's core value as the badge text instead of a fixed
                     // label.
                     PostTypeLabel.Text = feedPostWrapper.PrincipleWrapper.CoreValue;
                     PostTypeFrame.SetDynamicResource(BackgroundColorProperty, "ReflectPrimaryColor");
                     break;
 
-                case 3:
+                case FeedPostWrapper.POST_PRINCIPLE_LIST:
                     PostTypeLabel.Text = "LIST";
                     PostTypeFrame.SetDynamicResource(BackgroundColorProperty, "ReflectPrimaryVariant");
                     break;
 
-                case 4:
+                case FeedPostWrapper.POST_DISCUSSION:
                     PostTypeLabel.Text = feedPostWrapper.IsPinned ? "Pinned" : "Discussion";
                     PostTypeFrame.SetDynamicResource(BackgroundColorProperty, "ReflectTertiaryColor");
                     break;
                 
-                case 5:
+                case FeedPostWrapper.POST_HABIT_NOTE:
                     PostTypeLabel.Text = "Habit";
                     PostTypeFrame.SetDynamicResource(BackgroundColorProperty, "ReflectPrimaryVariant");
                     break;
@@ -265,7 +265,7 @@ namespace QuoteTest.Components.Feed.Renderers
         /// </summary>
         private void UpdateTitleText(FeedPostWrapper feedPostWrapper)
         {
-            if (feedPostWrapper.PostType != 4)
+            if (feedPostWrapper.PostType != FeedPostWrapper.POST_DISCUSSION)
             {
                 TitleTextRowDefinition.Height = new GridLength(20);
                 TitleText.IsVisible = true;
@@ -282,7 +282,7 @@ namespace QuoteTest.Components.Feed.Renderers
         {
             TitleBody.Text = GenerateTitleBody(feedPostWrapper);
             
-            if (feedPostWrapper.PostType == 4)
+            if (feedPostWrapper.PostType == FeedPostWrapper.POST_DISCUSSION)
             {
                 TitleBody.SetDynamicResource(Label.TextColorProperty, "DefaultTextColor");
                 return;
@@ -295,16 +295,16 @@ namespace QuoteTest.Components.Feed.Renderers
         {
             switch (feedPostWrapper.PostType)
             {
-                case 1:
+                case FeedPostWrapper.POST_QUOTE:
                     return "Reflection on Quote";
 
-                case 2:
+                case FeedPostWrapper.POST_PRINCIPLE_REFLECTION:
                     return "Reflection on my principle";
 
-                case 3:
+                case FeedPostWrapper.POST_PRINCIPLE_LIST:
                     return "Here are my principles from my principle list";
                 
-                case 5:
+                case FeedPostWrapper.POST_HABIT_NOTE:
                     return "Reflection on my habit";
 
                 default:
@@ -316,22 +316,22 @@ namespace QuoteTest.Components.Feed.Renderers
         {
             switch (feedPostWrapper.PostType)
             {
-                case 1:
+                case FeedPostWrapper.POST_QUOTE:
                     // The quote body is built as ` "text" by author`, and the "by" part is left
                     // out when the author is null or empty.
                     return " \"" + feedPostWrapper.quote.text + "\" " +
                            (!string.IsNullOrEmpty(feedPostWrapper.quote.author) ? "by " + feedPostWrapper.quote.author : "");
 
-                case 2:
+                case FeedPostWrapper.POST_PRINCIPLE_REFLECTION:
                     return " \"" + feedPostWrapper.PrincipleWrapper.Title + "\" ";
 
-                case 3:
+                case FeedPostWrapper.POST_PRINCIPLE_LIST:
                     return " \"" + feedPostWrapper.PrincipleList.Title + "\" ";
                 
-                case 4:
+                case FeedPostWrapper.POST_DISCUSSION:
                     return feedPostWrapper.PostTitle;
 
-                case 5:
+                case FeedPostWrapper.POST_HABIT_NOTE:
                     // A missing HabitMsg gives a null title instead of an exception.
                     return feedPostWrapper.HabitMsg?.name;
 

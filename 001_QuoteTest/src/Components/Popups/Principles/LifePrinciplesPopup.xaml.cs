@@ -48,9 +48,9 @@ namespace QuoteTest.Components.Popups.Principles {
 
         public override void OnClose() {
             base.OnClose();
-            // Closing a list of type 3 counts as a reward action; principleList is null-checked
+            // Closing a hall of fame list counts as a reward action; principleList is null-checked
             // here though other members assume it is set.
-            if(principleList != null && principleList.Type == 3) {
+            if(principleList != null && principleList.Type == PrincipleListWrapper.HallOfFame) {
                 VariableRewardModel.Instance.OnFinishedAction(VariableRewardAction.BrowseHallOfFameList);
             }
             // Unsubscribed on close as well as in the finalizer, so a closed popup no longer

@@ -28,7 +28,7 @@ namespace QuoteTest.Scripts.Messages.Feed
 
         public bool DidIUpvote()
         {
-            return voteFlag == 2;
+            return voteFlag == FeedPostWrapper.VoteUpFlag;
         }
 
         /// <summary>
@@ -36,7 +36,7 @@ namespace QuoteTest.Scripts.Messages.Feed
         /// </summary>
         public bool DidIDownote()
         {
-            return voteFlag == 3;
+            return voteFlag == FeedPostWrapper.VoteDownFlag;
         }
 
         public bool IsMine()

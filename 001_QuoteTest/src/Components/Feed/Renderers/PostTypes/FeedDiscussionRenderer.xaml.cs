@@ -13,7 +13,7 @@ namespace QuoteTest.Components.Feed.Renderers
         public partial class FeedDiscussionRenderer : ContentView
         {
             /// <summary>
-            /// Card for discussion posts; it shows only when the bound wrapper's PostType is 4,
+            /// Card for discussion posts; it shows only when the bound wrapper's PostType is POST_DISCUSSION,
             /// otherwise it hides itself.
             /// </summary>
             public FeedDiscussionRenderer()
@@ -33,7 +33,7 @@ namespace QuoteTest.Components.Feed.Renderers
                     return;
                 }
 
-                if (wrapper.PostType != 4)
+                if (wrapper.PostType != FeedPostWrapper.POST_DISCUSSION)
                 {
                     IsVisible = false;
                     return;

@@ -14,7 +14,7 @@ namespace QuoteTest.Components.Feed.Renderers
         public partial class FeedHabitNoteRenderer : ContentView
         {
             /// <summary>
-            /// Card for habit notes; it shows only when the bound wrapper's PostType is 5,
+            /// Card for habit notes; it shows only when the bound wrapper's PostType is POST_HABIT_NOTE,
             /// otherwise it hides itself.
             /// </summary>
             public FeedHabitNoteRenderer()
@@ -34,7 +34,7 @@ namespace QuoteTest.Components.Feed.Renderers
                     return;
                 }
 
-                if (wrapper.PostType != 5)
+                if (wrapper.PostType != FeedPostWrapper.POST_HABIT_NOTE)
                 {
                     IsVisible = false;
                     return;

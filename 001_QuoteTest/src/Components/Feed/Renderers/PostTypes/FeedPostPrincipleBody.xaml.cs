@@ -23,7 +23,7 @@ namespace QuoteTest.Components.Feed.Renderers.PostTypes
             }
 
             // Only posts with type 2 show a reflection here; every other type hides it.
-            if (postWrapper.PostType != 2)
+            if (postWrapper.PostType != FeedPostWrapper.POST_PRINCIPLE_REFLECTION)
             {
                 IsVisible = false;
                 return;

@@ -38,7 +38,7 @@ namespace QuoteTest.Components.LifePrinciples.Renderers.Principles
             NameLabel.Text = principleListWrapper.Title;
 
             // Type 1 lists always get the primary colour, whatever their Id.
-            if (principleListWrapper.Type == 1)
+            if (principleListWrapper.Type == PrincipleListWrapper.LifePrinciplesType)
             {
                 MainFrame.SetDynamicResource(BackgroundColorProperty, "ReflectPrimaryColor");
             }

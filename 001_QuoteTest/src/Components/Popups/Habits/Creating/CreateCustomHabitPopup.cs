@@ -395,7 +395,7 @@ namespace QuoteTest.Components.Popups.Habits.Creating
 			// text.
 			if (currentHabit.FrequencyUnit == 1)
 			{
-				if (currentHabit.ReminderDays == 127)
+				if (currentHabit.ReminderDays == HabitWrapper.ReminderDaysAll)
 				{
 					FrequencyTypeLabel.Text = "Daily";
 				}
