@@ -114,7 +114,7 @@ namespace QuoteTest.Scripts.LocalNotificationScheduler
                 LocalNotificationSchedulerData localNotificationSchedulerData = new LocalNotificationSchedulerData
                 {
                     NotificationType = NotificationType.SystemHabitReminder,
-                    habitFrequencyUnit = (int) FrequencyUnit.Weekly,
+                    habitFrequencyUnit = FrequencyUnit.Weekly,
                 };
 
                 weeklyReminderNotification.ReturningData =
@@ -160,7 +160,7 @@ namespace QuoteTest.Scripts.LocalNotificationScheduler
                 LocalNotificationSchedulerData localNotificationSchedulerData = new LocalNotificationSchedulerData
                 {
                     NotificationType = NotificationType.SystemHabitReminder,
-                    habitFrequencyUnit = (int) FrequencyUnit.Monthly,
+                    habitFrequencyUnit = FrequencyUnit.Monthly,
                 };
 
                 monthlyReminderNotification.ReturningData =
@@ -187,7 +187,7 @@ namespace QuoteTest.Scripts.LocalNotificationScheduler
             LocalNotificationSchedulerData localNotificationSchedulerData = new LocalNotificationSchedulerData
             {
                 NotificationType = NotificationType.HabitProgressReminder,
-                habitFrequencyUnit = (int) FrequencyUnit.Daily,
+                habitFrequencyUnit = FrequencyUnit.Daily,
             };
 
             for (int i = 0; i < habitSettings.HabitProgressEveningReminder.NumberOfDaysForward; i++)

@@ -153,7 +153,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
             try
             {
                 // Below API 14 nothing is shown.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt < (int)global::Android.OS.BuildVersionCodes.IceCreamSandwich)
+                if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.IceCreamSandwich)
                 {
                     return Task.FromResult(false);
                 }
@@ -245,7 +245,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
                 // Before Android O, priority and sound are set per notification; from O on, the
                 // channel governs them.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt < (int)global::Android.OS.BuildVersionCodes.O)
+                if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.O)
                 {
                     builder.SetPriority((int)request.Android.Priority);
 
@@ -348,7 +348,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                 builder.SetContentIntent(pendingIntent);
 
                 var notification = builder.Build();
-                if ((int)global::Android.OS.Build.VERSION.SdkInt < (int)global::Android.OS.BuildVersionCodes.O)
+                if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.O)
                 {
                     if (request.Android.LedColor != null)
                     {
@@ -358,7 +358,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
                 // Before Android O, with no sound named, the system default sound, vibration and
                 // lights are used.
-                if ((int)global::Android.OS.Build.VERSION.SdkInt < (int)global::Android.OS.BuildVersionCodes.O &&
+                if (global::Android.OS.Build.VERSION.SdkInt < global::Android.OS.BuildVersionCodes.O &&
                     string.IsNullOrWhiteSpace(request.Sound))
                 {
                     notification.Defaults = NotificationDefaults.All;
@@ -408,7 +408,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                 .GetSystemService(global::Android.App.Application.NotificationService);
 
             // Notification channels exist only from Android O on.
-            if ((int)global::Android.OS.Build.VERSION.SdkInt >= (int)global::Android.OS.BuildVersionCodes.O)
+            if (global::Android.OS.Build.VERSION.SdkInt >= global::Android.OS.BuildVersionCodes.O)
             {
                 var javaChannelName = new Java.Lang.String(channelName);
                 var channel = new NotificationChannel(channelId, javaChannelName, NotificationImportance.Default)

@@ -88,18 +88,16 @@ namespace QuoteTest.Components.Popups.UserInterest
 
         private async void StartAnimationFlow()
         {
-            var tmp = this.diff;
-
             // At most three values are shown; e.g. with 5 changes, max is 3 and hasAndOther is
             // true, so "and other..." follows.
-            var max = Math.Min(3, tmp.interests.Count);
+            var max = Math.Min(3, diff.interests.Count);
             var i = 0;
 
             int delay = 800;
             
-            var hasAndOther = tmp.interests.Count > max;
+            var hasAndOther = diff.interests.Count > max;
             
-            foreach (var interest in tmp.interests)
+            foreach (var interest in diff.interests)
             {
                 if (i >= max) break;
 
