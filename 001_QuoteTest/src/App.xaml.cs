@@ -440,11 +440,11 @@ namespace QuoteTest
                 // Handle dynamic setting
                 SettingsModel.Instance.HandleDynamicSettings(loginUserResponse.dynamicSettings);
                 
-                var granted = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
-                var revoked = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
-                // Cleanup runs only when both storage read and write permissions are granted.
-                if (granted == PermissionStatus.Granted &&
-                    revoked == PermissionStatus.Granted)
+                var readStatus = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
+                var writeStatus = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
+                // Cleanup runs only when both storage read and write permissions are readStatus.
+                if (readStatus == PermissionStatus.Granted &&
+                    writeStatus == PermissionStatus.Granted)
                 {
                     GarbageCollectorsUtil.Clean();
                 }

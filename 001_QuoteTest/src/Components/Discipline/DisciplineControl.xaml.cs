@@ -177,10 +177,10 @@ namespace QuoteTest.Components.Discipline
 
             // The plotted copy ends with today's points so the line reaches the current value. The
             // percentage below still uses the stored history without that extra entry.
-            var dummyData = new List<DisciplineHistoryWrapper>(disciplineChartData.historyWrappers);
-            dummyData.Add(new DisciplineHistoryWrapper(currentDisciplinePoints, TimeUtil.GetTodayMidnight()));
+            var plottedHistory = new List<DisciplineHistoryWrapper>(disciplineChartData.historyWrappers);
+            plottedHistory.Add(new DisciplineHistoryWrapper(currentDisciplinePoints, TimeUtil.GetTodayMidnight()));
 
-            InitChart(disciplineChartData, dummyData);
+            InitChart(disciplineChartData, plottedHistory);
             // This is only reached with non-empty history, so the fallback to the first entry
             // inside always has an element.
             InitPrevWeekStat(currentDisciplinePoints, disciplineChartData.historyWrappers);

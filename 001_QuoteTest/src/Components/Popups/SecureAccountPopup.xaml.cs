@@ -139,18 +139,18 @@ namespace QuoteTest.Components.Popups
             {
                 // On iOS the page lays out inside the safe area: y moves down by the top inset and
                 // the height loses both insets, because HasSystemPadding is false on iOS.
-                Thickness nativephinset = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
-                y += nativephinset.Top;
-                height -= (nativephinset.Bottom + nativephinset.Top);
+                Thickness safeAreaInsets = On<Xamarin.Forms.PlatformConfiguration.iOS>().SafeAreaInsets();
+                y += safeAreaInsets.Top;
+                height -= (safeAreaInsets.Bottom + safeAreaInsets.Top);
             }
-            double forscale = ViewUtility.CalculateScaleForWidth(width);
+            double scale = ViewUtility.CalculateScaleForWidth(width);
             // Children are laid out at the fixed MadeForWidth and then scaled, so the design keeps
             // its proportions. MainHolder gets the horizontal scale; ContentHolder and the button
             // get the vertical one.
             base.LayoutChildren(x, y, ViewUtility.MadeForWidth, height);
-            MainHolder.ScaleX = forscale;
-            ContentHolder.ScaleY = forscale;
-            this.Login.ScaleY = forscale;
+            MainHolder.ScaleX = scale;
+            ContentHolder.ScaleY = scale;
+            this.Login.ScaleY = scale;
         }
     }
 }

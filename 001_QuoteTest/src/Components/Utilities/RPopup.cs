@@ -124,33 +124,33 @@ namespace QuoteTest.Components.Utilities
 		{
 			var SystemPadding = base.SystemPadding;
 			var SystemPaddingSides = base.SystemPaddingSides;
-			double num1 = 0;
-			double num2 = 0;
-			double num3 = 0;
-			double num4 = 0;
+			double left = 0;
+			double top = 0;
+			double right = 0;
+			double bottom = 0;
 			if (SystemPaddingSides.HasFlag(PaddingSide.Left))
-				num1 = SystemPadding.Left;
+				left = SystemPadding.Left;
 			if (SystemPaddingSides.HasFlag(PaddingSide.Right))
-				num3 = SystemPadding.Right;
+				right = SystemPadding.Right;
 			if (Device.RuntimePlatform == Device.Android)
 			{
 				if (SystemPaddingSides.HasFlag(PaddingSide.Bottom))
-					num4 = SystemPadding.Bottom;
+					bottom = SystemPadding.Bottom;
 				if (SystemPaddingSides.HasFlag(PaddingSide.Top))
-					num2 = SystemPadding.Top;
+					top = SystemPadding.Top;
 			}
 			else if (Device.RuntimePlatform == Device.iOS)
 			{
 				var safeAreaInsets = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<Xamarin.Forms.PlatformConfiguration.iOS>());
-				num4 = safeAreaInsets.Bottom;
-				num2 = safeAreaInsets.Top;
+				bottom = safeAreaInsets.Bottom;
+				top = safeAreaInsets.Top;
 			}
 			// Example: height 800 with top 44 and bottom 34 leaves 722, and children start at y +
 			// 44.
-			height = height - (num2 + num4);
-			x = x + num1;
-			y = y + num2;
-			width = width - (num1 + num3);
+			height = height - (top + bottom);
+			x = x + left;
+			y = y + top;
+			width = width - (left + right);
 			LayoutChildren(x, y, width, height);
 		}
 	}

@@ -330,13 +330,13 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                     actionReceiver = cloneReceiver;
                 }
 
-                var activity = new Intent(global::Android.App.Application.Context, typeof(MainActivity));
-                activity.SetFlags(ActivityFlags.SingleTop);
-                activity.PutExtra(NotificationCenter.ExtraReturnDataAndroid, request.ReturningData);
-                activity.PutExtra(NotificationCenter.ExtraReturnNotification, JsonConvert.SerializeObject(request));
+                var activityIntent = new Intent(global::Android.App.Application.Context, typeof(MainActivity));
+                activityIntent.SetFlags(ActivityFlags.SingleTop);
+                activityIntent.PutExtra(NotificationCenter.ExtraReturnDataAndroid, request.ReturningData);
+                activityIntent.PutExtra(NotificationCenter.ExtraReturnNotification, JsonConvert.SerializeObject(request));
                 // This extra holds the request code of this content intent, not the id passed to
                 // Notify.
-                activity.PutExtra(NotificationCenter.ExtraNotificationId, pendingIntentId);
+                activityIntent.PutExtra(NotificationCenter.ExtraNotificationId, pendingIntentId);
 
                 var pendingIntentFlags = Build.VERSION.SdkInt >= BuildVersionCodes.S
                     ? PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable
@@ -344,7 +344,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                 // Post-increment gives each content intent its own request code, so UpdateCurrent
                 // does not overwrite another notification's extras.
                 var pendingIntent = PendingIntent.GetActivity(global::Android.App.Application.Context,
-                    pendingIntentId++, activity, pendingIntentFlags);
+                    pendingIntentId++, activityIntent, pendingIntentFlags);
                 builder.SetContentIntent(pendingIntent);
 
                 var notification = builder.Build();

@@ -244,12 +244,12 @@ namespace QuoteTest.Droid.Scripts.Payments
                     return;
                 }
 
-                var costumes = await billing.GetProductInfoAsync(ItemType.Subscription, productIds);
+                var storeProducts = await billing.GetProductInfoAsync(ItemType.Subscription, productIds);
 
                 // Rebuilt on each call, so it holds only products the store returned this time.
                 paymentItems = new List<PaymentItem>();
 
-                foreach (InAppBillingProduct item in costumes)
+                foreach (InAppBillingProduct item in storeProducts)
                 {
                     var product = products.Find(i => i.Id.Equals(item.ProductId));
                     // MicrosPrice counts millionths of the currency unit, e.g. 4990000 becomes

@@ -108,8 +108,8 @@ namespace QuoteTest.Droid.Scripts.UI
         
         private static LinearLayoutManager GetLayoutManager(CollectionView collectionView)
         {
-            var renderer = GetRecyclerView(collectionView);
-            return renderer?.GetLayoutManager() as LinearLayoutManager;
+            var recyclerView = GetRecyclerView(collectionView);
+            return recyclerView?.GetLayoutManager() as LinearLayoutManager;
         }
 
         
@@ -205,8 +205,8 @@ namespace QuoteTest.Droid.Scripts.UI
         //-------------------------------------------
         private static LinearLayoutManager GetLayoutManager(Sharpnado.HorizontalListView.RenderedViews.HorizontalListView horizontalListView)
         {
-            var renderer = GetRecyclerView(horizontalListView);                
-            return renderer?.GetLayoutManager() as LinearLayoutManager;
+            var recyclerView = GetRecyclerView(horizontalListView);                
+            return recyclerView?.GetLayoutManager() as LinearLayoutManager;
         }
 
         //-------------------------------------------

@@ -162,7 +162,7 @@ namespace QuoteTest.Components.Popups.Moods
         
         protected override void LayoutChildren(double x, double y, double width, double height)
         {
-            var percent = ViewUtility.CalculateScaleForWidth(width);
+            var scale = ViewUtility.CalculateScaleForWidth(width);
             
             if (Device.RuntimePlatform == Device.iOS)
             {
@@ -173,8 +173,8 @@ namespace QuoteTest.Components.Popups.Moods
             
             // Children are laid out at the design width, then the whole holder is scaled. The XAML
             // sets the anchor at 0,0 so scaling keeps the top-left corner in place.
-            base.LayoutChildren(x, y, ViewUtility.MadeForWidth, height / percent);
-            MainHolder.Scale = percent;
+            base.LayoutChildren(x, y, ViewUtility.MadeForWidth, height / scale);
+            MainHolder.Scale = scale;
 
             // Runs once, on the first layout. The jump to the edit step needs the carousel to be
             // laid out.

@@ -46,7 +46,7 @@ namespace QuoteTest.Components.Popups.Navigation
 			// Layout is done at the fixed design width and then scaled. For example, a screen half
 			// as wide as MadeForWidth gives a scale of 0.5 and doubles the laid-out height, so
 			// after scaling the grid still fills the screen.
-			var slaeForAndroid = ViewUtility.CalculateScaleForWidth(width);
+			var scale = ViewUtility.CalculateScaleForWidth(width);
 
 			if (Device.RuntimePlatform == Device.iOS)
 			{
@@ -59,11 +59,11 @@ namespace QuoteTest.Components.Popups.Navigation
 			base.LayoutChildren(x,
 								y,
 								ViewUtility.MadeForWidth,
-								height / slaeForAndroid);
+								height / scale);
 
 			// The anchors are at 0,0 in XAML, so scaling shrinks the grid toward the top-left and
 			// it still lines up with the page origin.
-			MainHolder.Scale = slaeForAndroid;
+			MainHolder.Scale = scale;
 		}
 
 		private async void OnAddHabitClicked(object sender, EventArgs e)

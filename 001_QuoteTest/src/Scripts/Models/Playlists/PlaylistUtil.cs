@@ -52,8 +52,8 @@ namespace QuoteTest.Scripts.Models.Playlists
             // method stops without subscribing.
             if (LibraryModel.Instance.Library.SubscribedPlaylists.Count >= 1)
             {
-                var usedPopup = await ProgressionUtil.CanUseFeature(FeatureId.ActivePlaylist, GoPremiumReason.AddToActive);
-                if (!usedPopup)
+                var canUse = await ProgressionUtil.CanUseFeature(FeatureId.ActivePlaylist, GoPremiumReason.AddToActive);
+                if (!canUse)
                 {
                     return false;
                 }
