@@ -20,10 +20,10 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     /// <summary>
-    /// Jobs 17 to 21: Wisdom Corner and Legends, search, playlists, quote actions, own quotes and collections.
+    /// Wisdom Corner and Legends, search, playlists, quote actions, own quotes and collections.
     /// </summary>
     [Collection("app")]
-    public class ContentJobsTests
+    public class ContentTests
     {
         /// <summary>
         /// A new user with the Wisdom Corner open (above the first-session tutorial) once its recommendations have come.

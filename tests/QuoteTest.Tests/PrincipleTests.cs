@@ -23,10 +23,10 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     /// <summary>
-    /// Jobs 11 to 16: life principles (create, manage, reflect, lists), core values and decision making.
+    /// Life principles (create, manage, reflect, lists), core values and decision making.
     /// </summary>
     [Collection("app")]
-    public class PrincipleJobsTests
+    public class PrincipleTests
     {
         static PrinciplesModel Principles => PrinciplesModel.Instance;
 

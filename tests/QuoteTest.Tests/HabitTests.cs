@@ -19,10 +19,10 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     /// <summary>
-    /// Issue 12, jobs 5-9: first-session tutorial, home screen, create a habit, check a habit off, manage a habit.
+    /// First-session tutorial, home screen, create a habit, check a habit off, manage a habit.
     /// </summary>
     [Collection("app")]
-    public class HabitJobsTests
+    public class HabitTests
     {
         [Fact]
         public void TutorialLeadsToTheFirstCheckOffRefusesAnEarlyTapAndIsNotShownAgain()

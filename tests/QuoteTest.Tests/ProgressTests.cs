@@ -30,10 +30,10 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     /// <summary>
-    /// Issue 13: mood check-in, journey milestones, journal, stats (jobs 10, 31, 32, 33).
+    /// Mood check-in, journey milestones, journal, stats.
     /// </summary>
     [Collection("app")]
-    public class ProgressJobsTests
+    public class ProgressTests
     {
         static MainPage Main => (MainPage)Application.Current.MainPage;
 

@@ -13,7 +13,7 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     [Collection("app")]
-    public class PremiumJobTests
+    public class PremiumTests
     {
         /// <summary>
         /// A locked feature offers premium; Subscribe, then Complete purchase at the price the store gave.

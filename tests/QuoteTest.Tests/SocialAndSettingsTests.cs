@@ -25,10 +25,10 @@ using Xunit;
 namespace QuoteTest.Tests
 {
     /// <summary>
-    /// Issue 16 (jobs 22-25, 27-29) and issue 6: feed, inbox, account, settings, reminders, local notifications, links.
+    /// Feed, inbox, account, settings, reminders, local notifications, links.
     /// </summary>
     [Collection("app")]
-    public class SocialAndSettingsJobsTests
+    public class SocialAndSettingsTests
     {
         /// <summary>
         /// The lines the device lists for the notifications the app has scheduled.
@@ -81,8 +81,8 @@ namespace QuoteTest.Tests
         [Fact]
         public void ACommentOnMyPostReachesMyInboxAndOpensThePost()
         {
-            var dataA = Directory.CreateTempSubdirectory("quotetest-").FullName;
-            var phone = AppHarness.StartUnderTutorial(dataA);
+            var authorData = Directory.CreateTempSubdirectory("quotetest-").FullName;
+            var phone = AppHarness.StartUnderTutorial(authorData);
             AppHarness.Done(phone, FeedModel.Instance.CreateQuotePost(7, "Start with what is right"));
             var postId = AppHarness.Done(phone, FeedModel.Instance.GetPersonalPostsAsync()).Single().Id;
             phone.Quit();
@@ -101,7 +101,7 @@ namespace QuoteTest.Tests
             Assert.Equal(postId, AppHarness.Done(phone, FeedModel.Instance.GetSavedPosts()).Single().Id);
             phone.Quit();
 
-            phone = AppHarness.Start(dataA);
+            phone = AppHarness.Start(authorData);
             Assert.True(AppHarness.WaitFor(phone, () => PopupManager.FindOpenedPopup<TutorialOverlay>() != null));
             Assert.True(AppHarness.WaitFor(phone, () => phone.Screen().Contains("NotificationHolder")));
             AppHarness.Done(phone, InboxPopup.Show());
