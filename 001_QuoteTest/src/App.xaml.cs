@@ -442,7 +442,7 @@ namespace QuoteTest
                 
                 var readStatus = await Permissions.CheckStatusAsync<Permissions.StorageRead>();
                 var writeStatus = await Permissions.CheckStatusAsync<Permissions.StorageWrite>();
-                // Cleanup runs only when both storage read and write permissions are readStatus.
+                // Cleanup runs only when both storage read and write permissions are granted.
                 if (readStatus == PermissionStatus.Granted &&
                     writeStatus == PermissionStatus.Granted)
                 {

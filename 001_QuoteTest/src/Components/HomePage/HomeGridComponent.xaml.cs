@@ -103,12 +103,6 @@ namespace QuoteTest.Components.HomePage
             }
         }
 
-        ~HomeGridComponent()
-        {
-            UserModel.Instance.OnLevelUp -= UpdateView;
-            UserModel.Instance.FeatureStatsUpdated -= UpdateView;
-        }
-
         private void UpdateView()
         {
             UpdateBackground();

@@ -100,7 +100,7 @@ namespace QuoteTest.Scripts.Utilities
             return first.Year == second.Year && first.Month == second.Month;
         }
 
-        private static DateTime GetWeekStart(DateTime dateTime)
+        public static DateTime GetWeekStart(DateTime dateTime)
         {
             return dateTime.Date.AddDays(-(((int)dateTime.DayOfWeek + 6) % 7));
         }

@@ -50,10 +50,6 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
 
         bool channelInitialized;
         /// <summary>
-        /// Per-instance counter that starts at 0; Notify uses the request's NotificationId.
-        /// </summary>
-        int messageId;
-        /// <summary>
         /// Request code for content intents and scheduled alarms; a distinct code keeps each
         /// PendingIntent separate.
         /// </summary>
@@ -299,7 +295,6 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                     // A receiver is registered at runtime for the action names so button taps
                     // reach CustomActionReceiver.
                     var cloneReceiver = new CustomActionReceiver();
-                    var intentFilter = actionFilter;
                     foreach (var data in request.Category.Actions)
                     {
                         var intentTranslucent = new Intent();
@@ -315,9 +310,9 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                         var pendingTranslucent = PendingIntent.GetBroadcast(global::Android.App.Application.Context, request.NotificationId,
                             intentTranslucent, flags);
                         builder.AddAction(2131165429, data.Name, pendingTranslucent);
-                        if (!intentFilter.HasAction(data.Identifier))
+                        if (!actionFilter.HasAction(data.Identifier))
                         {
-                            intentFilter.AddAction(data.Identifier);
+                            actionFilter.AddAction(data.Identifier);
                         }
                     }
 
@@ -326,7 +321,7 @@ namespace QuoteTest.Droid.Scripts.LocalNotifications
                         global::Android.App.Application.Context.UnregisterReceiver(actionReceiver);
                     }
 
-                    global::Android.App.Application.Context.RegisterReceiver(cloneReceiver, intentFilter);
+                    global::Android.App.Application.Context.RegisterReceiver(cloneReceiver, actionFilter);
                     actionReceiver = cloneReceiver;
                 }
 

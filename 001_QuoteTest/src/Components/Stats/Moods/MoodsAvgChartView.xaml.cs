@@ -66,10 +66,8 @@ namespace QuoteTest.Components.Stats.Moods {
             List<ChartEntry> entries = new List<ChartEntry>();
             // only show the entries that are supposed to be show
             for (int i = 0; i < 7 && i < curWeekEntries.Count; i++) {
-                // Index 0 is Monday: (i + 1) % 7 maps 0..5 to Monday..Saturday and 6 to Sunday
-                // (0), so the week is taken to start on Monday.
-                var curDay = (DayOfWeek)((i + 1) % 7);
-                var candidateDate = today.AddDays(i - ((int)today.DayOfWeek + 6) % 7);
+                // Index 0 is Monday: the week is taken to start on Monday.
+                var candidateDate = TimeUtil.GetWeekStart(today).AddDays(i);
                 var entry = curWeekEntries[i];
                 entry.Color = ColorUtil.PrimaryColor;
                 // Stop at the first weekday after today, so later days of this week are never

@@ -20,7 +20,6 @@ namespace QuoteTest.Components.Utilities.ProgressBar
 			var info = args.Info;
 			var canvas = args.Surface.Canvas;
 			var min = Math.Min(info.Width, info.Height);
-			var max = Math.Max(info.Width, info.Height);
 
 			// center along the longer side
 			canvas.Translate((info.Width - min) / 2, (info.Height - min) / 2);

@@ -16,11 +16,6 @@ namespace QuoteTest.Components.Popups.Principles.PreviewPopup
             InitializeComponent();
         }
 
-        ~PreviewHabitsTab()
-        {
-            HabitModel.Instance.OnHabitCreated -= OnHabitCreated;
-        }
-
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();

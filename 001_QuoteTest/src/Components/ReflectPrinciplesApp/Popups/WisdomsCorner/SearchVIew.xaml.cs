@@ -24,6 +24,10 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner
             Content.BindingContext = this;
         }
 
+        /// <summary>
+        /// The model instance holds only a weak link to the view, so the view can be collected;
+        /// the model's handler removes itself once the view is gone.
+        /// </summary>
         private static void SubscribeWeakly(SearchView view)
         {
             var weakView = new System.WeakReference<SearchView>(view);
@@ -42,15 +46,6 @@ namespace QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner
             LoadingAnimation.EndLoadingAnimation();
             ShowInitialSearchViewContent();
             SearchResultsContainer.FetchingGroup = GrpFeching;
-        }
-
-        /// <summary>
-        /// The model instance holds only a weak link to this view, so the view can be collected;
-        /// the model's handler removes itself once the view is gone.
-        /// </summary>
-        ~SearchView()
-        {
-            UserModel.Instance.FeatureStatsUpdated -= FeatureStatusUpdated;
         }
 
         private void UpdateFeatureVisibility()
