@@ -10,11 +10,13 @@ using QuoteTest.Components.Popups.Quotes;
 using QuoteTest.Components.Popups.Quotes.Share;
 using QuoteTest.Components.ReflectPrinciplesApp.Popups.WisdomsCorner;
 using QuoteTest.Components.Tutorial;
+using QuoteTest.Scripts.Communication;
 using QuoteTest.Scripts.Models;
 using QuoteTest.Scripts.Models.Library;
 using QuoteTest.Scripts.Models.Playlists;
 using QuoteTest.Scripts.Models.Principles;
 using QuoteTestDevice;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace QuoteTest.Tests
@@ -255,6 +257,19 @@ namespace QuoteTest.Tests
             Assert.True(AppHarness.WaitFor(phone, () => own.Quotes.Count == 0));
             Assert.Empty(ServerQuotes(phone, own));
             phone.Back();
+
+            // A collection the server fails to create is not added, and nothing breaks.
+            var errors = MainLoop.Errors.Count;
+            var server = RestService.ServerAddress;
+            RestService.InitMainServer(server + "/unreachable");
+            phone.Tap("CustomFrame");
+            phone.Tap("BtnAddQuoteCollection");
+            phone.Type("EntryName Stoic mornings");
+            phone.Tap("CREATE");
+            phone.Wait(2);
+            RestService.InitMainServer(server);
+            Assert.Equal(errors, MainLoop.Errors.Count);
+            Assert.Empty(LibraryModel.Instance.Library.UserPlaylists);
 
             phone.Tap("CustomFrame");
             phone.Tap("BtnAddQuoteCollection");

@@ -6,6 +6,7 @@ using QuoteTest.Components.Popups.AccountInfo;
 using QuoteTest.Components.Popups.Feed;
 using QuoteTest.Components.Popups.Inbox;
 using QuoteTest.Components.Popups.Playlists;
+using QuoteTest.Components.Popups.Principles;
 using QuoteTest.Components.Popups.Quotes;
 using QuoteTest.Components.Popups.RemindersPopup;
 using QuoteTest.Components.Popups.Settings;
@@ -99,6 +100,10 @@ namespace QuoteTest.Tests
             phone.Tap("Save");
             Assert.True(AppHarness.WaitFor(phone, () => FeedModel.Instance.IsSaved(post)));
             Assert.Equal(postId, AppHarness.Done(phone, FeedModel.Instance.GetSavedPosts()).Single().Id);
+            // Another user's quote post becomes a principle with the post's quote.
+            AppHarness.Done(phone, FeedPostOptionsPopup.Show(post));
+            phone.Tap("Add as Principle");
+            Assert.Equal(post.quote.text, AppHarness.Opened<AddPrinciplePopup>(phone).FindByName<Editor>("PrincipleTitle").Text);
             phone.Quit();
 
             phone = AppHarness.Start(authorData);
@@ -219,6 +224,13 @@ namespace QuoteTest.Tests
                 Assert.True(AppHarness.WaitFor(phone, () => HabitModel.Instance.GetAllHabits().Single(h => h.Id == habit.Id).IsCompletedForToday()));
                 // Complete also takes the notification away.
                 Assert.DoesNotContain(Notifications(phone), l => l.Contains($"shown: {habit.NameWithTrigger}:"));
+
+                // A daily habit with no active weekday (as the server may send it) schedules nothing, and ends.
+                var noDays = habit.DeepClone();
+                noDays.ReminderDays = 0;
+                var requests = new List<NotificationRequest>();
+                Assert.True(Task.Run(() => noDays.ScheduleReminders(requests)).Wait(5000));
+                Assert.Empty(requests);
             }
             finally
             {

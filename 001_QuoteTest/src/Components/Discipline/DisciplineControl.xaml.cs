@@ -139,12 +139,24 @@ namespace QuoteTest.Components.Discipline
         public DisciplineControl()
         {
             InitializeComponent();
-            ThemeManager.Instance.OnChanged += OnThemeChanged;
         }
 
         ~DisciplineControl()
         {
             ThemeManager.Instance.OnChanged -= OnThemeChanged;
+        }
+
+        protected override void OnParentSet()
+        {
+            base.OnParentSet();
+            // Follows theme changes only while attached, so the shared ThemeManager holds no
+            // discarded control; a theme changed meanwhile is applied on attach.
+            ThemeManager.Instance.OnChanged -= OnThemeChanged;
+            if (Parent != null)
+            {
+                ThemeManager.Instance.OnChanged += OnThemeChanged;
+                OnThemeChanged();
+            }
         }
 
         /// <summary>

@@ -59,8 +59,8 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
         }
 
         /// <summary>
-        /// Unsubscribing only in the finalizer means the static JourneyModel event keeps this page
-        /// reachable, so this body does not run while the handler is still attached.
+        /// The milestone handler is removed when the page is taken off the app (OnParentSet);
+        /// while it is attached, the static JourneyModel event keeps this page reachable.
         /// </summary>
         ~MainPage()
         {
@@ -75,6 +75,7 @@ namespace QuoteTest.Components.ReflectPrinciplesApp
             // its views let go of the models here.
             if (Parent == null)
             {
+                JourneyModel.Instance.OnMilestoneCompleted -= OnMilestoneCompleted;
                 HomeView.UnsubscribeFromModels();
                 (LifePrinciples.Content as NavigationPages.LifePrinciplesView)?.Unsubscribe();
                 (Stats.Content as NavigationPages.StatsView)?.Unsubscribe();

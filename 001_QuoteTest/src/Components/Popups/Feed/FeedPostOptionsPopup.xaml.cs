@@ -91,7 +91,7 @@ namespace QuoteTest.Components.Popups.Feed
 
 		private async void BtnAddAsPrinciple_OnTapped(object sender, EventArgs e)
 		{
-			await AddPrinciplePopup.AddPrincipleWithChoosingList(true, PrinciplesModel.Instance.AllMyPrincipleList);
+			await AddPrinciplePopup.AddPrincipleWithChoosingList(true, PrinciplesModel.Instance.AllMyPrincipleList, feedPostWrapper.quote);
 		}
 
 		private async void BtnClose_Clicked(object sender, System.EventArgs e)

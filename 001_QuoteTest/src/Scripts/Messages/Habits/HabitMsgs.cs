@@ -515,10 +515,10 @@
          /// </summary>
          public HabitWrapper DeepClone()
          {
+             var currentPrinciple = this.MyPrinciple;
+             var currentNotes = this.Notes;
              try
              {
-                 var currentPrinciple = this.MyPrinciple;
-                 var currentNotes = this.Notes;
                  this.MyPrinciple = null;
                  this.Notes = null;
                  var serialized = JsonConvert.SerializeObject(this);
@@ -531,10 +531,12 @@
              }
              catch (Exception e)
              {
+                 this.MyPrinciple = currentPrinciple;
+                 this.Notes = currentNotes;
                  AnalyticsTracker.TrackError(e);
                  // On failure, falls back to rebuilding from the message form, which drops
-                 // check-ins and notes.
-                 return new HabitWrapper(this.ToMsg());
+                 // check-ins and notes; the clone keeps the same principle.
+                 return new HabitWrapper(this.ToMsg()) { MyPrinciple = currentPrinciple };
              }
          }
  
@@ -617,9 +619,9 @@
                      endTimeLocal = endTimeLocal.AddDays(1);
                  }
  
-                 // Inactive weekdays are skipped without using quota. ReminderDays of 0 would
-                 // never end this loop.
-                 while (maxNotificationsPerHabit > 0)
+                 // Inactive weekdays are skipped without using quota. With ReminderDays of 0 no
+                 // day is active, so nothing is scheduled.
+                 while (maxNotificationsPerHabit > 0 && ReminderDays != 0)
                  {
                      if (IsActiveOnDay(endTimeLocal.DayOfWeek))
                      {

@@ -239,7 +239,10 @@ namespace QuoteTest.Scripts.Models.Library
                        userId = UserModel.Instance.UserId
                     });
             
-            // Assumes a non-null response; a failed request would throw here.
+            // A failed request leaves the library unchanged.
+            if (response?.playlist == null)
+                return;
+
             PlaylistWrapper createdWrapper = PlaylistWrapper.GetWrapper(response.playlist);
             
             // local 

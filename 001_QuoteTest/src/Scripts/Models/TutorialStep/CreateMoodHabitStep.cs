@@ -35,8 +35,14 @@ namespace QuoteTest.Scripts.Models.TutorialStep
 
         protected override async void TutorialBodyAsync()
         {
-            // The check runs before any waiting, so a user who already has a mood habit never sees
-            // the overlay.
+            // Polls every 100 ms until the home page is shown and the mood principle step is done.
+            // This step depends on that principle existing.
+            await WaitUntilTrue(new TaskUtil.TaskCondition(
+                () => Application.Current.MainPage is MainPage &&
+                      TutorialModel.Instance.IsCompleted(TutorialStepType.CreateMoodPrinciple)), 100);
+
+            // The check runs only after the main page appears, because the principle data may not
+            // be loaded earlier; a user who already has a mood habit never sees the overlay.
             PrincipleWrapper moodPrinciples = PrinciplesModel.Instance.MoodPrincipleWrapper;
 
             if (moodPrinciples != null)
@@ -50,12 +56,6 @@ namespace QuoteTest.Scripts.Models.TutorialStep
                     }
                 }
             }
-
-            // Polls every 100 ms until the home page is shown and the mood principle step is done.
-            // This step depends on that principle existing.
-            await WaitUntilTrue(new TaskUtil.TaskCondition(
-                () => Application.Current.MainPage is MainPage &&
-                      TutorialModel.Instance.IsCompleted(TutorialStepType.CreateMoodPrinciple)), 100);
 
             if (Application.Current.MainPage is MainPage mainPage)
             {
